@@ -1,0 +1,177 @@
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Security;
+using Microsoft.VisualC;
+
+internal class Module
+{
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void delete(void* p0);
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    public static extern unsafe uint fwrite(void* p0, uint p1, uint p2, _iobuf* p3);
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    public static extern unsafe _iobuf* fopen(sbyte* p0, sbyte* p1);
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int getc(_iobuf* p0);
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int fclose(_iobuf* p0);
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void free(void* p0);
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    public static extern unsafe uint fread(void* p0, uint p1, uint p2, _iobuf* p3);
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* malloc(uint p0);
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    public static extern unsafe sbyte* gets(sbyte* p0);
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* calloc(uint p0, uint p1);
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    public static extern double ceil(double p0);
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    public static extern void exit(int p0);
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* @new(uint p0);
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int CloseHandle(void* p0);
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int ReadFile(void* p0, void* p1, uint p2, uint* p3, _OVERLAPPED* p4);
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    public static extern unsafe uint GetFileSize(void* p0, uint* p1);
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* CreateFileA(sbyte* p0, uint p1, uint p2, _SECURITY_ATTRIBUTES* p3, uint p4, uint p5, void* p6);
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int CopyFileA(sbyte* p0, sbyte* p1, int p2);
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int FindClose(void* p0);
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* FindFirstFileA(sbyte* p0, _WIN32_FIND_DATAA* p1);
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int WriteFile(void* p0, void* p1, uint p2, uint* p3, _OVERLAPPED* p4);
+
+    /// <summary>
+    /// Returns the next single bit of the stream as 0 or 1, reading a new byte only when the
+    /// previous one is used up.
+    /// </summary>
+    public static unsafe int l(DalriRo* p, DalriRo.bit_file* bit_file)
+    {
+        // The mask byte sits at offset 4 and the rack int at offset 8 of bit_file. The stream
+        // pointer is at offset 0. These offsets must match the native layout.
+        byte* mask = (byte*)bit_file + 4;
+        int* rack = (int*)((byte*)bit_file + 8);
+        // A mask of 128 means the current byte is used up, or nothing has been read yet, so the
+        // next byte must be fetched before testing its top bit.
+        if (*mask == 128)
+        {
+            int readValue = getc(*(_iobuf**)bit_file);
+            *rack = readValue;
+            // getc returns -1 at end of file. The whole process then ends with status 0 instead of
+            // reporting the condition to the caller.
+            if (readValue == -1)
+                exit(0);
+        }
+        byte currentMask = *mask;
+        int bit = *rack & currentMask;
+        byte nextMask = (byte)(currentMask >> 1);
+        *mask = nextMask;
+        // After the lowest bit the shift gives 0. Resetting the mask to 128 marks the byte as used
+        // up, so the next call reads a fresh byte.
+        if (nextMask == 0)
+        {
+            *mask = 128;
+        }
+        return ((bit != 0) ? 1 : 0);
+    }
+
+    /// <summary>
+    /// Reads bit_count bits and packs them into the result, with the first bit read in the highest
+    /// position. The stream is left mid-byte for the next call.
+    /// </summary>
+    public static unsafe uint m(DalriRo* p, DalriRo.bit_file* bit_file, int bit_count)
+    {
+        byte* mask = (byte*)bit_file + 4;
+        int* rack = (int*)((byte*)bit_file + 8);
+        // bit_count must be 1 to 32, and bits are read most significant first. For bit_count 3,
+        // valueMask starts at 4 and the loop runs three times, with masks 4, 2 and 1.
+        uint valueMask = 1u << (bit_count - 1);
+        uint result = 0;
+        while (valueMask != 0)
+        {
+            if (*mask == 128)
+            {
+                int readValue = getc(*(_iobuf**)bit_file);
+                *rack = readValue;
+                if (readValue == -1)
+                {
+                    exit(0);
+                    break;
+                }
+            }
+            byte currentMask = *mask;
+            if ((*rack & currentMask) != 0)
+            {
+                result |= valueMask;
+            }
+            valueMask >>= 1;
+            byte nextMask = (byte)(currentMask >> 1);
+            *mask = nextMask;
+            if (nextMask == 0)
+            {
+                *mask = 128;
+            }
+        }
+        return result;
+    }
+
+    public static unsafe void ReleaseColRed(ColRed* p)
+    {
+        delete(p);
+    }
+
+    public static unsafe void t(void* mem)
+    {
+        // A null pointer is skipped, so the same pointer can be passed in whether or not it was
+        // allocated.
+        if (mem != null)
+        {
+            delete(mem);
+        }
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool v(_FILETIME* ft1, _FILETIME* ft2)
+    {
+        // The high 32-bit half is at offset 4 and the low half at offset 0. The halves are
+        // compared unsigned so that large values order correctly.
+        uint high1 = (uint)(*(int*)((byte*)ft1 + 4));
+        uint high2 = (uint)(*(int*)((byte*)ft2 + 4));
+        if (high1 < high2)
+        {
+            return true;
+        }
+        if ((high1 == high2) && (uint)(*(int*)ft1) <= (uint)(*(int*)ft2))
+        {
+            return true;
+        }
+        return false;
+    }
+
+    [SpecialName]
+    public static unsafe utl* y(utl* p)
+    {
+        return p;
+    }
+
+    public static unsafe void z(utl* p)
+    {
+    }
+}
+
+namespace vallaTix
+{
+    public class Image
+    {
+        public Image()
+        {
+        }
+    }
+}

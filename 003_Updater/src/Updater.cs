@@ -1,0 +1,733 @@
+using System;
+
+namespace Updater
+{
+	[global::Microsoft.VisualBasic.CompilerServices.DesignerGenerated()]
+	public class Updater : global::System.Windows.Forms.Form
+	{
+		public Updater() : base()
+		{
+			Load += Updater_Load;
+			tempfolder = "";
+			timer1 = new System.Timers.Timer();
+			timer2 = new System.Timers.Timer();
+			UpdateIsExe = false;
+			//This call is required by the designer.
+			InitializeComponent();
+		}
+
+		//Form overrides dispose to clean up the component list.
+		[global::System.Diagnostics.DebuggerNonUserCode()]
+		protected override void Dispose(bool disposing)
+		{
+			try
+			{
+				if (disposing && components != null)
+				{
+					components.Dispose();
+				}
+			}
+			finally
+			{
+				base.Dispose(disposing);
+			}
+		}
+
+		//Required by the Windows Form Designer
+		private global::System.ComponentModel.IContainer components;
+		private global::System.Windows.Forms.NotifyIcon _NotifyIcon1;
+		internal virtual global::System.Windows.Forms.NotifyIcon NotifyIcon1
+		{
+			[global::System.Diagnostics.DebuggerNonUserCode()]
+			get
+			{
+				return this._NotifyIcon1;
+			}
+			[global::System.Diagnostics.DebuggerNonUserCode()]
+			[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+			set
+			{
+				this._NotifyIcon1 = value;
+			}
+		}
+		//NOTE: The following procedure is required by the Windows Form Designer
+		//It can be modified using the Windows Form Designer.  
+		//Do not modify it using the code editor.
+		[global::System.Diagnostics.DebuggerStepThrough()]
+		private void InitializeComponent()
+		{
+			this.components = new global::System.ComponentModel.Container();
+			global::System.ComponentModel.ComponentResourceManager resources = new global::System.ComponentModel.ComponentResourceManager(typeof(Updater));
+			this.NotifyIcon1 = new global::System.Windows.Forms.NotifyIcon(this.components);
+			this.SuspendLayout();
+			//
+			//NotifyIcon1
+			//
+			this.NotifyIcon1.Icon = (global::System.Drawing.Icon)resources.GetObject("NotifyIcon1.Icon");
+			this.NotifyIcon1.Text = "NotifyIcon1";
+			//
+			//Updater
+			//
+			this.AutoScaleDimensions = new global::System.Drawing.SizeF(6F, 12F);
+			this.AutoScaleMode = global::System.Windows.Forms.AutoScaleMode.Font;
+			this.ClientSize = new global::System.Drawing.Size(0, 0);
+			this.ControlBox = false;
+			this.FormBorderStyle = global::System.Windows.Forms.FormBorderStyle.FixedSingle;
+			this.MaximizeBox = false;
+			this.MinimizeBox = false;
+			this.Name = "Updater";
+			this.ShowIcon = false;
+			this.ShowInTaskbar = false;
+			this.StartPosition = global::System.Windows.Forms.FormStartPosition.CenterScreen;
+			this.WindowState = global::System.Windows.Forms.FormWindowState.Minimized;
+			this.ResumeLayout(false);
+		}
+
+		private static bool Vibelite = false;
+		private string tempfolder;
+		private string updateProgressText;
+		private global::System.Timers.Timer _timer1;
+		private global::System.Timers.Timer timer1 {
+			get {
+				return this._timer1;
+			}
+			[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+			set {
+				global::System.Timers.ElapsedEventHandler eventHandler = this.timer1_Elapsed;
+				if (this._timer1 != null) {
+					this._timer1.Elapsed -= eventHandler;
+				}
+				this._timer1 = value;
+				if (this._timer1 != null) {
+					this._timer1.Elapsed += eventHandler;
+				}
+			}
+		}
+
+		private global::System.Timers.Timer _timer2;
+
+		private global::System.Timers.Timer timer2 {
+			get {
+				return this._timer2;
+			}
+			[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+			set {
+				global::System.Timers.ElapsedEventHandler eventHandler = this.timer2_Elapsed;
+				if (this._timer2 != null) {
+					this._timer2.Elapsed -= eventHandler;
+				}
+				this._timer2 = value;
+				if (this._timer2 != null) {
+					this._timer2.Elapsed += eventHandler;
+				}
+			}
+		}
+
+		private bool UpdateIsExe;
+		[global::System.STAThread()]
+		public static void Main(System.String[] args)
+		{
+			if (global::Microsoft.VisualBasic.Information.UBound(global::System.Diagnostics.Process.GetProcessesByName(global::System.Diagnostics.Process.GetCurrentProcess().ProcessName.ToString()), 1) > 0) {
+				global::System.Windows.Forms.Application.Exit();
+				return;
+			}
+			try {
+				if (global::Microsoft.VisualBasic.CompilerServices.Operators.CompareString(args[0], "asusvibelite", false) == 0) {
+					Vibelite = true;
+				} else if (global::Microsoft.VisualBasic.CompilerServices.Operators.CompareString(args[1], "asusvibelite", false) == 0) {
+					Vibelite = true;
+				}
+			} catch (global::System.Exception ex) {
+				global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+				global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+			}
+			global::System.Windows.Forms.Application.Run(new Updater());
+		}
+		private void Updater_Load(object sender, global::System.EventArgs e)
+		{
+			if (global::Microsoft.VisualBasic.Information.UBound(global::System.Diagnostics.Process.GetProcessesByName(global::System.Diagnostics.Process.GetCurrentProcess().ProcessName.ToString()), 1) > 0) {
+				global::System.Windows.Forms.Application.Exit();
+				return;
+			}
+			this.Width = 0;
+			this.Height = 0;
+			this.Visible = false;
+			this.getNotifyText();
+			if (!Vibelite)
+                this.updateEMagic(true);
+			this.timer1.Start();
+			this.timer1.Interval = Convert.ToDouble(1000);
+		}
+
+		private bool updateVibeLite()
+		{
+			this.tempfolder = Environment.GetEnvironmentVariable("AppData");
+			this.tempfolder += "\\" + "\\Briveria" + "\\" + "\\BRIVERIA Vibe";
+			Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "1");
+			Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlprogress", " ");
+			string translator;
+			translator = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("RssServiceU");
+			if (string.IsNullOrEmpty(translator)) {
+				translator = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("RssService");
+				if (string.IsNullOrEmpty(translator)) {
+					Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "4");
+					return false;
+				}
+			}
+			string locale;
+			string current_version, remote_version;
+			string current_player, remote_player;
+			string current_lang, remote_lang;
+			locale = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("Language");
+			current_version = VelteTro.Handler.RegistryHandler.GetBriveriaVibeLiteValue("Version");
+			current_player = VelteTro.Handler.RegistryHandler.GetBriveriaVibeLiteValue("Player_AP");
+			current_lang = VelteTro.Handler.RegistryHandler.GetBriveriaVibeLiteValue("Lang_AP");
+			if (string.IsNullOrEmpty(current_player))
+				current_player = "0.0";
+			if (string.IsNullOrEmpty(current_lang))
+				current_lang = "0.0";
+			translator += "/dravelor/";
+			string catalogURL = "";
+			string result = "";
+			bool doesNeedFlash = false;
+			catalogURL = translator + "versions/?v=" + current_version + "&p=" + current_player + "&l=" + current_lang +"&a=2";
+			result = Obsaza.Utility.SimpleHttp.SimplyGet(catalogURL);
+			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+			bool hasUpdate = false;
+			try {
+				doc.LoadXml(result);
+				remote_version = doc.GetElementsByTagName("version").Item(0).InnerText;
+				remote_player = doc.GetElementsByTagName("pver").Item(0).InnerText;
+				remote_lang = doc.GetElementsByTagName("lang").Item(0).InnerText;
+				bool success = true;
+				doesNeedFlash = false;
+				if (!Obsaza.Utility.VersionChecker.isNew(current_version, remote_version)) {
+					Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "9");
+					if (hasUpdate)
+						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlprogress", "100 %");
+					try {
+						System.IO.Directory.CreateDirectory(this.tempfolder);
+					} catch (Exception ex) {
+						global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+						global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+					}
+					string filename;
+					filename = this.tempfolder + "\\" + "BRIVERIAVibeLiteSetup.exe";
+					try {
+						System.IO.File.Delete(filename);
+					} catch (Exception ex) {
+						global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+						global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+					}
+					result = translator + "versions/winsetup_lite/" + remote_version + "/BRIVERIAVibeLiteSetup.exe";
+					Obsaza.Utility.SimpleHttp.STATUS HTTPStatus;
+					try {
+						HTTPStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(result, filename, 0, 0, false);
+					} catch (Exception ex) {
+						global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "4");
+						translator = false.ToString();
+						global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+						return Convert.ToBoolean(translator);
+					}
+
+					if (HTTPStatus == Obsaza.Utility.SimpleHttp.STATUS._200)
+					{
+						try {
+							System.Diagnostics.Process pp;
+							pp = new System.Diagnostics.Process();
+							pp.StartInfo.FileName = filename;
+							pp.StartInfo.Arguments = " /S";
+							pp.Start();
+						} catch (Exception ex) {
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+						}
+						doesNeedFlash = true;
+					}
+					else {
+						success = false;
+						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "4");
+					}
+				}
+				else {
+					int num1;
+					num1 = 0;
+					if (!Obsaza.Utility.VersionChecker.isNew(current_player, remote_player))
+						num1 += 1;
+					if (!Obsaza.Utility.VersionChecker.isNew(current_lang, remote_lang))
+						num1 += 1;
+					if (num1 > 0)
+					{
+						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "1");
+						hasUpdate = true;
+						if (hasUpdate)
+							Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlprogress", "0 %");
+					}
+					if (!Obsaza.Utility.VersionChecker.isNew(current_player, remote_player))
+					{
+						try {
+							System.IO.Directory.CreateDirectory(this.tempfolder);
+						} catch (Exception ex) {
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+						}
+						string filename;
+						filename = this.tempfolder + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "ASUSVIBELITE.swf.tmp";
+						try {
+							System.IO.File.Delete(filename);
+						} catch (Exception ex) {
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+						}
+						Obsaza.Utility.SimpleHttp.STATUS httpStatus;
+						try {
+							httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(translator + "versions/winplay_lite/" + remote_player + "\\ASUSVIBELITE.swf", filename, 
+								num1, 1, true);
+						} catch (Exception ex) {
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+							Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "4");
+							success = false;
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+							return Convert.ToBoolean(success);
+						}
+						if (httpStatus == Obsaza.Utility.SimpleHttp.STATUS._200)
+						{
+							try {
+								System.IO.File.Copy(filename, filename.Substring(0, filename.Length - 4), true);
+								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("Player_AP", remote_player);
+								System.IO.File.Delete(filename);
+							} catch (Exception ex) {
+								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+								global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+							}
+						}
+						else
+						{
+							success = false;
+							Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "4");
+						}
+					}
+					if (!Obsaza.Utility.VersionChecker.isNew(current_lang, remote_lang))
+					{
+						// AppData\Briveria\Briveria Vibe lang
+						try {
+							System.IO.Directory.CreateDirectory(this.tempfolder + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "lang");
+						} catch (Exception ex) {
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+						}
+						string filename;
+						filename = this.tempfolder + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "lang\\" + locale + ".xml.tmp";
+
+						try {
+							System.IO.File.Delete(filename);
+						} catch (Exception ex) {
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+						}
+
+						Obsaza.Utility.SimpleHttp.STATUS httpStatus;
+						if (num1 == 2)
+						{
+							try {
+								string langURL = translator + "versions/lang/?locale=" + locale;
+								httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(langURL, filename, num1, 2, true);
+							} catch (Exception ex) {
+								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+								if (Obsaza.Utility.VersionChecker.isNew(current_lang, locale)) {
+									try {
+										System.IO.File.Copy(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\lang\\" + locale + ".xml", Environment.GetEnvironmentVariable("AppData") + "\\lang\\" + locale + ".xml");
+										Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("Lang_AP", locale);
+									} catch (Exception copyEx) {
+										global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(copyEx);
+										global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+									}
+								}
+
+								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "4");
+								success = false;
+								global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+								return Convert.ToBoolean(success);
+
+							}
+						}
+						else {
+							try {
+								string langURL = translator + "versions/lang/?locale=" + locale;
+								httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(langURL, filename, 
+									num1, 1, true);
+							} catch (Exception ex) {
+								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+								if (Obsaza.Utility.VersionChecker.isNew(current_lang, locale)) {
+									try {
+										System.IO.File.Copy(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\lang\\" + locale + ".xml", Environment.GetEnvironmentVariable("AppData") + "\\lang\\" + locale + ".xml");
+										Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("Lang_AP", locale);
+									} catch (Exception copyEx) {
+										global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(copyEx);
+										global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+									}
+
+								}
+								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "4");
+								success = false;
+								global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+								return Convert.ToBoolean(success);
+							}
+
+						}
+
+
+						if (httpStatus == Obsaza.Utility.SimpleHttp.STATUS._200) {
+							try {
+								System.IO.File.Copy(filename, filename.Substring(0, filename.Length - 4), true);
+								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("Lang_AP", remote_lang);
+								System.IO.File.Delete(filename);
+							} catch (Exception ex) {
+								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+								global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+							}
+						} else {
+							success = false;
+							Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "4");
+						}
+					}
+					else if (remote_lang == "" | remote_lang == "0.0")
+					{
+						if (Obsaza.Utility.VersionChecker.isNew(current_lang, locale)) {
+							try {
+								System.IO.File.Copy(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\lang\\" + locale + ".xml", Environment.GetEnvironmentVariable("AppData") + "\\lang\\" + locale + ".xml");
+								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("Lang_AP", locale);
+							} catch (Exception ex) {
+								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+								global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+							}
+						}
+					}
+
+				}
+				try {
+					if (doesNeedFlash) {
+						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "9");
+						if (hasUpdate)
+							Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlprogress", "100 %");
+					}
+					else if (success) {
+						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "2");
+						if (hasUpdate)
+							Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlprogress", "100 %");
+					} else {
+						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "3");
+						if (hasUpdate)
+							Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlprogress", "100 %");
+					}
+				} catch (Exception ex) {
+					global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+					global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+				}
+				translator = success.ToString();
+			} catch (Exception ex) {
+				global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+				Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "4");
+
+				if (hasUpdate)
+					Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlprogress", "100 %");
+				translator = false.ToString();
+				global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+			}
+
+			return Convert.ToBoolean(translator);
+		}
+
+		private bool updateEMagic(bool isForSwf = false)
+		{
+			this.tempfolder = Environment.GetEnvironmentVariable("AppData");
+			this.tempfolder += "\\" + "\\Briveria" + "\\" + "\\BRIVERIA Vibe";
+			Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "1");
+			Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlprogress", " ");
+			string translator;
+			translator = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("RssServiceU");
+			if (string.IsNullOrEmpty(translator)) {
+				translator = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("RssService");
+				if (string.IsNullOrEmpty(translator)) {
+					Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
+					return false;
+				}
+			}
+			string locale;
+			string current_version, remote_version;
+			string current_player, remote_player;
+			string current_lang, remote_lang;
+			locale = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("Language");
+			current_version = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("Version");
+			current_player = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("Player_AP");
+			current_lang = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("Lang_AP");
+			if (string.IsNullOrEmpty(current_player))
+				current_player = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("Player");
+			if (string.IsNullOrEmpty(current_lang))
+				current_lang = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("Lang");
+			translator += "/dravelor/";
+			string catalogURL = "";
+			string result = "";
+			bool doesNeedFlash = false;
+			catalogURL = translator + "versions/?v=" + current_version + "&p=" + current_player + "&l=" + current_lang;
+			result = Obsaza.Utility.SimpleHttp.SimplyGet(catalogURL);
+			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+			bool hasUpdate = false;
+			try {
+				doc.LoadXml(result);
+				remote_version = doc.GetElementsByTagName("version").Item(0).InnerText;
+				remote_player = doc.GetElementsByTagName("pver").Item(0).InnerText;
+				remote_lang = doc.GetElementsByTagName("lang").Item(0).InnerText;
+				bool success = true;
+				doesNeedFlash = false;
+				if (!Obsaza.Utility.VersionChecker.isNew(current_version, remote_version) & !isForSwf) {
+					Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "9");
+					if (hasUpdate)
+						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlprogress", "100 %");
+					try {
+						System.IO.Directory.CreateDirectory(this.tempfolder);
+					} catch (Exception ex) {
+						global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+						global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+					}
+					string filename;
+					filename = this.tempfolder + "\\" + "BRIVERIAVibeSetup.exe";
+					try {
+						System.IO.File.Delete(filename);
+					} catch (Exception ex) {
+						global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+						global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+					}
+					Obsaza.Utility.SimpleHttp.STATUS HTTPStatus;
+					try {
+						HTTPStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(translator + "versions/winsetup/" + remote_version + "/BRIVERIAVibeSetup.exe", filename, 
+							1, 0, true);
+					} catch (Exception ex) {
+						global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
+						translator = false.ToString();
+						global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+						return Convert.ToBoolean(translator);
+					}
+
+					if (HTTPStatus == Obsaza.Utility.SimpleHttp.STATUS._200) {
+						try {
+							System.Diagnostics.Process pp;
+							pp = new System.Diagnostics.Process();
+							pp.StartInfo.FileName = filename;
+							pp.StartInfo.Arguments = " /S";
+							pp.Start();
+						} catch (Exception ex) {
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+						}
+						doesNeedFlash = true;
+					} else {
+						success = false;
+						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
+					}
+				} else {
+					int num1;
+					num1 = 0;
+					if (!Obsaza.Utility.VersionChecker.isNew(current_player, remote_player))
+						num1 += 1;
+					if (!Obsaza.Utility.VersionChecker.isNew(current_lang, remote_lang))
+						num1 += 1;
+					if (num1 > 0)
+					{
+						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "1");
+						hasUpdate = true;
+						if (hasUpdate)
+							Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlprogress", "0 %");
+					}
+					if (!Obsaza.Utility.VersionChecker.isNew(current_player, remote_player))
+					{
+						try {
+							System.IO.Directory.CreateDirectory(this.tempfolder);
+						} catch (Exception ex) {
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+						}
+						string filename;
+						filename = this.tempfolder + "\\" + "ASUSVIBE.swf.tmp";
+						try {
+							System.IO.File.Delete(filename.Substring(0, filename.Length - 4));
+						} catch (Exception ex) {
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+						}
+						try {
+							System.IO.File.Delete(filename);
+						} catch (Exception ex) {
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+						}
+						Obsaza.Utility.SimpleHttp.STATUS httpStatus;
+						try {
+							httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(translator + "versions/winplay/" + remote_player + "\\ASUSVIBE.swf", filename, 
+								num1, 1, true);
+						} catch (Exception ex) {
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+							Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
+							success = false;
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+							return Convert.ToBoolean(success);
+						}
+						if (httpStatus == Obsaza.Utility.SimpleHttp.STATUS._200) {
+							try {
+								System.IO.File.Copy(filename, filename.Substring(0, filename.Length - 4), true);
+								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("Player_AP", remote_player);
+								System.IO.File.Delete(filename);
+							} catch (Exception ex) {
+								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+								global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+							}
+						} else {
+							success = false;
+							Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
+						}
+					}
+					if (!Obsaza.Utility.VersionChecker.isNew(current_lang, remote_lang)) {
+						// AppData\Briveria\Briveria Vibe lang
+						try {
+							System.IO.Directory.CreateDirectory(this.tempfolder + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "lang");
+						} catch (Exception ex) {
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+						}
+						string filename;
+						filename = this.tempfolder + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "lang\\" + locale + ".xml.tmp";
+						try {
+							System.IO.File.Delete(filename);
+						} catch (Exception ex) {
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+						}
+
+						Obsaza.Utility.SimpleHttp.STATUS httpStatus;
+						if (num1 == 2)
+						{
+							try {
+								string langURL = translator + "versions/lang/?locale=" + locale;
+								httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(langURL, filename, 
+									num1, 2, true);
+							} catch (Exception ex) {
+								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
+								success = false;
+								global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+								return Convert.ToBoolean(success);
+							}
+						} else {
+							try {
+								string langURL = translator + "versions/lang/?locale=" + locale;
+								httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(langURL, filename, 
+									num1, 1, true);
+							} catch (Exception ex) {
+								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
+								success = false;
+								global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+								return Convert.ToBoolean(success);
+							}
+						}
+
+						if (httpStatus == Obsaza.Utility.SimpleHttp.STATUS._200) {
+							try {
+								System.IO.File.Copy(filename, filename.Substring(0, filename.Length - 4), true);
+								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("Lang_AP", remote_lang);
+								System.IO.File.Delete(filename);
+							} catch (Exception ex) {
+								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+								global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+							}
+						} else {
+							success = false;
+							Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
+						}
+					}
+				}
+				try {
+					if (doesNeedFlash) {
+						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "9");
+						if (hasUpdate)
+							Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlprogress", "100 %");
+					} else if (success) {
+						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "2");
+						if (hasUpdate)
+							Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlprogress", "100 %");
+					} else {
+						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "3");
+						if (hasUpdate)
+							Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlprogress", "100 %");
+					}
+				} catch (Exception ex) {
+					global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+					global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+				}
+
+				translator =  success.ToString();
+			} catch (Exception ex) {
+				global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+				Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
+				if (hasUpdate)
+					Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlprogress", "100 %");
+				translator = false.ToString();
+				global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+			}
+				
+			return Convert.ToBoolean(translator);
+		}
+
+		private string getNotifyText()
+		{
+			string curLang;
+			System.Xml.XmlDocument doc;
+			System.Xml.XmlNode node;
+			string resourceDir = Environment.GetEnvironmentVariable("AppData") + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "Briveria" + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "BRIVERIA Vibe" + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "lang";
+			// AppData\Briveria\Briveria Vibe lang
+			curLang = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("Language");
+			if (curLang.Length == 0)
+				curLang = "en_US";
+			doc = new System.Xml.XmlDocument();
+			doc.Load(resourceDir + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + curLang + ".xml");
+			node = doc.DocumentElement.SelectSingleNode("update");
+			if ((node != null)) {
+				updateProgressText = node.InnerText;
+			}
+			return updateProgressText;
+		}
+
+		private void timer1_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
+		{
+			this.timer1.Stop();
+			try {
+			if (global::System.Diagnostics.Process.GetProcessesByName("VIBE Splash").Length > 0 | global::System.Diagnostics.Process.GetProcessesByName("VIBE MAIN").Length > 0) {
+			} else if (global::System.Diagnostics.Process.GetProcessesByName("VIBE Splash Lite").Length > 0 | global::System.Diagnostics.Process.GetProcessesByName("VIBE MAIN Lite").Length > 0) {
+            } else {
+					this.timer2.Start();
+					this.NotifyIcon1.Visible = true;
+					if (Vibelite) {
+						this.updateVibeLite();
+					} else {
+						this.updateEMagic(false);
+					}
+					this.timer2.Stop();
+					this.NotifyIcon1.Visible = false;
+					System.Windows.Forms.Application.Exit();
+				}
+			} catch (Exception ex) {
+				global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+				global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+			}
+			this.timer1.Start();
+		}
+
+		private void timer2_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
+		{
+			this.NotifyIcon1.Text = this.updateProgressText + global::Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA Vibe", true).GetValue("dlprogress").ToString();
+		}
+	}
+
+}

@@ -1,0 +1,401 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Net;
+using System.IO;
+using VelteTro.Entity;
+using VelteTro.Handler;
+using log4net;
+using Microsoft.Win32;
+using System.Windows.Forms;
+
+
+namespace Obsaza.Utility
+{
+    /// <summary>
+    /// http connection processor
+    /// singleton
+    /// </summary>
+    public sealed class SimpleHttp
+    {
+        public enum STATUS { NG = -1, OK = 200 };
+
+        private static readonly SimpleHttp sh = new SimpleHttp();
+        private String lastActionCommand = "";
+        private Int64 lastActionDelta;
+        private Int32 lastActionLength;
+        private String lastActionTime = "";
+        public String versionString = "";
+        public String stringManufacturer = "";
+        public String stringProductName = "";
+        public String sid = "";
+
+
+        static SimpleHttp()
+        {
+        }
+
+        private SimpleHttp()
+        {
+        }
+
+        public static SimpleHttp getSimpleHttp(String version, String manufactory, String productname)
+        {
+            sh.stringManufacturer = manufactory;
+            sh.stringProductName = productname;
+            sh.versionString = version;
+            if (sh.stringManufacturer == "" || sh.stringProductName == "" || sh.versionString == "")
+            {
+                MachineInfo m = MachineInfoHandler.getMachineInfo();
+                sh.stringManufacturer = m.Manufacturer;
+                sh.stringProductName = m.ProductName;
+                sh.versionString = m.version;
+            }
+            return sh;
+        }
+
+        public static SimpleHttp getSimpleHttp()
+        {
+            if (sh.stringManufacturer == "" || sh.stringProductName == "" || sh.versionString == "")
+            {
+                MachineInfo m = MachineInfoHandler.getMachineInfo();
+                sh.stringManufacturer = m.Manufacturer;
+                sh.stringProductName = m.ProductName;
+                sh.versionString = m.version;
+            }
+            return sh;
+        }
+        public static string SimplyPost(String url, String data)
+        {
+            WebClient sHttp = new WebClient();
+            UTF8Encoding objUtf8 = new UTF8Encoding();
+            try
+            {
+                Byte[] responseByte = sHttp.UploadData(url, "POST", System.Text.Encoding.UTF8.GetBytes(data));
+                UTF8Encoding objUTF8 = new UTF8Encoding();
+                String str = objUTF8.GetString(responseByte);
+                return str;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+        public static string SimplyGet(String url)
+        {
+            WebClient sHttp = new WebClient();
+            UTF8Encoding objUtf8 = new UTF8Encoding();
+            try
+            {
+                System.IO.Stream st = sHttp.OpenRead(url);
+                System.IO.StreamReader sr = new System.IO.StreamReader(st, objUtf8);
+                StringBuilder sb = new StringBuilder();
+                String Line;
+
+                do
+                {
+                    Line = sr.ReadLine();
+                    sb.Append(Line);
+                } while (Line != null);
+
+                st.Close();
+
+                return sb.ToString();
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public static STATUS SimplyDownload(String url, String path, String file)
+        {
+            WebClient sHttp = new WebClient();
+            string fileWithPath = file;
+            try
+            {
+                if (path.Length > 0)
+                {
+                    if (!Directory.Exists(path))
+                    {
+                        Directory.CreateDirectory(path);
+                    }
+                    fileWithPath = path + "/" + file;
+                }
+                sHttp.DownloadFile(url, fileWithPath);
+                sHttp.Dispose();
+                return STATUS.OK;
+            }
+            catch
+            {
+                return STATUS.NG;
+            }
+        }
+
+        public static STATUS SimplyDownload1(String url, String StrFileName,int totalFile,int NowSeq,bool ShowProgress)
+        {
+            long totalLen = 0;
+            int x = 0;
+            while (true)
+            {
+                while (x > 0)
+                {
+                    x--;
+                    try
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(100);
+                    }
+                    catch { }
+                }
+
+                long fs = 0;
+                int n = 0;
+                FileStream fsStrem=null;
+                if (File.Exists(StrFileName))
+                {
+                    fsStrem = File.OpenWrite(StrFileName);
+                    fs = fsStrem.Length;
+                    fsStrem.Seek(fs, SeekOrigin.Current);
+                }
+                else
+                {
+                    
+                    fsStrem = new FileStream(StrFileName, FileMode.Create);
+                    fs = 0;
+                }
+                try
+                {
+                    HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
+                    if (fs > 0)
+                    {
+                        req.AddRange((int)fs);
+                    }
+                    WebResponse p = req.GetResponse();
+
+                    try
+                    {
+                        if (fs == 0)
+                        {
+                            totalLen = p.ContentLength;
+                            Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA Vibe", true).SetValue("dlTotalLen", totalLen);
+                        }
+                        else
+                        {
+                            totalLen = (Int64)Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA Vibe", false).GetValue("dlTotalLen", p.ContentLength);
+                        }
+                    }
+                    catch 
+                    {
+                    }
+                    Stream stream = p.GetResponseStream();
+
+                    Byte[] b = new Byte[513];
+                    n = 0;
+                    n = stream.Read(b, 0, 512);
+                    int iFilePercent = 0;
+                    while (n > 0)
+                    {
+                        fsStrem.Write(b, 0, n);
+                        n = stream.Read(b, 0, 512);
+                        if (ShowProgress)
+                        {
+                            try
+                            {
+                                Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA Vibe", true).SetValue("dlstat", "1");
+                            }
+                            catch { }
+                        }
+                        else
+                        {
+                            Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA Vibe", true).SetValue("dlstat", "9");
+                        }
+                        try
+                        {
+                            Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA Vibe", true).SetValue("dlmsg", "");
+                        }
+                        catch { }
+                        fs += n;
+                        try
+                        {
+                            iFilePercent = (int)((fs * 1.0 / totalLen) * 100 / totalFile);
+                            iFilePercent = iFilePercent + (100 / totalFile) * NowSeq;
+                        }
+                        catch
+                        {
+                            iFilePercent = 0;
+                        }
+                        if (totalFile > 0)
+                        {
+                            try
+                            {
+                                if (totalLen > 0 || (iFilePercent <= 100 && iFilePercent >= 0))
+                                {
+                                    Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA Vibe", true).SetValue("dlprogress", "" + iFilePercent + " %");
+                                }
+
+                            }
+                            catch { }
+                        }
+
+                    }
+                    fsStrem.Close();
+                    stream.Close();
+                }
+                catch (Exception x1)
+                {
+                    try
+                    {
+                        fsStrem.Close();
+                    }
+                    catch { };
+
+                    try
+                    {
+                        Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA Vibe", true).SetValue("dlmsg", "Error:" + x1.Message);
+                    }
+                    catch { }
+
+
+                    try
+                    {
+                        Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA Vibe", true).SetValue("dlstat", "3");
+                    }
+                    catch { }
+
+                    if (x1.Message.IndexOf("404") > 0)
+                    {
+                        try
+                        {
+
+                            File.Delete(StrFileName);
+                        }
+                        catch { }
+                        return STATUS.NG;
+                    }
+                    x = 6 * 100;
+
+                    continue;
+                }
+                break;
+            }
+            try
+            {
+                Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA Vibe", true).SetValue("dlstat", "2");
+            }
+            catch { }
+            return STATUS.OK;
+
+        }
+
+
+        public string postData(String rUrl, String dataStr)
+        {
+            return postData(rUrl, dataStr, true);
+        }
+        public String postData(String rUrl, String dataStr, Boolean isEncrypted)
+        {
+            String result="";
+            DateTime st;
+            DateTime et;
+            WebRequest req;
+            String cookieString = "";
+            UTF8Encoding objUtf8;
+            Stream insm;
+            Byte[] postData;
+            WebResponse httpResponse;
+            StreamReader rsm;
+            Char[] charArr;
+            Int32 n;
+
+            result = "";
+            try
+            {
+                //encode here
+                if (isEncrypted)
+                {
+                    dataStr = SimpleEncrypt.StringEncrypt(dataStr);
+                }
+                req = WebRequest.Create (rUrl);
+                req.Proxy = null;
+                if (dataStr.Length > 0)
+                {
+                    req.Method = "POST";
+                }
+                else
+                {
+                    req.Method = "GET";
+                }
+                cookieString = "Cookie=OMNISTORE_VER=1_0;a=" + lastActionCommand + ";t=" + lastActionTime + ";d=" + lastActionDelta + ";l=" + lastActionLength + ";c=0;v=" + versionString + ";BRIVETIX_MANU=" + stringManufacturer + ";BRIVETIX_PROD=" + stringProductName + ";OS_VER=" + Environment.OSVersion.Version.Major + "." + Environment.OSVersion.Version.Minor;
+                getSid();
+
+                cookieString += ";sid=10006";
+                req.Headers.Add("Cookie", cookieString);
+
+                objUtf8 = new UTF8Encoding();
+                postData = objUtf8.GetBytes(dataStr);
+                req.ContentLength = postData.Length;
+
+                insm = req.GetRequestStream();
+                insm.Write(postData, 0, postData.Length);
+                insm.Close();
+
+                st = System.DateTime.Now;
+                httpResponse = req.GetResponse();
+                rsm = new StreamReader(httpResponse.GetResponseStream(), objUtf8);
+
+                charArr = new Char[257];
+                n = rsm.Read(charArr, 0, 256);
+                while (n > 0)
+                {
+                    String newString = new String(charArr, 0, n);
+                    result += newString;
+                    n = rsm.Read(charArr, 0, 256);
+                    newString = null;
+                }
+
+                httpResponse.Close();
+
+                et = System.DateTime.Now;
+
+                lastActionDelta = (long)(et - st).TotalMilliseconds;
+                lastActionCommand = rUrl;
+                lastActionLength = dataStr.Length;
+
+                if (lastActionDelta > 2000)
+                {
+                    System.Threading.Thread.Sleep(2000);
+                }
+                else
+                {
+                    System.Threading.Thread.Sleep(1);
+                }
+                if (isEncrypted)
+                {
+                    result = SimpleEncrypt.StringDecrypt(result);
+                }
+                objUtf8 = null;
+                rsm = null;
+                charArr = null;
+                return result;
+            }
+            catch (WebException)
+            {
+                result = "";
+                return result;
+            }
+            catch (Exception ex1)
+            {
+                System.Console.WriteLine("postData error:" + ex1.Message);
+                result = "";
+                return result;
+            }
+        }
+
+        private void getSid()
+        {
+            this.sid = "1006";
+        }
+
+    }
+}
