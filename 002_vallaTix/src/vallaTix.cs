@@ -5,13 +5,14 @@ using Microsoft.VisualC;
 
 internal class Module
 {
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    // C++ delete of memory from the C runtime is the runtime's free.
+    [DllImport("msvcrt.dll", EntryPoint = "free"), SuppressUnmanagedCodeSecurity]
     public static extern unsafe void delete(void* p0);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public static extern unsafe uint fwrite(void* p0, uint p1, uint p2, _iobuf* p3);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public static extern unsafe _iobuf* fopen(sbyte* p0, sbyte* p1);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("msvcrt.dll"), SuppressUnmanagedCodeSecurity]
     public static extern unsafe int getc(_iobuf* p0);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public static extern unsafe int fclose(_iobuf* p0);
@@ -27,7 +28,7 @@ internal class Module
     public static extern unsafe void* calloc(uint p0, uint p1);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public static extern double ceil(double p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
+    [DllImport("msvcrt.dll"), SuppressUnmanagedCodeSecurity]
     public static extern void exit(int p0);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* @new(uint p0);
@@ -54,10 +55,10 @@ internal class Module
     /// </summary>
     public static unsafe int l(DalriRo* p, DalriRo.bit_file* bit_file)
     {
-        // The mask byte sits at offset 4 and the rack int at offset 8 of bit_file. The stream
-        // pointer is at offset 0. These offsets must match the native layout.
-        byte* mask = (byte*)bit_file + 4;
-        int* rack = (int*)((byte*)bit_file + 8);
+        // The stream pointer is bit_file's first field; the mask byte and the rack int follow it,
+        // at offsets that depend on the pointer size.
+        byte* mask = &bit_file->mask;
+        int* rack = &bit_file->rack;
         // A mask of 128 means the current byte is used up, or nothing has been read yet, so the
         // next byte must be fetched before testing its top bit.
         if (*mask == 128)
@@ -88,8 +89,8 @@ internal class Module
     /// </summary>
     public static unsafe uint m(DalriRo* p, DalriRo.bit_file* bit_file, int bit_count)
     {
-        byte* mask = (byte*)bit_file + 4;
-        int* rack = (int*)((byte*)bit_file + 8);
+        byte* mask = &bit_file->mask;
+        int* rack = &bit_file->rack;
         // bit_count must be 1 to 32, and bits are read most significant first. For bit_count 3,
         // valueMask starts at 4 and the loop runs three times, with masks 4, 2 and 1.
         uint valueMask = 1u << (bit_count - 1);
