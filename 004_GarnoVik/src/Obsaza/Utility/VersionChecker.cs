@@ -37,6 +37,10 @@ namespace Obsaza.Utility
                 {
                     return true;
                 }
+                if (oldverArr[i] < newverArr[i])
+                {
+                    return false;
+                }
             }
             if (i == newverArr.Length && oldverArr[i - 1] < newverArr[i - 1])
             {
