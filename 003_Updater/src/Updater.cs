@@ -231,7 +231,7 @@ namespace Updater
 						return Convert.ToBoolean(translator);
 					}
 
-					if (HTTPStatus == Obsaza.Utility.SimpleHttp.STATUS._200)
+					if (HTTPStatus == Obsaza.Utility.SimpleHttp.STATUS.OK)
 					{
 						try {
 							System.Diagnostics.Process pp;
@@ -291,7 +291,7 @@ namespace Updater
 							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
 							return Convert.ToBoolean(success);
 						}
-						if (httpStatus == Obsaza.Utility.SimpleHttp.STATUS._200)
+						if (httpStatus == Obsaza.Utility.SimpleHttp.STATUS.OK)
 						{
 							try {
 								System.IO.File.Copy(filename, filename.Substring(0, filename.Length - 4), true);
@@ -378,7 +378,7 @@ namespace Updater
 						}
 
 
-						if (httpStatus == Obsaza.Utility.SimpleHttp.STATUS._200) {
+						if (httpStatus == Obsaza.Utility.SimpleHttp.STATUS.OK) {
 							try {
 								System.IO.File.Copy(filename, filename.Substring(0, filename.Length - 4), true);
 								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("Lang_AP", remote_lang);
@@ -511,7 +511,7 @@ namespace Updater
 						return Convert.ToBoolean(translator);
 					}
 
-					if (HTTPStatus == Obsaza.Utility.SimpleHttp.STATUS._200) {
+					if (HTTPStatus == Obsaza.Utility.SimpleHttp.STATUS.OK) {
 						try {
 							System.Diagnostics.Process pp;
 							pp = new System.Diagnostics.Process();
@@ -574,7 +574,7 @@ namespace Updater
 							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
 							return Convert.ToBoolean(success);
 						}
-						if (httpStatus == Obsaza.Utility.SimpleHttp.STATUS._200) {
+						if (httpStatus == Obsaza.Utility.SimpleHttp.STATUS.OK) {
 							try {
 								System.IO.File.Copy(filename, filename.Substring(0, filename.Length - 4), true);
 								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("Player_AP", remote_player);
@@ -633,7 +633,7 @@ namespace Updater
 							}
 						}
 
-						if (httpStatus == Obsaza.Utility.SimpleHttp.STATUS._200) {
+						if (httpStatus == Obsaza.Utility.SimpleHttp.STATUS.OK) {
 							try {
 								System.IO.File.Copy(filename, filename.Substring(0, filename.Length - 4), true);
 								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("Lang_AP", remote_lang);
