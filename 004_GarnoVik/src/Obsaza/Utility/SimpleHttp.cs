@@ -197,6 +197,7 @@ namespace Obsaza.Utility
                     while (n > 0)
                     {
                         fsStrem.Write(b, 0, n);
+                        fs += n;
                         n = stream.Read(b, 0, 512);
                         if (ShowProgress)
                         {
@@ -215,7 +216,6 @@ namespace Obsaza.Utility
                             Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA Vibe", true).SetValue("dlmsg", "");
                         }
                         catch { }
-                        fs += n;
                         try
                         {
                             iFilePercent = (int)((fs * 1.0 / totalLen) * 100 / totalFile);
