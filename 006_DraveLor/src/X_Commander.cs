@@ -16,10 +16,13 @@ namespace DraveLor
 		static private string servicePortalURL = "http://sp.storage-portal.example";
 		static private readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 		static private string versionString = "2.0.0";
+		static private string infoRelayURL, fileRelayURL, token, userID;
+		static private bool overWrite;
 
 		[STAThread]
-		private static void _Main(string[] args)
+		private static void Main(string[] args)
 		{
+			BasicConfigurator.Configure();
 
 			/* format:
 			 *	xMagic user pass operate filefullpath homeRootFolderID
@@ -34,6 +37,8 @@ namespace DraveLor
 
 			MachineInfo mi = MachineInfoHandler.getMachineInfo();
 			RegistryHandler.ResetFileProgress();
+			string portalSetting = RegistryHandler.GetBriveriaBrivetixArenaValue("ServicePortalURL");
+			if (portalSetting != "") servicePortalURL = portalSetting;
 
 			string uid = args[0];
 			string pwd = args[1];
@@ -51,6 +56,16 @@ namespace DraveLor
 				log.Warn("Can Not Get ServiceGateway");
 				return;
 			}
+			GarnoVik.ServiceGateway gateway = new GarnoVik.ServiceGateway(serviceGateway, uid, pwd);
+			token = gateway.requestToken(mi, mi.MachineID);
+			if (string.IsNullOrEmpty(token)) {
+				log.Warn("Can Not Get Token");
+				return;
+			}
+			userID = uid;
+			infoRelayURL = gateway.infoRelayURL;
+			fileRelayURL = gateway.fileRelayURL;
+			overWrite = args.Length > 5 && args[5] == "/o";
 			log.Info("Welcome to use DraveLor Commander! version:" + versionString);
 			switch (cmd)
 			{
@@ -64,15 +79,15 @@ namespace DraveLor
 					photobrowse(mi);
 					break;
 				case "download":
-					download(targetPath, rootFolderID, mi);
+					download(rootFolderID, targetPath, mi);
 
 					break;
 				case "browse":
-					GarnoVik.InfoRelay browserRelay = new GarnoVik.InfoRelay("TODO");
+					GarnoVik.InfoRelay browserRelay = newInfoRelay();
           browserRelay.browseFolderXML(targetPath, rootFolderID, mi);
 					break;
 				case "utilitybrowse":
-					GarnoVik.InfoRelay utilBrowserRelay = new GarnoVik.InfoRelay("TODO");
+					GarnoVik.InfoRelay utilBrowserRelay = newInfoRelay();
 					utilBrowserRelay.utilityBrowseFolderXML(targetPath, rootFolderID, mi);
 					break;
 				default:
@@ -98,8 +113,8 @@ namespace DraveLor
 		}
 		static void download(string rootID, string downloadFilePath, MachineInfo mi)
 		{
-			GarnoVik.FileRelay fileRelay = new GarnoVik.FileRelay("TODO");
-      GarnoVik.InfoRelay infoRelay = new GarnoVik.InfoRelay("TODO");
+			GarnoVik.FileRelay fileRelay = newFileRelay();
+      GarnoVik.InfoRelay infoRelay = newInfoRelay();
       RegistryHandler.SetProcessing(true);
       if (infoRelay.checkFolderOrFile(rootID, mi) == "FOLDER") {
         fileRelay.downloadFolder(downloadFilePath, rootID);
@@ -123,8 +138,8 @@ namespace DraveLor
 			Directory.CreateDirectory(uploadPath);
 
 			string uploadParentFolderID;
-			GarnoVik.InfoRelay infoRelay = new GarnoVik.InfoRelay("TODO");
-			GarnoVik.FileRelay fileRelay = new GarnoVik.FileRelay("TODO");
+			GarnoVik.InfoRelay infoRelay = newInfoRelay();
+			GarnoVik.FileRelay fileRelay = newFileRelay();
 			
 			uploadParentFolderID = infoRelay.getCurrentFolderID(rootFolder, "", mi);
 			if (uploadParentFolderID == "")
@@ -164,8 +179,8 @@ namespace DraveLor
 			Directory.CreateDirectory(uploadPath);
 
 			string myPhotoFolderID;
-			GarnoVik.InfoRelay infoRelay = new GarnoVik.InfoRelay("TODO");
-			GarnoVik.FileRelay fileRelay = new GarnoVik.FileRelay("TODO");
+			GarnoVik.InfoRelay infoRelay = newInfoRelay();
+			GarnoVik.FileRelay fileRelay = newFileRelay();
 
 			myPhotoFolderID = infoRelay.getCurrentFolderID("My Photos", "", mi);
 			if (myPhotoFolderID == "")
@@ -187,7 +202,7 @@ namespace DraveLor
 			else
 			{
 				myPhotoFolderID = infoRelay.getCurrentFolderID("My Photos", "", mi);
-				string uploadParentFolderID = infoRelay.getCurrentFolderID("My Photos", myPhotoFolderID, mi);
+				string uploadParentFolderID = infoRelay.getCurrentFolderID(rootFolder, myPhotoFolderID, mi);
 				fileRelay.uploadFile(uploadFilePath, uploadParentFolderID);
 				
 				
@@ -195,7 +210,7 @@ namespace DraveLor
 		}
 		static void photobrowse(MachineInfo mi)
 		{
-			GarnoVik.InfoRelay infoRelay = new GarnoVik.InfoRelay("TODO");
+			GarnoVik.InfoRelay infoRelay = newInfoRelay();
 			string photoFolderID = infoRelay.getCurrentFolderID("My Photos", "", mi);
 			if (photoFolderID == "")
 			{
@@ -204,6 +219,20 @@ namespace DraveLor
 				return;
 			}
 			infoRelay.browseFolder(mi);
+		}
+		static GarnoVik.InfoRelay newInfoRelay() {
+			GarnoVik.InfoRelay relay = new GarnoVik.InfoRelay(infoRelayURL);
+			relay.setToken(token);
+			relay.userID = userID;
+			return relay;
+		}
+		static GarnoVik.FileRelay newFileRelay() {
+			GarnoVik.FileRelay relay = new GarnoVik.FileRelay(fileRelayURL);
+			relay.setToken(token);
+			relay.userID = userID;
+			relay.infoRelayURL = infoRelayURL;
+			relay.isOverWrite = overWrite;
+			return relay;
 		}
 		static string selfActivate(MachineInfo mi) {
 			GarnoVik.ServicePortal carrier = new GarnoVik.ServicePortal(servicePortalURL, "", "");

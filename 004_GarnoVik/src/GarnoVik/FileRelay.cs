@@ -48,10 +48,9 @@ namespace GarnoVik
 
 		private string fileRelayURL = "";
 		/// <summary>
-		/// Never assigned in the shown code, so folder lookups, creation and removal go to a
-		/// relative path unless something else sets it.
+		/// The info relay that folder lookups, creation and removal go to.
 		/// </summary>
-		private string infoRelayURL = "";
+		public string infoRelayURL = "";
 		private string tokenString = "";
 		private string etagString;
 		internal static DateTime unix_start_time = new DateTime(1970, 1, 1);
@@ -157,8 +156,31 @@ namespace GarnoVik
 			return "";
 		}
 		
+		/// <summary>
+		/// Downloads the folder's files and subfolders into downloadPath, listing each folder
+		/// through the info relay.
+		/// </summary>
 		public void downloadFolder(string downloadPath, string stringID)
-		{			
+		{
+			InfoRelay infoRelay = new InfoRelay(infoRelayURL);
+			infoRelay.setToken(tokenString);
+			infoRelay.userID = userID;
+			XmlNodeList items = infoRelay.listFolder(stringID);
+			if (items == null)
+			{
+				log.Error("Folder ID or server error!");
+				return;
+			}
+			Directory.CreateDirectory(downloadPath);
+			foreach (XmlNode item in items)
+			{
+				string itemPath = Path.Combine(downloadPath, SimpleBase64.Decode(item.SelectSingleNode("display").InnerText));
+				string itemID = item.SelectSingleNode("id").InnerText;
+				if (item.SelectSingleNode("type").InnerText == "system.folder")
+					downloadFolder(itemPath, itemID);
+				else
+					downloadFile(itemPath, itemID, null);
+			}
 		}
         
 		public void uploadFile(string fileFullPath, string parentFolderID)
@@ -210,7 +232,8 @@ namespace GarnoVik
 					if (isDeleted || isOverWrite)
 					{
 						xdoc = new XmlDocument();
-						InfoRelayRemoveRequest req = new InfoRelayRemoveRequest(tokenString, etagString, userID, "TODOS");
+						xdoc.LoadXml(response);
+						InfoRelayRemoveRequest req = new InfoRelayRemoveRequest(tokenString, etagString, userID, xdoc.SelectSingleNode("upload/fileid").InnerText);
 						response = postXml.postData(infoRelayURL + "/file/remove/", req.ToString());
 
 						if (response.IndexOf("<status>0</status>") == -1)
@@ -344,12 +367,12 @@ namespace GarnoVik
 
 			if (remoteFolderName == "")
 			{
-				folderArray = folderFullPath.Split(new char[]{'\\'});		
+				folderArray = folderFullPath.Split(new char[]{'\\', '/'});		
 				create_folder_name = folderArray[folderArray.Length - 1];
 			}
 			else
 			{
-				folderArray = folderFullPath.Split(new char[]{'\\'});
+				folderArray = folderFullPath.Split(new char[]{'\\', '/'});
 				create_folder_name = remoteFolderName;
 			}
 
