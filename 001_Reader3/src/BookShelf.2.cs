@@ -1,6 +1,4 @@
 using Reader3.DM;
-using Reader3.RX;
-using Reader3.S3D;
 using System;
 using System.ComponentModel;
 using System.Drawing;

@@ -4,8 +4,6 @@ using System.Collections;
 using System.IO;
 using System.Windows.Forms;
 
-using COMPCORECOMLib;
-using LOCKLib;
 
 namespace Reader3 {
     public partial class BookShelf : Reader3.R3BaseForm {

@@ -18,7 +18,8 @@ namespace Reader3
             System,
             Downloader,
             BookShelf,
-            Viewer
+            Viewer,
+            Debug
         }
 
         static LogService s_LogService;
@@ -31,10 +32,10 @@ namespace Reader3
 
 
         /// <summary>
-        /// Indexed by LogType order: System=S, Downloader=D, BookShelf=L, Viewer=V. A new enum
+        /// Indexed by LogType order: System=S, Downloader=D, BookShelf=L, Viewer=V, Debug=G. A new enum
         /// member needs a matching entry here.
         /// </summary>
-        private string[] idtext = new string[] { "S", "D", "L", "V" };
+        private string[] idtext = new string[] { "S", "D", "L", "V", "G" };
 
         private EncDec enc = null;
         private string logPath = "";

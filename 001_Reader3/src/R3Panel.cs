@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Viewer;
+using BookViewStyles = Reader3.Viewer.BookViewStyles;
 
 namespace Reader3
 {
@@ -47,12 +47,12 @@ namespace Reader3
         /// takes the reverse.
         /// </summary>
         private int fBookOpenType = 0;
-        public int BookOpenType{
+        public jallelix.BookReader3J.BookInfo.OpenType BookOpenType{
             get{
-                return fBookOpenType;
+                return (jallelix.BookReader3J.BookInfo.OpenType)fBookOpenType;
             }
             set{
-                fBookOpenType = value;
+                fBookOpenType = (int)value;
             }
         }
     

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Xsl;
 using System.IO;
-using EBXAccessor;
 
 namespace Reader3 {
   public partial class Viewer : R3BaseForm {

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
-using Viewer3.Tools;
 using jallelix;
 
 namespace Reader3

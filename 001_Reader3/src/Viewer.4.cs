@@ -8,21 +8,7 @@ using System.Management;
 using System.Windows.Forms;
 using System.Reflection;
 
-using Reader3.VIEW;
-#if (ENABLE_ECOMMERCE)
-using Reader3.ECM;
-#else
-using Reader3.Stub;
-#endif
-using Reader3.COMMON;
 using Reader3.DM;
-#if (ENABLE_EBX)
-using Reader3.EbxAuthenticator;
-#else
-using Reader3.Stub;
-using Reader3.Logging;
-#endif
-using Reader3.PDFLib;
 
 namespace Reader3
 {

@@ -3,24 +3,12 @@ using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
-using COMPCORECOMLib;
-using ComRSUtil;
 using System.Threading;
-using LOCKLib;
 
 namespace Reader3
 {
 	public partial class Viewer:R3BaseForm
 	{
-		// VIEW STYLE
-		public enum BookViewStyles {
-			/// <summary>
-			/// The numeric values are fixed at 0, 1 and 2.
-			/// </summary>
-			Single = 0x0,
-			Split  = 0x1,
-			Double = 0x2
-		}
 		// 表示サイズタイプ
 		private const int FIT_ALL =         0;  //  全体
 		private const int FIT_VERTICAL =    1;  //  縦

@@ -5,7 +5,6 @@ using System.Drawing.Imaging;
 using System.Drawing.Printing;
 using System.Windows.Forms;
 using jallelix.BookReader3J;
-using jallelix.Utility;
 
 namespace Reader3
 {

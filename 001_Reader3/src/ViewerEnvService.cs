@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Xml;
-using Reader3.COMMON;
 using Reader3.DM;
 using System.IO;
 using System.Reflection;
