@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 using Microsoft.Win32;
-using Reader3;
 using Xunit;
 
 namespace Reader3.Tests
