@@ -72,8 +72,7 @@ namespace Reader3
 
 		private System.Windows.Forms.Timer	repeatTimer;					//自動リピート用タイマ
 		/// <summary>
-		/// Skin offsets per state, indexed by ButtonImages; nothing in the class creates these
-		/// arrays, so they must be assigned before any skin setter or paint runs.
+		/// Skin offsets per state, indexed by ButtonImages; the constructor makes them.
 		/// </summary>
 		private Point[]						fPoints;
 		private Rectangle[]						fLeftRect;
@@ -271,6 +270,16 @@ namespace Reader3
 		#endregion
 
 		#region 標準メソッド
+		public ImageButton()
+		{
+			InitializeComponent();
+			fPoints = new Point[4];
+			fLeftRect = new Rectangle[4];
+			fMiddleRect = new Rectangle[4];
+			fRightRect = new Rectangle[4];
+			fText = "";
+		}
+
 		private void DisposeWorks()
 		{
 			this.imageNormal =  null;
@@ -398,7 +407,6 @@ namespace Reader3
 				default:
 					break;
 			}
-			// Throws if Caption was never set, since fText starts null.
 			if (fText.Length != 0)
 			{
 				DrawCaption(g);

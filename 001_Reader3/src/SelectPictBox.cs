@@ -100,7 +100,6 @@ namespace Reader3
 		{
 			set
 			{
-				// This setter writes through to pen, so pen must already exist.
 				fSelectionPix = value;
 				pen.Width = value;
 			}
@@ -198,6 +197,20 @@ namespace Reader3
 			}
 		}
 
+		public SelectPictBox()
+		{
+			InitializeComponent();
+			pen = new Pen(Color.Black);
+			simplePen = new Pen(ForeColor);
+			reversePen = new Pen(BackColor);
+			focusPen = new Pen(Color.Black);
+			focusPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
+			CaptionForeColor = ForeColor;
+			CaptionBackColor = BackColor;
+			fTitle = "";
+			fWriterName = "";
+		}
+
 		/// <summary>
 		/// 使用されているリソースに後処理を実行します。
 		/// </summary>
@@ -286,7 +299,6 @@ namespace Reader3
 			// -captionLeft) lands at device x = captionLeft, y = capBookNameY, so the text runs
 			// down the cover.
 			g.RotateTransform(90);
-			// fTitle and fWriterName must be non-null here.
 			if (fTitle.Length > 0)
 			{
 				g.DrawString(fTitle,f,this.foreBrush, this.capBookNameY[id], -this.captionLeft[id]); 
