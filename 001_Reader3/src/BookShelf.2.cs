@@ -692,7 +692,7 @@ namespace Reader3
 							// reloaded to match the files on disk.
 							if (viewer == null)
 							{
-								this.ListRefresh();
+								this.RefreshList();
 							}
 							return;
 						}

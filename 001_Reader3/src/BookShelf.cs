@@ -192,7 +192,8 @@ namespace Reader3 {
                     ArrayList infObj = server.GetInfFilesStruct(this.lvInfFiles);
                     // SubItems[0] is the item text, so strTmp[i] ends up in SubItems[i + 1]: the
                     // id in SubItems[5], the read-finished flag in SubItems[13], the reading of
-                    // the title in SubItems[14] and strTmp[17] in SubItems[18].
+                    // the title in SubItems[14] and the folder name (the downloading mark) in
+                    // SubItems[18].
                     String[] strTmp = new String[19];
                     foreach (BookInfoServer.InfStruct inf in infObj) {
                         // Entries with an empty id are skipped and are not shown, though they
@@ -230,10 +231,11 @@ namespace Reader3 {
                             // the white background.
                             string ckPath = _Prm + inf.Id + ".ck";
                             R3Crypto fCrypto = new R3Crypto(ckPath); 
+                            string rental;
                             if (fCrypto.IsCryptoReady) {
-                                strTmp[17] = fCrypto.CkRentalStatusByHeader.ToString();
+                                rental = fCrypto.CkRentalStatusByHeader.ToString();
                             } else {
-                                 strTmp[17] = "0";
+                                 rental = "0";
                             }
 
                             lvItem.SubItems.AddRange(strTmp);
@@ -242,11 +244,11 @@ namespace Reader3 {
                             Color cBack = Color.White;
                             // Status "1" and "2" give the two rental background colours; any other
                             // value stays white.
-                            if (strTmp[17] == "1") {
+                            if (rental == "1") {
                                 cBack = Color.Aquamarine;
                             }
 
-                            if (strTmp[17] == "2") {
+                            if (rental == "2") {
                                 cBack = Color.LightSlateGray;
                             }
 

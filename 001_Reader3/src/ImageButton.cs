@@ -273,6 +273,9 @@ namespace Reader3
 		public ImageButton()
 		{
 			InitializeComponent();
+			// The button raises Click itself (on press when locked, else on release over it), so
+			// the control's own click on release is turned off.
+			SetStyle(ControlStyles.StandardClick, false);
 			fPoints = new Point[4];
 			fLeftRect = new Rectangle[4];
 			fMiddleRect = new Rectangle[4];
