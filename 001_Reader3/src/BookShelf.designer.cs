@@ -386,7 +386,6 @@ namespace Reader3
 			this.Controls.Add(this.minButton);
 			this.Controls.Add(this.winSizeButton);
 			this.Controls.Add(this.closeButton);
-			this.Font = new Font("MS UI Gothic", 12F, FontStyle.Regular, GraphicsUnit.Pixel);
 			this.MinimumSize = new Size(640, 400);
 			this.Name = "BookShelf";
 			this.StartPosition = FormStartPosition.Manual;
