@@ -278,6 +278,9 @@ namespace Reader3
 			fMiddleRect = new Rectangle[4];
 			fRightRect = new Rectangle[4];
 			fText = "";
+			// The button raises Click itself (on press or release, see ButtonClick and
+			// OnMouseUp), so the control's own click on release would be a second one.
+			SetStyle(ControlStyles.StandardClick, false);
 		}
 
 		private void DisposeWorks()

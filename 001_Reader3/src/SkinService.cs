@@ -237,6 +237,16 @@ namespace Reader3
 			bar.CauseExpose = true;
 		}
 
+		/// <summary>
+		/// The slider's background tile, the rectangle of a panel key.
+		/// </summary>
+		public void SetSkinImageSlider(string key, R3BookSlider slider)
+		{
+			slider.SetSkinImageRect(RectOf(Find(key, ""), "rect"));
+			slider.SkinImage = skin.Sheet;
+			slider.CauseExpose = true;
+		}
+
 		public Color GetSkinImageColor(string key)
 		{
 			int[] v = Numbers(Find(key, ""), "rgb");

@@ -213,7 +213,9 @@ namespace Reader3 {
     private void ToolBarVisibleSet() {
       for (int i = 0; i < 4; i++) {
         contextMenuToolBar.MenuItems[i].Checked = toolBarVisible[i];
-        toolBarPanels[i].Visible = true;
+        // A group whose menu item is hidden (the chapter group) stays hidden; in full screen the
+        // groups come out only at the top edge.
+        toolBarPanels[i].Visible = toolBarVisible[i] && contextMenuToolBar.MenuItems[i].Visible && !maximumStateFlag;
       }
     }
 
@@ -554,6 +556,9 @@ namespace Reader3 {
         if (staticViewerList.IndexOf(this) != -1) {
           staticViewerList.Remove(this);
         }
+        if (owner != null) {
+          owner.Dettach(Path.GetFileNameWithoutExtension(fBookFileName));
+        }
         GridClose();
         Hide();
       }
@@ -833,6 +838,9 @@ namespace Reader3 {
             normalLocation = Location;
             normalSize = Size;
             this.WindowState = FormWindowState.Maximized;
+            // Where no window manager maximizes the window (X without one), it is given the
+            // screen itself.
+            Bounds = screenRect;
             break;
         }
         WorkPanel.SetBounds(0, 0, screenRect.Width, screenRect.Height);
@@ -901,6 +909,7 @@ namespace Reader3 {
       closeButtonSub.Visible = false;
       winSizeButtonSub.Visible = false;
       minButtonSub.Visible = false;
+      ToolBarVisibleSet();
     }
     #endregion
   }

@@ -587,7 +587,7 @@ namespace Reader3
             this.jumpButton.TabStop = false;
             this.jumpButton.Tag = "BUTTON";
             this.jumpButton.TagText = "";
-            this.viewerToolTip.SetToolTip(this.jumpButton, "拡大鏡を表示します。");
+            this.viewerToolTip.SetToolTip(this.jumpButton, "目次へ移動します。");
             this.jumpButton.VariableImageButton = false;
             this.jumpButton.Click += new System.EventHandler(this.jumpButton_Click);
             // 
@@ -990,7 +990,7 @@ namespace Reader3
             this.zoomButton.TabStop = false;
             this.zoomButton.Tag = "BUTTON";
             this.zoomButton.TagText = "";
-            this.viewerToolTip.SetToolTip(this.zoomButton, "拡大鏡を表示します。");
+            this.viewerToolTip.SetToolTip(this.zoomButton, "表示倍率を選びます。");
             this.zoomButton.VariableImageButton = false;
             this.zoomButton.MouseDown += new System.Windows.Forms.MouseEventHandler(this.zoomButton_MouseDown);
             // 
@@ -1146,7 +1146,7 @@ namespace Reader3
             this.imageButtonShopSub.TabStop = false;
             this.imageButtonShopSub.Tag = "BUTTON";
             this.imageButtonShopSub.TagText = "";
-            this.viewerToolTip.SetToolTip(this.imageButtonShopSub, "ライブラリを表示します。");
+            this.viewerToolTip.SetToolTip(this.imageButtonShopSub, "ショップを表示します。");
             this.imageButtonShopSub.VariableImageButton = false;
             this.imageButtonShopSub.Click += new System.EventHandler(this.imageButtonShop_Click);
             // 

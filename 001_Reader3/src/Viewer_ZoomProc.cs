@@ -936,7 +936,7 @@ namespace Reader3
 					break;
 
 				case Keys.M:
-					if(e.Control && this.autoButton.Status == R3SkinButton.SkinButtonState.Normal) {
+					if(e.Control && this.autoButton.Status == ImageButton.ButtonImages.Normal) {
 						this.PickerExec();
 					}
 					break;
