@@ -153,7 +153,7 @@ namespace Reader3
 				string stamp = value + @"\readfinish.png";
 				if (value.Length != 0 && System.IO.File.Exists(stamp))
 				{
-					OriginalReadFinishImage = Image.FromFile(stamp);
+					OriginalReadFinishImage = Image.FromStream(new System.IO.MemoryStream(System.IO.File.ReadAllBytes(stamp)));
 				}
 			}
 		}
