@@ -273,14 +273,14 @@ namespace Reader3
 		public ImageButton()
 		{
 			InitializeComponent();
-			// The button raises Click itself (on press when locked, else on release over it), so
-			// the control's own click on release is turned off.
-			SetStyle(ControlStyles.StandardClick, false);
 			fPoints = new Point[4];
 			fLeftRect = new Rectangle[4];
 			fMiddleRect = new Rectangle[4];
 			fRightRect = new Rectangle[4];
 			fText = "";
+			// The button raises Click itself (on press or release, see ButtonClick and
+			// OnMouseUp), so the control's own click on release would be a second one.
+			SetStyle(ControlStyles.StandardClick, false);
 		}
 
 		private void DisposeWorks()
