@@ -12,8 +12,14 @@ namespace Reader3.Tests
 {
     // The library window on a library of its own: five registered books (bought, rental,
     // expired rental, file missing, marked as downloading) and one waiting in the download folder.
-    public class BookShelfTests : IClassFixture<BookShelfTests.Library>
+    public class BookShelfTests : IClassFixture<BookShelfTests.Library>, IDisposable
     {
+        // A shelf disposed without closing stays the reader's shelf: forget it after each test.
+        public void Dispose()
+        {
+            typeof(BookShelf).GetField("staticBookShelf", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+
         static readonly string Root = Path.Combine(Path.GetTempPath(), "R3ShelfTests-" + Process.GetCurrentProcess().Id);
         static UserPreference Pref;
         static string SkinPath;
