@@ -196,6 +196,7 @@ namespace Reader3.Tests
         [Fact]
         public void MutexServiceRefusesASecondReader()
         {
+            MutexService.GetInstance()?.Close();   // another test's guard may lock another My Books
             MutexService guard = MutexService.GetInstance();
             Assert.NotNull(guard);
             try
