@@ -85,6 +85,19 @@ namespace Reader3
 					inf.BookNameK = Value(attr, "BookNameK");
 					inf.WriterNameK = Value(attr, "WriterNameK");
 					inf.FolderName = Value(attr, "FolderName");
+					// The viewer keeps the read-finish stamp and the last access in <id>.xml
+					// beside the record (ViewerEnvService).
+					string env = infoPath + @"\" + inf.Id + ".xml";
+					if (inf.Id.Length != 0 && System.IO.File.Exists(env))
+					{
+						ViewerEnvService viewerEnv = new ViewerEnvService();
+						viewerEnv.LoadEnvXml(env);
+						inf.ReadFinish = viewerEnv.ReadFinish ? "true" : "";
+						if (viewerEnv.LastAccess.Length >= 10)
+						{
+							inf.AccDate = viewerEnv.LastAccess.Substring(0, 10);
+						}
+					}
 				}
 				catch (Exception)
 				{

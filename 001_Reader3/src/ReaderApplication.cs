@@ -97,12 +97,18 @@ namespace Reader3
 		}
 
 		/// <summary>
-		/// While a BookShelf is open the book is attached to it (null when that book is already
-		/// open); otherwise, or when only is set, the viewer stands alone.
+		/// A book already open in a viewer (from any shelf) is brought to the front and null comes
+		/// back. While a BookShelf is open the book is attached to it; otherwise, or when only is
+		/// set, the viewer stands alone.
 		/// </summary>
 		public Viewer CreateViewer(string file, bool only)
 		{
-			Viewer viewer;
+			Viewer viewer = Viewer.FindViewer(file);
+			if (viewer != null)
+			{
+				viewer.Activate();
+				return null;
+			}
 			if (!only && BookShelf.Instance != null)
 			{
 				viewer = BookShelf.Instance.AttachBook(file);

@@ -29,9 +29,10 @@ namespace Reader3
 					readerEnvServer.DecrementReadFinishNumber();
 					SetReadFinish(-1, "", 0);
 				}
-				if (owner != null)
+				// The shelf open now, which need not be the one this viewer came from.
+				if (BookShelf.Instance != null)
 				{
-					owner.ChangeFinishState(currentBookID, ViewBox.ReadFinishPageIndex >= 0);
+					BookShelf.Instance.ChangeFinishState(currentBookID, ViewBox.ReadFinishPageIndex >= 0);
 				}
 			}
 			else

@@ -342,7 +342,8 @@ namespace Reader3
 		#region ツールバーのコマンド
 		private void BookShelfButton_Click(object sender, EventArgs e)
 		{
-			if (owner == null)
+			// A shelf closed since this viewer opened is gone: a new one is brought up instead.
+			if (owner == null || owner.IsDisposed)
 			{
 				BookShelf.ActivateBookShelf();
 				return;
