@@ -199,6 +199,11 @@ namespace Reader3
 		private Bitmap LoadCover(string bookID)
 		{
 			string path = infoFolder + "\\" + bookID + ".bmp";
+			// A book in another language is recorded as <id>.<lang>, its thumbnails as <id> (RegisterBook).
+			if (!File.Exists(path))
+			{
+				path = infoFolder + "\\" + Path.GetFileNameWithoutExtension(bookID) + ".bmp";
+			}
 			if (!File.Exists(path))
 			{
 				return null;

@@ -74,12 +74,13 @@ namespace Reader3.Tests
             Assert.Null(Viewer.CreateViewer(book));
         }
 
-        // Read-finish on the colophon shows on the shelf open now, and again once the shelf
+        // A book in English (record BOOKF.en, thumbnails BOOKF): its cover on the shelf view;
+        // read-finish on the colophon shows on the shelf open now, and again once the shelf
         // lists the folder anew after the viewer has closed.
         [Fact]
-        public void TheReadFinishOfAViewerShowsOnTheShelf()
+        public void ALanguageBookShowsItsCoverAndTheViewersReadFinishOnTheShelf()
         {
-            string src = Path.GetTempPath() + "fin" + Guid.NewGuid().ToString("N") + ".jallelix";
+            string src = Path.GetTempPath() + "fin" + Guid.NewGuid().ToString("N") + ".en.jallelix";
             BookMaker.Make(src, "<book><bookid>BOOKF</bookid><bookname>F</bookname><chapter><name>奥付</name><page>2</page></chapter></book>",
                 new Size[] { new Size(30, 40), new Size(30, 40), new Size(30, 40) }, null);
             new RegisterBook(src, pref, true, false);
@@ -91,15 +92,21 @@ namespace Reader3.Tests
             Pump();
             Call(viewer, "BookShelfButton_Click", viewer, EventArgs.Empty);
             BookShelf shelf = BookShelf.Instance;
-            Assert.Equal("", Row(shelf, "BOOKF").SubItems[13].Text);
+            Assert.Equal("", Row(shelf, "BOOKF.en").SubItems[13].Text);
 
             Call(viewer, "Viewer_KeyDown", viewer, new KeyEventArgs(Keys.End));
             Call(viewer, "sioriButton_Click", viewer, EventArgs.Empty);
-            Assert.Equal("true", Row(shelf, "BOOKF").SubItems[13].Text);
+            Assert.Equal("true", Row(shelf, "BOOKF.en").SubItems[13].Text);
             viewer.Close();
             Pump();
             shelf.RefreshList();
-            Assert.Equal("true", Row(shelf, "BOOKF").SubItems[13].Text);
+            Assert.Equal("true", Row(shelf, "BOOKF.en").SubItems[13].Text);
+            ImageBookListView view = (ImageBookListView)typeof(BookShelf).GetField("imageBookList", Flags).GetValue(shelf);
+            view.ImageUpdate();
+            foreach (SelectPictBox spine in view.ImageTray.Controls)
+            {
+                Assert.NotNull(spine.SmallImage);
+            }
         }
     }
 }
