@@ -31,16 +31,8 @@ namespace Reader3.Tests
             public Library()
             {
                 Pref = UserPreference.GetInstance();
-                saved = new string[] { Pref.m_LibraryPath, Pref.m_InfoPath, Pref.m_KeyringPath, Pref.m_DownloadPath, Pref.m_SystemInfofolder };
-                Pref.m_LibraryPath = Root + @"\Library";
-                Pref.m_InfoPath = Pref.m_LibraryPath + @"\info";
-                Pref.m_KeyringPath = Pref.m_LibraryPath + @"\keyring";
-                Pref.m_DownloadPath = Pref.m_LibraryPath + @"\download";
-                Pref.m_SystemInfofolder = Pref.m_LibraryPath + @"\systeminfofolder";
-                foreach (string dir in new string[] { Pref.m_InfoPath, Pref.m_KeyringPath, Pref.m_DownloadPath + @"\info", Pref.m_DownloadPath + @"\temp", Pref.m_SystemInfofolder, Root + @"\src" })
-                {
-                    Directory.CreateDirectory(dir);
-                }
+                saved = BookMaker.UseLibrary(Root + @"\Library");
+                Directory.CreateDirectory(Root + @"\src");
                 if (LogService.GetInstance() == null) LogService.Initialize();
                 EnvService.Initialize();
                 MessageService.Initialize("JP");
@@ -70,11 +62,7 @@ namespace Reader3.Tests
 
             public void Dispose()
             {
-                Pref.m_LibraryPath = saved[0];
-                Pref.m_InfoPath = saved[1];
-                Pref.m_KeyringPath = saved[2];
-                Pref.m_DownloadPath = saved[3];
-                Pref.m_SystemInfofolder = saved[4];
+                BookMaker.Restore(saved);
                 Directory.Delete(Root, true);
             }
         }
