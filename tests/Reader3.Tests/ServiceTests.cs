@@ -210,12 +210,14 @@ namespace Reader3.Tests
             Assert.Equal("False", SecondReaderRefused());
         }
 
-        // Another process asks for the guard (mono's C# shell, with the reader's assembly).
+        // Another process asks for the guard (mono's C# shell, with the reader's assembly), in
+        // this process's folder (an earlier test class may have made it before the registry's).
         static string SecondReaderRefused()
         {
             string exe = typeof(MutexService).Assembly.Location;
             ProcessStartInfo info = new ProcessStartInfo("csharp",
-                "-r:\"" + exe + "\" -e \"print(Reader3.MutexService.GetInstance() == null);\"");
+                "-r:\"" + exe + "\" -e \"Reader3.UserPreference.GetInstance().m_SystemInfofolder = System.Environment.GetEnvironmentVariable(\\\"R3_GUARD\\\"); print(Reader3.MutexService.GetInstance() == null);\"");
+            info.EnvironmentVariables["R3_GUARD"] = UserPreference.GetInstance().m_SystemInfofolder;
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;
             using (Process p = Process.Start(info))
