@@ -48,6 +48,7 @@ namespace Reader3
 			{
 				fDivideStep = 0;
 			}
+			SetPageImageSize();
 			Zooming(zoomFactor, false);
 
 			int last = ViewBoxNext.Visible ? ViewBoxNext.PageIndex : index;

@@ -57,7 +57,7 @@ namespace Reader3.Tests
 
         // Twelve pages (0 the cover), contents on 2, a chapter on 4, the colophon on 11. A book
         // opened the first time takes the last viewer's style and zoom: back to a spread fitted.
-        static string MakeBook(string id, string lang = null)
+        static string MakeBook(string id, string lang = null, int coverWidth = 200)
         {
             EnvService env = EnvService.GetInstance();
             env.ViewerViewStyle = (int)Viewer.BookViewStyles.Dual;
@@ -65,6 +65,7 @@ namespace Reader3.Tests
             string file = Root + @"\Library\" + id + ".jallelix";
             Size[] pages = new Size[12];
             for (int i = 0; i < pages.Length; i++) pages[i] = new Size(200, 300);
+            pages[0].Width = coverWidth;
             BookMaker.Make(file, "<?xml version=\"1.0\" encoding=\"utf-8\"?><book><bookid>" + id + "</bookid><bookname>" + id
                 + "</bookname><opentype>LeftFirst</opentype><chapter><name>目次</name><page>2</page></chapter>"
                 + "<chapter><name>第一章</name><page>4</page></chapter><chapter><name>奥付</name><page>11</page></chapter></book>", pages, lang);
@@ -188,6 +189,22 @@ namespace Reader3.Tests
                     bool turned = style == Viewer.BookViewStyles.Right || style == Viewer.BookViewStyles.Left;
                     Assert.Equal(turned ? 300 : 200, Box(v).Image.Width);
                 }
+            }
+            finally { Close(v); }
+        }
+
+        [Fact]
+        public void ATurnedPageIsSizedByItsOwnImage()
+        {
+            Viewer v = Open(MakeBook("SIZES", null, 450));
+            try
+            {
+                Key(v, Keys.Control | Keys.V);
+                Assert.Equal(Viewer.BookViewStyles.Single, v.ViewMode);
+                Assert.InRange(Box(v).Width, 450 * Box(v).Height / 300 - 2, 450 * Box(v).Height / 300 + 2);
+                Key(v, Keys.Left);
+                Assert.Equal(1, Box(v).PageIndex);
+                Assert.InRange(Box(v).Width, 200 * Box(v).Height / 300 - 2, 200 * Box(v).Height / 300 + 2);
             }
             finally { Close(v); }
         }
