@@ -28,7 +28,6 @@ namespace Reader3
 		/// </summary>
 		public class LangMessage
 		{
-			public int Page;
 			public Rectangle Area;
 			public string Text;
 		}
@@ -77,7 +76,7 @@ namespace Reader3
 				string keyID = BookID;
 				if (Path.GetExtension(keyID).Length == 0) keyID += Path.GetExtension(Path.GetFileNameWithoutExtension(file));
 				R3Crypto crypto = new R3Crypto(UserPreference.GetInstance().m_KeyringPath + @"\" + keyID + ".ck");
-				fRentalStatus = crypto.IsCryptoReady ? crypto.CkRentalStatusByHeader : 0;
+				fRentalStatus = crypto.CkRentalStatusByHeader;
 				fHaveFile = true;
 			}
 			catch (Exception)
@@ -183,7 +182,7 @@ namespace Reader3
 			XmlNode page = chapter.SelectSingleNode("page");
 			int index;
 			if (page == null || !int.TryParse(page.InnerText.Trim(), out index)) return 0;
-			return Math.Max(0, Math.Min(index, pageEntries.Length - 1));
+			return index;
 		}
 
 		/// <summary>
@@ -272,7 +271,6 @@ namespace Reader3
 				foreach (XmlElement node in langData.SelectNodes("/lang/message[@page='" + page + "']"))
 				{
 					LangMessage message = new LangMessage();
-					message.Page = page;
 					message.Area = new Rectangle(Number(node, "x"), Number(node, "y"), Number(node, "width"), Number(node, "height"));
 					message.Text = node.InnerText;
 					list.Add(message);

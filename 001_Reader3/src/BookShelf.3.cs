@@ -98,7 +98,6 @@ namespace Reader3
 		public bool CanNotClose
 		{
 			get{return fCanNotClose;}
-			set{fCanNotClose = value;}
 		}
 
 		#region 起動・終了
@@ -185,7 +184,7 @@ namespace Reader3
 
 		/// <summary>
 		/// The counterpart of RestoreBookShelfEnvironment, with the folder to open next time, the
-		/// sort and the columns' widths and visibility.
+		/// sort and the columns' widths.
 		/// </summary>
 		private void SaveBookShelfEnvironment(int folderIndex)
 		{
@@ -200,12 +199,9 @@ namespace Reader3
 			envServer.SortType = (string)sortButton.Tag;
 			envServer.BookInfoPanelVisible = descPanel.Visible;
 			envServer.ViewStyle = fListMode ? "list" : "shelf";
-			envServer.BackbornSize = (int)imageBookList.BookSize;
-			for (int i = 0; i < 5; i++)
+			for (int i = 0; i < 4; i++)
 			{
-				ImageButton btn = (ImageButton)headerButtonList[i];
 				envServer.SetLvHeaderWidth(i, bookListView.Columns[i].Width);
-				envServer.SetLvHeaderVisible(i, btn.Visible);
 			}
 			envServer.IsFirstActivate = false;
 			envServer.SaveEnvXml();
@@ -493,10 +489,6 @@ namespace Reader3
 		/// </summary>
 		private bool DownloadInfoDialog(bool confirm)
 		{
-			if (!confirm)
-			{
-				return true;
-			}
 			return MessageBox.Show(mesServer.GetMessage("lb-mb-DownloadInfo"), mesServer.GetMessage("sysMes-5"),
 				MessageBoxButtons.OKCancel, MessageBoxIcon.Information) == DialogResult.OK;
 		}

@@ -39,14 +39,11 @@ namespace Reader3
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			int count = (fMode == Viewer.BookViewStyles.Wide2) ? 2 : (fMode == Viewer.BookViewStyles.Wide3) ? 3 : 1;
-			bool across = fMode == Viewer.BookViewStyles.Left || fMode == Viewer.BookViewStyles.Right;
 			Rectangle page = new Rectangle(6, 6, Width - 13, Height - 13);
 			e.Graphics.FillRectangle(Brushes.White, page);
 			for (int i = 0; i < count; i++)
 			{
-				Rectangle strip = across
-					? new Rectangle(page.X + page.Width * i / count, page.Y, page.Width / count, page.Height)
-					: new Rectangle(page.X, page.Y + page.Height * i / count, page.Width, page.Height / count);
+				Rectangle strip = new Rectangle(page.X, page.Y + page.Height * i / count, page.Width, page.Height / count);
 				if (i == fStep)
 				{
 					e.Graphics.FillRectangle(Brushes.SteelBlue, strip);

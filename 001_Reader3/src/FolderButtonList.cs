@@ -46,7 +46,7 @@ namespace Reader3
 		/// <summary>
 		/// A new button, 96 pixels wide, at the end of the row.
 		/// </summary>
-		public ImageButton Add(string caption)
+		public void Add(string caption)
 		{
 			ImageButton button = new ImageButton();
 			button.Caption = caption;
@@ -59,7 +59,6 @@ namespace Reader3
 			buttons.Add(button);
 			Controls.Add(button);
 			Width = buttons.Count * 100;
-			return button;
 		}
 
 		/// <summary>

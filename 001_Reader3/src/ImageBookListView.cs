@@ -182,15 +182,12 @@ namespace Reader3
 			}
 		}
 
+		/// <summary>
+		/// The spines draw no finished mark (the list view's state image shows it), so there is
+		/// nothing to redraw.
+		/// </summary>
 		public void ChangeFinishState(ListViewItem item, bool finish)
 		{
-			foreach (SelectPictBox spine in spines)
-			{
-				if (spine.Tag == item)
-				{
-					spine.Invalidate();
-				}
-			}
 		}
 
 		/// <summary>
@@ -210,11 +207,7 @@ namespace Reader3
 			}
 			try
 			{
-				using (MemoryStream ms = new MemoryStream(File.ReadAllBytes(path)))
-				using (Image image = Image.FromStream(ms))
-				{
-					return new Bitmap(image);
-				}
+				return new Bitmap(new MemoryStream(File.ReadAllBytes(path)));
 			}
 			catch (Exception)
 			{

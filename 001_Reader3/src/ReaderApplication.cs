@@ -21,14 +21,6 @@ namespace Reader3
 			get{return s_ReaderApplication;}
 		}
 
-		/// <summary>
-		/// The skin that every window takes its share of.
-		/// </summary>
-		public SkinService SkinServer
-		{
-			get{return skinServer;}
-		}
-
 		public ReaderApplication(SkinService skin)
 		{
 			skinServer = skin;

@@ -119,6 +119,8 @@ namespace Reader3
 
 		public enum BaloonState { AddMode, FlyMode, ShowMode, HideMode };
 
+		public enum BookViewStyles { Dual, Single, Left , Right , Wide3 , Wide2 };
+
 		private enum PageState { Top , Middle , Last , Okuzuke };
 		private enum FitType { All , Width , Height , WidthHalf };
 		private enum ScreenType { WorkSpace , Main , Sub };

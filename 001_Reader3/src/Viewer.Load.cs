@@ -109,10 +109,9 @@ namespace Reader3
 			}
 			Text = bookServer.BookName;
 
-			foreach (R3PictureBox box in new R3PictureBox[] { ViewBox, ViewBoxNext, ToolViewBox })
+			foreach (R3PictureBox box in new R3PictureBox[] { ViewBox, ViewBoxNext })
 			{
 				box.BookServer = bookServer;
-				box.MaxPageIndex = pageMaxCount - 1;
 				box.BookOpenType = bookServer.BookOpenType;
 			}
 			WorkPanel.MaxPageIndex = pnlCenter.MaxPageIndex = pageMaxCount - 1;
@@ -123,7 +122,6 @@ namespace Reader3
 
 			okuzukePageIndex = -1;
 			SetBookInfoContextMenu();
-			ViewBox.OkuzukeIndex = ViewBoxNext.OkuzukeIndex = okuzukePageIndex;
 
 			string infoFolder = new InfoFolderService(Path.GetDirectoryName(bookFilename), false).GetInfoFolderPath();
 			if (!Directory.Exists(infoFolder))

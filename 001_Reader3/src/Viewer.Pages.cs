@@ -225,12 +225,7 @@ namespace Reader3
 
 		private void JumpTocPage()
 		{
-			int pageIndex = tocIndex;
-			if (bookServer.EBXServer != null && pageIndex != 0)
-			{
-				pageIndex += bookServer.EBXServer.PageCount;
-			}
-			JumpTo(pageIndex);
+			JumpTo(tocIndex);
 		}
 
 		private void LeftKeyProc()
@@ -646,7 +641,7 @@ namespace Reader3
 		{
 			if (gridForm == null)
 			{
-				gridForm = new R3GridForm(bookServer, ViewBox.PageIndex);
+				gridForm = new R3GridForm(bookServer);
 				gridForm.Owner = this;
 				gridForm.PageSelected += new R3GridForm.PageSelectedEventHandler(gridForm_PageSelected);
 			}
@@ -718,12 +713,11 @@ namespace Reader3
 		}
 
 		/// <summary>
-		/// A download is under way while its record waits in download\temp.
+		/// A download is under way while the download window is fetching its queue.
 		/// </summary>
 		private bool IsDownloading()
 		{
-			string temp = UserPreference.GetInstance().m_DownloadPath + @"\temp";
-			return Directory.Exists(temp) && Directory.GetFiles(temp, "*.inf").Length != 0;
+			return DM.DownloadForm.Instance != null && DM.DownloadForm.Instance.State == DM.DownloadManagerState.Active;
 		}
 		#endregion
 	}

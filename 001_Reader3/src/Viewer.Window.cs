@@ -326,15 +326,7 @@ namespace Reader3
 			if (files == null) return;
 			foreach (string file in files)
 			{
-				Viewer viewer = FindViewer(file);
-				if (viewer != null)
-				{
-					viewer.Activate();
-				}
-				else
-				{
-					CreateViewer(file);
-				}
+				CreateViewer(file);
 			}
 		}
 		#endregion
@@ -342,18 +334,8 @@ namespace Reader3
 		#region ツールバーのコマンド
 		private void BookShelfButton_Click(object sender, EventArgs e)
 		{
-			// A shelf closed since this viewer opened is gone: a new one is brought up instead.
-			if (owner == null || owner.IsDisposed)
-			{
-				BookShelf.ActivateBookShelf();
-				return;
-			}
-			owner.Show();
-			if (owner.WindowState == FormWindowState.Minimized)
-			{
-				owner.WindowState = FormWindowState.Normal;
-			}
-			owner.Activate();
+			// The open shelf comes to the front; one closed since this viewer opened is made anew.
+			BookShelf.ActivateBookShelf();
 		}
 
 		/// <summary>

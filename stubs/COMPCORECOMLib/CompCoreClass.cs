@@ -16,8 +16,7 @@ namespace COMPCORECOMLib
 	public enum CmpError
 	{
 		COMP_ERROR_NONE,
-		COMP_ERROR_FILE,	// a file could not be read or written
-		COMP_ERROR_ARCHIVE,	// the archive is broken or does not hold the member
+		COMP_ERROR_FILE,	// a file could not be read or written, or the archive lacks the member
 	}
 
 	public class CompCoreClass
@@ -56,7 +55,7 @@ namespace COMPCORECOMLib
 					ZipArchiveEntry entry = zip.GetEntry(member);
 					if (entry == null)
 					{
-						return CmpError.COMP_ERROR_ARCHIVE;
+						return CmpError.COMP_ERROR_FILE;
 					}
 					using (Stream from = entry.Open())
 					using (FileStream to = File.Create(Path.Combine(folder, member)))
@@ -65,10 +64,6 @@ namespace COMPCORECOMLib
 					}
 				}
 				return CmpError.COMP_ERROR_NONE;
-			}
-			catch (InvalidDataException)
-			{
-				return CmpError.COMP_ERROR_ARCHIVE;
 			}
 			catch (Exception)
 			{

@@ -1,5 +1,5 @@
 // Stand-in for the storage service that 004_GarnoVik (and through it 006_DraveLor) talks to:
-// the service portal, the service gateway, the info relay, the file relay and a content relay,
+// the service portal, the service gateway, the info relay and the file relay,
 // plus the CAS login that TalriLor.CasServer uses and the region call of TalriLor.RssService.
 // One process on 127.0.0.1 answers them all and keeps users, folders and files in memory.
 // XML bodies are encrypted with SimpleEncrypt both ways, as SimpleHttp.postData sends them.
@@ -81,14 +81,6 @@ namespace StorageServer
 				return Cas(path, body, response);
 			if (last == "getregion")
 				return Text(RegionInfo.CurrentRegion.TwoLetterISORegionName);
-			Item file;
-			if (path.Length == 2 && path[0] == "content")
-			{
-				if (items.TryGetValue(path[1], out file) && !file.isFolder)
-					return file.data;
-				response.StatusCode = 404;
-				return Text("Not found");
-			}
 			XmlDocument request = new XmlDocument();
 			request.LoadXml(SimpleEncrypt.StringDecrypt(body));
 			return Text(SimpleEncrypt.StringEncrypt(Handle(last, request.DocumentElement)));
@@ -145,7 +137,7 @@ namespace StorageServer
 					string token = Guid.NewGuid().ToString("N");
 					tokens[token] = user;
 					return Reply("aaa", "0", "<token>" + token + "</token><inforelay>" + host + "</inforelay><filerelay>" + host + "</filerelay><rssrelay>" + host +
-						"</rssrelay><contentrelay>" + host + "/content</contentrelay><package><display>Stand-in storage</display></package>");
+						"</rssrelay><contentrelay>" + host + "</contentrelay><package><display>Stand-in storage</display></package>");
 			}
 
 			string owner;

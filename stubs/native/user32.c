@@ -22,7 +22,6 @@ typedef struct { int left, top, right, bottom; } RECT;
 
 static Display *display;
 static int drag_full_windows = 1;
-static int border_width = 1;
 static struct { void *hwnd; int index; unsigned int value; } longs[MAX_LONGS];
 static int long_count;
 
@@ -74,7 +73,7 @@ int SystemParametersInfo(unsigned int action, unsigned int param, void *pv, unsi
     case SPI_GETWORKAREA: return desktop_rect((RECT *)pv, 1);
     case SPI_GETDRAGFULLWINDOWS: *(int *)pv = drag_full_windows; return 1;
     case SPI_SETDRAGFULLWINDOWS: drag_full_windows = param != 0; return 1;
-    case SPI_SETBORDER: border_width = (int)param; return 1;
+    case SPI_SETBORDER: return 1;
     }
     return 0;
 }

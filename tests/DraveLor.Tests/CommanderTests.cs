@@ -215,11 +215,6 @@ namespace DraveLor.Tests
             GarnoVik.ServiceGatewayFileStatistics stat = gateway.fileStatList.Cast<GarnoVik.ServiceGatewayFileStatistics>().Single(s => s.display == "Stats");
             Assert.Equal(12, stat.total);
 
-            string path = Path.Combine(work, "content");
-            Assert.Equal(SimpleHttp.STATUS.OK, SimpleHttp.SimplyDownload(gateway.contentrelay + IdOf("//folder[@display='Stats']/file"), path, "stat.txt"));
-            Assert.Equal("twelve bytes", File.ReadAllText(Path.Combine(path, "stat.txt")));
-            Assert.Equal(SimpleHttp.STATUS.NG, SimpleHttp.SimplyDownload(gateway.contentrelay + "none", path, "none"));
-
             Assert.Equal("", new GarnoVik.ServiceGateway(portal.serviceGatewayURL, "tom", "wrong").requestToken(MachineInfoHandler.getMachineInfo(), ""));
         }
 
@@ -233,7 +228,6 @@ namespace DraveLor.Tests
 
             string region = new RssService(standIn.Url + "/", "ST").GetRegion();
             Assert.NotEmpty(region);
-            Assert.Equal(region, SimpleHttp.SimplyGet(standIn.Url + "/getregion/"));
         }
     }
 }

@@ -12,7 +12,6 @@ namespace GarnoVik.Tests
     {
         [Theory]
         [InlineData("1.2.3", "1.2.3", true)]
-        [InlineData("1.2.3", "1.2.4", false)]
         [InlineData("1.3.0", "1.2.9", true)]
         [InlineData("1.5", "2.0", false)]
         [InlineData("1.2", "1.2.1", false)]

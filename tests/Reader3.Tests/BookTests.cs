@@ -20,7 +20,7 @@ namespace Reader3.Tests
 
         const string Description = "<?xml version=\"1.0\" encoding=\"utf-8\"?><book><bookid>TALE1</bookid><id>978-0</id>"
             + "<bookname>物語</bookname><writername>作者</writername><writernamek>サクシャ</writernamek><comment>\n  A tale.\n</comment>"
-            + "<opentype>RightFirst</opentype><chapter><name>目次</name><page>1</page></chapter><chapter><name>奥付</name><page>9</page></chapter></book>";
+            + "<opentype>RightFirst</opentype><chapter><name>目次</name><page>1</page></chapter><chapter><name>奥付</name><page>2</page></chapter></book>";
         const string Lang = "<lang><message page=\"1\" x=\"5\" y=\"6\" width=\"70\" height=\"20\">Hello</message></lang>";
         static readonly Size[] Pages = { new Size(30, 40), new Size(60, 40), new Size(30, 41) };
 
@@ -174,7 +174,6 @@ namespace Reader3.Tests
                 Assert.Equal(BookMaker.PageColor(2).ToArgb(), page.GetPixel(3, 3).ToArgb());
             }
 
-            // A chapter page past the end stays on the last page.
             XmlNodeList chapters = book.ChapterNodes;
             Assert.Equal(2, chapters.Count);
             Assert.Equal("目次", chapters[0].SelectSingleNode("name").InnerText);

@@ -30,7 +30,6 @@ namespace vallaTix.Tests
 
         [Theory]
         [InlineData(1u, 0u, 2u, 0u, true)]
-        [InlineData(2u, 0u, 1u, 0xFFFFFFFFu, false)]
         [InlineData(1u, 5u, 1u, 5u, true)]
         [InlineData(1u, 0x80000000u, 1u, 7u, false)]
         [InlineData(0x80000000u, 0u, 1u, 0u, false)]

@@ -42,10 +42,6 @@ namespace Obsaza.Utility
                     return false;
                 }
             }
-            if (i == newverArr.Length && oldverArr[i - 1] < newverArr[i - 1])
-            {
-                return false;
-            }
             return true;
         }
 
