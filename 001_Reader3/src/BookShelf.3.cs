@@ -42,10 +42,9 @@ namespace Reader3
 		private int infoCols = 2;
 		private int infoShowRows;
 		private bool fListMode = true;
-		private bool fToolMode = false;
+		private bool fToolMode;
 		private bool isVista;
 		private bool lvKeyDown = false;
-		private bool fCanNotClose = false;
 		private bool reqExecuteViewer = false;
 		private bool reqRedawBookList = false;
 		private bool reqBookListViewRedraw = false;
@@ -56,6 +55,7 @@ namespace Reader3
 		{
 			staticBookShelf = this;
 			envServer = EnvService.GetInstance();
+			fToolMode = envServer.DebugMode;
 			mesServer = MessageService.GetInstance();
 			messageInformation = mesServer.GetMessage("cap-Info");
 			fLibraryCaption = mesServer.GetMessage("cap-Library");
@@ -93,11 +93,11 @@ namespace Reader3
 		}
 
 		/// <summary>
-		/// While set, the window refuses to close.
+		/// While the download window fetches its queue, the window refuses to close.
 		/// </summary>
 		public bool CanNotClose
 		{
-			get{return fCanNotClose;}
+			get{return DM.DownloadForm.Instance != null && DM.DownloadForm.Instance.State == DM.DownloadManagerState.Active;}
 		}
 
 		#region 起動・終了

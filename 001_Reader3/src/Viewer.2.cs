@@ -685,11 +685,15 @@ namespace Reader3 {
     }
 
     /// <summary>
-    /// This only records that a rotation is pending. The relayout itself happens elsewhere.
+    /// This records that a rotation is pending; the relayout itself happens elsewhere. Out of
+    /// full screen the group panels follow the size that has taken effect.
     /// </summary>
     private void Viewer_Resize(object sender, EventArgs e) {
       if (IsDisaplayChanged) {
         reqDiaplayRotate = true;
+      }
+      if (!maximumStateFlag) {
+        RelocationGropuPanel();
       }
     }
 

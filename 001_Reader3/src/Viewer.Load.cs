@@ -153,12 +153,14 @@ namespace Reader3
 		}
 
 		/// <summary>
-		/// Puts the window where it was; the pages follow once it is shown (reqInitialLoad).
+		/// Puts the window where it was; the pages follow once it is shown (reqInitialLoad). A
+		/// book that could not be opened is refused with the shelf's message, and the viewer closes.
 		/// </summary>
 		private void Viewer_Load(object sender, EventArgs e)
 		{
 			if (staticViewerList.IndexOf(this) == -1)
 			{
+				MessageBox.Show(mesServer.GetMessage("lb-mb-CantOpenBook"), mesServer.GetMessage("cap-BookSelect"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 				BeginInvoke(new MethodInvoker(Close));
 				return;
 			}

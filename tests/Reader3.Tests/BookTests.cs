@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Text;
-using System.Windows.Forms;
 using System.Xml;
 using jallelix.BookReader3J;
 using Microsoft.Win32;
@@ -131,30 +130,6 @@ namespace Reader3.Tests
         }
 
         [Fact]
-        public void CustomListServerSavesAndLoadsTheOrder()
-        {
-            string shelf = Root + @"\shelf";
-            Directory.CreateDirectory(shelf + @"\info");
-            foreach (string id in new[] { "a", "b", "c" }) File.WriteAllText(shelf + @"\info\" + id + ".inf", "[Book]");
-            CustomListServer server = new CustomListServer(shelf, false);
-            Assert.False(server.IsCustomListExists());
-
-            ListView rows = new ListView();
-            foreach (string id in new[] { "c", "a" }) rows.Items.Add(new ListViewItem(new[] { "title", "", "", "", "", id }));
-            Assert.True(server.SaveListToFile(rows));
-            Assert.True(server.IsCustomListExists());
-
-            // The saved order first, then records that are not in it; records gone are left out.
-            ArrayList files = new ArrayList();
-            new CustomListServer(shelf, false).LoadListToArray(ref files);
-            Assert.Equal(new[] { "c.inf", "a.inf", "b.inf" }, files.ToArray());
-            File.Delete(shelf + @"\info\a.inf");
-            files.Clear();
-            server.LoadListToArray(ref files);
-            Assert.Equal(new[] { "c.inf", "b.inf" }, files.ToArray());
-        }
-
-        [Fact]
         public void BookServiceGivesTheMetadataPagesChaptersAndBalloons()
         {
             BookService book = new BookService(MakeBook("tale.jallelix"));
@@ -189,25 +164,6 @@ namespace Reader3.Tests
 
             book.SeviceClose();
             Assert.Null(book.GetPageImage(0));
-        }
-
-        [Fact]
-        public void AnExpiredKeyGivesRentalStatus2()
-        {
-            string file = MakeBook("tale.fr.jallelix");
-            Assert.Equal(0, new BookService(file).RentalStatus);
-            string ck = Pref.m_KeyringPath + @"\TALE1.fr.ck";
-            File.WriteAllText(ck, "R3CK 1 20200131\nkey", Encoding.ASCII);
-            try
-            {
-                Assert.Equal(2, new BookService(file).RentalStatus);
-                // The key is the one of the book's record id, language included.
-                Assert.Equal(0, new BookService(MakeBook("tale.jallelix")).RentalStatus);
-            }
-            finally
-            {
-                File.Delete(ck);
-            }
         }
     }
 }

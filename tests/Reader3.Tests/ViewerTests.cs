@@ -73,10 +73,9 @@ namespace Reader3.Tests
         }
 
         // As the bookshelf opens a book: the shelf's skin, then shown.
-        static Viewer Open(string file, bool tool = false)
+        static Viewer Open(string file)
         {
             Viewer v = new Viewer(file, null, true);
-            v.ToolMode = tool;
             using (SkinService skin = new SkinService()) v.SetSkinServer(skin);
             v.SetSkinUsing(true);
             v.SkinMapping(false);
@@ -419,6 +418,7 @@ namespace Reader3.Tests
                 Assert.False(Get<bool>(v, "maximumStateFlag"));
                 Assert.Equal(bounds, v.Bounds);
                 Assert.True(Get<ImagePanel>(v, "viewGroupPanel").Visible);
+                Assert.True(Get<ImagePanel>(v, "moveGroupPanel").Right <= v.ClientSize.Width);
             }
             finally { Close(v); }
         }
@@ -442,14 +442,25 @@ namespace Reader3.Tests
             finally { Close(v); }
         }
 
+        // The profile's debug mode is the shelf's tool mode: the book it opens is a tool viewer.
         [Fact]
         public void ToolModeGridOpensAPageAndF2ExportsIt()
         {
             string file = MakeBook("TOOL");
-            Viewer v = Open(file, true);
+            new Reader3.DM.RegisterBook(file, Pref, false, false);
             EnvService env = EnvService.GetInstance();
+            env.DebugMode = true;
+            env.BitmapExportMode = true;
+            ReaderApplication app = new ReaderApplication(new SkinService());
+            BookShelf shelf = app.CreateBookShelf();
             try
             {
+                foreach (ListViewItem item in ((ListView)typeof(BookShelf).GetField("bookListView", Flags).GetValue(shelf)).Items)
+                    item.Selected = item.SubItems[5].Text == "TOOL";
+                typeof(BookShelf).GetMethod("viewButton_Click", Flags).Invoke(shelf, new object[] { shelf, EventArgs.Empty });
+                typeof(BookShelf).GetMethod("BookShelf_Idle", Flags).Invoke(shelf, new object[] { shelf, EventArgs.Empty });
+                Viewer v = Viewer.FindViewer(file);
+                Pump(v);
                 Key(v, Keys.F5);
                 R3GridForm grid = Get<R3GridForm>(v, "gridForm");
                 Assert.True(grid.Visible);
@@ -457,8 +468,6 @@ namespace Reader3.Tests
                 Key(v, Keys.Shift | Keys.Left);
                 Assert.False(grid.Visible);
                 Assert.Equal(1, Box(v).PageIndex);
-                env.DebugMode = true;
-                env.BitmapExportMode = true;
                 Key(v, Keys.F2);
                 string bmp = Path.ChangeExtension(file, null) + "_0003.bmp";
                 using (FileStream fs = new FileStream(bmp, FileMode.Open, FileAccess.Read))
@@ -469,20 +478,32 @@ namespace Reader3.Tests
             {
                 env.DebugMode = false;
                 env.BitmapExportMode = false;
-                Close(v);
+                app.CloseReader();
+                Application.DoEvents();
             }
         }
 
+        // A viewer-only start on an expired rental refuses it with the shelf's message.
         [Fact]
         public void AnExpiredRentalIsNotOpened()
         {
             string file = MakeBook("LATE");
             File.WriteAllText(Pref.m_KeyringPath + @"\LATE.ck", "R3CK 1 20200131\nkey", Encoding.ASCII);
-            using (Viewer v = new Viewer(file, null, true))
+            string caption = null;
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer())
             {
-                Assert.Null(Viewer.FindViewer(file));
-                Assert.False(v.ShowState);
+                timer.Interval = 200;
+                timer.Tick += delegate
+                {
+                    foreach (Form form in new System.Collections.ArrayList(Application.OpenForms))
+                        if (form.Modal) { caption = form.Text; form.Close(); }
+                };
+                timer.Start();
+                new ReaderApplication(new SkinService()).CreateViewer(file, true);
             }
+            Application.DoEvents();
+            Assert.Equal("書籍の選択", caption);
+            Assert.Null(Viewer.FindViewer(file));
         }
     }
 }
