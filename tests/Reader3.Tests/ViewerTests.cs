@@ -23,6 +23,7 @@ namespace Reader3.Tests
         public class Reader : IDisposable
         {
             string[] saved;
+            string savedApplicationPath;
 
             public Reader()
             {
@@ -32,25 +33,17 @@ namespace Reader3.Tests
                 }
                 Pref = UserPreference.GetInstance();
                 if (LogService.GetInstance() == null) LogService.Initialize();
-                saved = new string[] { Pref.m_ApplicationPath, Pref.m_LibraryPath, Pref.m_InfoPath, Pref.m_KeyringPath, Pref.m_SystemInfofolder };
+                savedApplicationPath = Pref.m_ApplicationPath;
                 Pref.m_ApplicationPath = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\');
-                Pref.m_LibraryPath = Root + @"\Library";
-                Pref.m_InfoPath = Pref.m_LibraryPath + @"\info";
-                Pref.m_KeyringPath = Pref.m_LibraryPath + @"\keyring";
-                Pref.m_SystemInfofolder = Root + @"\system";
-                foreach (string dir in new string[] { Pref.m_InfoPath, Pref.m_KeyringPath, Pref.m_SystemInfofolder })
-                    Directory.CreateDirectory(dir);
+                saved = BookMaker.UseLibrary(Root + @"\Library");
                 EnvService.Initialize();
                 MessageService.Initialize("JP");
             }
 
             public void Dispose()
             {
-                Pref.m_ApplicationPath = saved[0];
-                Pref.m_LibraryPath = saved[1];
-                Pref.m_InfoPath = saved[2];
-                Pref.m_KeyringPath = saved[3];
-                Pref.m_SystemInfofolder = saved[4];
+                Pref.m_ApplicationPath = savedApplicationPath;
+                BookMaker.Restore(saved);
                 Directory.Delete(Root, true);
             }
         }
