@@ -32,7 +32,7 @@ namespace DraveLor.Tests
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
-            server = Process.Start(new ProcessStartInfo("mono", "\"" + Out + "StorageServer.exe\" " + port + " tom=tom123") { UseShellExecute = false, RedirectStandardOutput = true });
+            server = Process.Start(new ProcessStartInfo("mono", "\"" + Out + "StorageServer.exe\" " + port + " tom=tom123 ann=p&w+d") { UseShellExecute = false, RedirectStandardOutput = true });
             ManualResetEventSlim ready = new ManualResetEventSlim();
             server.OutputDataReceived += (s, e) => ready.Set();
             server.BeginOutputReadLine();
@@ -225,6 +225,7 @@ namespace DraveLor.Tests
             Assert.StartsWith(standIn.Url + "/cas/tickets/TGT-", tgt);
             Assert.StartsWith("ST-", new CasServer(standIn.Url + "/cas/tickets", "tom", "tom123").getServiceTicket(tgt));
             Assert.Null(new CasServer(standIn.Url + "/cas/tickets", "tom", "wrong").GetTgt());
+            Assert.StartsWith(standIn.Url + "/cas/tickets/TGT-", new CasServer(standIn.Url + "/cas/tickets", "ann", "p&w+d").GetTgt());
 
             string region = new RssService(standIn.Url + "/", "ST").GetRegion();
             Assert.NotEmpty(region);

@@ -1,4 +1,8 @@
 using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using System.Xml;
 using Microsoft.Win32;
 using Obsaza.Utility;
@@ -20,6 +24,25 @@ namespace GarnoVik.Tests
         public void VersionCheckerIsNewSaysWhetherTheInstalledOneIsCurrent(string installed, string offered, bool current)
         {
             Assert.Equal(current, VersionChecker.isNew(installed, offered));
+        }
+
+        [Fact]
+        public void SimplyDownload1ReturnsNGWhenTheServerRefusesTheFile()
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+            free.Stop();
+            HttpListener server = new HttpListener();
+            server.Prefixes.Add(url);
+            server.Start();
+            server.BeginGetContext(r => { HttpListenerContext c = server.EndGetContext(r); c.Response.StatusCode = 403; c.Response.Close(); }, null);
+            string file = Path.GetTempFileName();
+            Task<SimpleHttp.STATUS> download = Task.Run(() => SimpleHttp.SimplyDownload1(url + "setup.exe", file, 1, 0, true));
+            Assert.True(download.Wait(30000), "SimplyDownload1 is still retrying");
+            Assert.Equal(SimpleHttp.STATUS.NG, download.Result);
+            server.Close();
+            File.Delete(file);
         }
 
         [Fact]

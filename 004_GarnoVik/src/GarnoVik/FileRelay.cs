@@ -204,9 +204,8 @@ namespace GarnoVik
 			uploadingFlag = true;
 			uploadingFileName = display_name;
 			uploadingPercentage = 0.0f;
-			// Seconds since 1970 by local clock. All three timestamps sent below use this one
-			// value.
-			string unix_current_time = Convert.ToString(Convert.ToUInt32((DateTime.Now - unix_start_time).TotalSeconds));
+			// Seconds since 1970 UTC. All three timestamps sent below use this one value.
+			string unix_current_time = Convert.ToString(Convert.ToUInt32((DateTime.UtcNow - unix_start_time).TotalSeconds));
 
 			try
 			{
@@ -229,6 +228,8 @@ namespace GarnoVik
 				}
 				else if (response.IndexOf("<status>214</status>") != -1)
 				{
+					xdoc.LoadXml(response);
+					etagString = xdoc.SelectSingleNode("upload/scrip").InnerText;
 					if (isDeleted || isOverWrite)
 					{
 						xdoc = new XmlDocument();
@@ -242,6 +243,8 @@ namespace GarnoVik
 							uploadingFlag = false;
 							return;
 						}
+						xdoc.LoadXml(response);
+						etagString = xdoc.SelectSingleNode("remove/scrip").InnerText;
 					}
 					if (isOverWrite)
 					{
@@ -295,6 +298,8 @@ namespace GarnoVik
 						fs.Position = ((i-1) * (realTrunkSize * 1024));
 						BinaryReader br = new BinaryReader(fs);
 						byte[] data = br.ReadBytes(realTrunkSize * 1024);
+						fs.Close();
+						br.Close();
 						string data_base64 = Convert.ToBase64String(data);						
 						// The CRC is computed over the raw bytes, not over the Base64 text.
 						string crcStr = Convert.ToString(CRC32.CalcCRC32Byte(data));
@@ -304,8 +309,8 @@ namespace GarnoVik
 						"</transid><sequence>" + i + "</sequence><crc>" + crcStr + "</crc><data>" + data_base64 + "</data></trunk>";
 
 						bool httptrunk=false;
-						// Retries every second until the post returns, with no cap. A lasting
-						// network fault blocks this thread for good.
+						// postData catches its own errors and returns "", so this posts once; an
+						// empty reply fails LoadXml below and ends the upload in the outer catch.
 						while(httptrunk==false)
 						{
 							try
@@ -328,8 +333,6 @@ namespace GarnoVik
 						float filePercentage = ((float)i / (float)tcount);
 
 						uploadingPercentage = filePercentage;
-						fs.Close();
-						br.Close();
 					}
 					uploadingFlag = false;
 
@@ -422,7 +425,7 @@ namespace GarnoVik
 				}
 				else
 				{
-					string unix_creationtime = Convert.ToString(Convert.ToUInt32((DateTime.Now - unix_start_time).TotalSeconds));
+					string unix_creationtime = Convert.ToString(Convert.ToUInt32((DateTime.UtcNow - unix_start_time).TotalSeconds));
 					string post_data = "<create><token>" + tokenString + "</token><scrip>" + etagString + "</scrip><userid>" + userID + "</userid><parent>" + parentFolderID +
 					"</parent><display>" + SimpleBase64.Encode(create_folder_name) +
 					"</display><isencrypted>0</isencrypted><attribute><creationtime>" + unix_creationtime +

@@ -42,7 +42,7 @@ namespace GarnoVik
 			XmlNode reply = post("/find/propfind/", "propfind", "<parent>" + parentID + "</parent><find>" + SimpleBase64.Encode(name) + "</find><type>system.folder</type>");
 			if (reply != null && reply.SelectSingleNode("type").InnerText != "system.folder")
 			{
-				string unix_creationtime = Convert.ToString(Convert.ToUInt32((DateTime.Now - FileRelay.unix_start_time).TotalSeconds));
+				string unix_creationtime = Convert.ToString(Convert.ToUInt32((DateTime.UtcNow - FileRelay.unix_start_time).TotalSeconds));
 				reply = post("/folder/create/", "create", "<parent>" + parentID + "</parent><display>" + SimpleBase64.Encode(name) +
 					"</display><isencrypted>0</isencrypted><attribute><creationtime>" + unix_creationtime + "</creationtime><lastaccesstime>" + unix_creationtime +
 					"</lastaccesstime><lastwritetime>" + unix_creationtime + "</lastwritetime></attribute><issharing>0</issharing>");

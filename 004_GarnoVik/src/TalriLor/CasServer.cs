@@ -35,12 +35,12 @@ namespace TalriLor
 
         /// <summary>
         /// Posts the credentials and extracts the form action from the reply. For `action="abc"
-        /// method` this returns "abc". Returns null when extraction throws.
+        /// method` this returns "abc". Returns null when the reply has no action or extraction throws.
         /// </summary>
         public String GetTgt()
         {
             Obsaza.Utility.SimpleHttp http = Obsaza.Utility.SimpleHttp.getSimpleHttp();
-            String command = "username=" + uid + "&password=" + pwd;
+            String command = "username=" + Uri.EscapeDataString(uid) + "&password=" + Uri.EscapeDataString(pwd);
             String response = "";
             try
             {
@@ -53,6 +53,7 @@ namespace TalriLor
                 // start lands on the opening quote. The +1 and -1 below strip the quotes from both
                 // ends.
                 int start = response.IndexOf("action=") + "action=".Length;
+                if (start < "action=".Length) return null;
                 int end = response.IndexOf("\" method", start);
                 response = response.Substring(start + 1, end - start - 1);
                 return response;

@@ -152,6 +152,7 @@ namespace Obsaza.Utility
                 long fs = 0;
                 int n = 0;
                 FileStream fsStrem=null;
+                WebResponse p = null;
                 if (File.Exists(StrFileName))
                 {
                     fsStrem = File.OpenWrite(StrFileName);
@@ -171,7 +172,7 @@ namespace Obsaza.Utility
                     {
                         req.AddRange((int)fs);
                     }
-                    WebResponse p = req.GetResponse();
+                    p = req.GetResponse();
 
                     try
                     {
@@ -182,7 +183,7 @@ namespace Obsaza.Utility
                         }
                         else
                         {
-                            totalLen = (Int64)Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA Vibe", false).GetValue("dlTotalLen", p.ContentLength);
+                            totalLen = Convert.ToInt64(Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA Vibe", false).GetValue("dlTotalLen", p.ContentLength));
                         }
                     }
                     catch 
@@ -249,6 +250,11 @@ namespace Obsaza.Utility
                         fsStrem.Close();
                     }
                     catch { };
+                    try
+                    {
+                        p.Close();
+                    }
+                    catch { };
 
                     try
                     {
@@ -271,6 +277,13 @@ namespace Obsaza.Utility
                             File.Delete(StrFileName);
                         }
                         catch { }
+                        return STATUS.NG;
+                    }
+                    // Only a connection that fails or drops is tried again: an error status, a host
+                    // that does not resolve or a fault outside the transfer would fail every time.
+                    WebException web = x1 as WebException;
+                    if (web == null ? !(x1 is IOException) : web.Status == WebExceptionStatus.ProtocolError || web.Status == WebExceptionStatus.NameResolutionFailure)
+                    {
                         return STATUS.NG;
                     }
                     x = 6 * 100;
@@ -334,11 +347,14 @@ namespace Obsaza.Utility
 
                 objUtf8 = new UTF8Encoding();
                 postData = objUtf8.GetBytes(dataStr);
-                req.ContentLength = postData.Length;
+                if (dataStr.Length > 0)
+                {
+                    req.ContentLength = postData.Length;
 
-                insm = req.GetRequestStream();
-                insm.Write(postData, 0, postData.Length);
-                insm.Close();
+                    insm = req.GetRequestStream();
+                    insm.Write(postData, 0, postData.Length);
+                    insm.Close();
+                }
 
                 st = System.DateTime.Now;
                 httpResponse = req.GetResponse();

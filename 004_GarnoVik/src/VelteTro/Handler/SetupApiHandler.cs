@@ -48,7 +48,7 @@ namespace VelteTro.Handler
 
                   // SetupDiEnumDeviceInfo needs cbSize set before the call and fails the call
                   // without it.
-                  data.cbSize = 28;
+                  data.cbSize = Marshal.SizeOf(data);
                   data.ClassGuid = Guid.Empty;
                   data.DevInst = 0;
 
@@ -126,7 +126,7 @@ namespace VelteTro.Handler
             {
                 Win32DeviceMgmt.SP_DEVINFO_DATA data = new Win32DeviceMgmt.SP_DEVINFO_DATA();
 
-                data.cbSize = 28;
+                data.cbSize = Marshal.SizeOf(data);
                 data.ClassGuid = Guid.Empty;
                 data.DevInst = 0;
 
@@ -203,9 +203,9 @@ namespace VelteTro.Handler
                 // If can't get friendly name try device description
                 Win32DeviceMgmt.SetupDiGetDeviceRegistryProperty( pNewDevInfoSet, ref devInfoData, 0 /*SPDRP_DEVICEDESC*/, out RegType, DescrBuffer, BUFSIZE, out RequiredSize);
             }
-            // The whole 1024-byte buffer is decoded and RequiredSize is ignored, so the result has
-            // '\0' padding after the name. If both lookups fail, it is all '\0'.
-            string DescrValue = System.Text.Encoding.Default.GetString(DescrBuffer);
+            // The whole 1024-byte buffer is decoded and RequiredSize is ignored; the '\0' padding
+            // after the name is trimmed, so it is "" if both lookups fail.
+            string DescrValue = System.Text.Encoding.Default.GetString(DescrBuffer).TrimEnd('\0');
             return DescrValue;
 
         }
