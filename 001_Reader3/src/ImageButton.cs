@@ -367,7 +367,7 @@ namespace Reader3
 						if(fOverlapIconVisible)DrawOverlapIcon(g);
 						if (this.fShowText)
 						{
-							DrawCaption(g);
+							DrawCaption(g, Point.Empty, fState);
 						}
 					}
 				}
@@ -412,7 +412,7 @@ namespace Reader3
 			}
 			if (fText.Length != 0)
 			{
-				DrawCaption(g);
+				DrawCaption(g, drawRect.Location, state);
 			}
 
 		}
@@ -457,11 +457,12 @@ namespace Reader3
 			Rectangle rRight = new Rectangle(drawSize.Width - rRightSourcePosition.Width, 0, rRightSourcePosition.Width, rRightSourcePosition.Height);
 			gDrawing.DrawImage(fSkinImage, rRight, rRightSourcePosition, GraphicsUnit.Pixel);
 
+			myBrush.Dispose();
 			drawPattern.Dispose();
 			//caption
 			if (this.fShowText)
 			{
-				DrawCaption(gDrawing);
+				DrawCaption(gDrawing, Point.Empty, fState);
 			}
 			g.DrawImage(imgFlush, 0,0, this.Width, this.Height);
 			gDrawing.Dispose();
@@ -473,8 +474,8 @@ namespace Reader3
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			base.OnMouseDown(e);
-			// With RightButtonEnable any mouse button clicks immediately on press, skipping
-			// auto-repeat and the click on release.
+			// With RightButtonEnable any mouse button presses the button (see ButtonClick),
+			// skipping auto-repeat.
 			if (fRightButtonEnable)
 			{
 				if (Enabled == true)
@@ -628,9 +629,9 @@ namespace Reader3
 				fState = (this.fHover == true)? ButtonImages.Hover : ButtonImages.Normal;
 				Refresh();
 
-				// Click fires only for a left release over the control, so dragging off cancels
-				// it.
-				if (e.Button == MouseButtons.Left && IsMouseHover())
+				// Click fires only for a left release (any button with RightButtonEnable) over the
+				// control, so dragging off cancels it.
+				if ((e.Button == MouseButtons.Left || fRightButtonEnable) && IsMouseHover())
 				{
 					OnClick(e);
 				}
@@ -828,8 +829,9 @@ namespace Reader3
 		}
 		protected override void OnPaintBackground(PaintEventArgs pevent)
 		{
-			// With a skin, the background is skipped because the skin covers the whole control.
-			if(fHaveSkin == false && fCanExpose == false)
+			// With a skin shown (skin and CauseExpose), the background is skipped because the
+			// skin covers the whole control.
+			if(fHaveSkin == false || fCanExpose == false)
 			{
 				base.OnPaintBackground(pevent);
 			}
@@ -862,7 +864,7 @@ namespace Reader3
 
 			Refresh();
 		}
-		private void DrawCaption(Graphics g)
+		private void DrawCaption(Graphics g, Point drawPoint, ButtonImages state)
 		{
 			StringFormat strFormat = new StringFormat();
 			switch (fAlign)
@@ -879,11 +881,11 @@ namespace Reader3
 			}
 			// Margins are applied on both sides; example: width 80 with MarginLeft 4 gives a
 			// 72-pixel text box.
-			Rectangle rText = new Rectangle(this.fMarginLeft, this.fMarginTop, 
+			Rectangle rText = new Rectangle(drawPoint.X + this.fMarginLeft, drawPoint.Y + this.fMarginTop, 
 				this.Width - (this.fMarginLeft * 2), this.Height - (this.fMarginTop *2));
 
 			SolidBrush fontColor = new SolidBrush(ForeColor);
-			if (fState == ButtonImages.Pushed)
+			if (state == ButtonImages.Pushed)
 			{
 				// Shifts the caption one pixel while pushed, for a pressed look.
 				rText.X += 1;
@@ -895,11 +897,13 @@ namespace Reader3
 			{
 				rText.X += 1;
 				rText.Y += 1;
-				g.DrawString(fText, Font, new SolidBrush(Color.Black), rText, strFormat);
+				g.DrawString(fText, Font, Brushes.Black, rText, strFormat);
 				rText.X -= 1;
 				rText.Y -= 1;
 			}
 			g.DrawString(fText, Font, fontColor, rText, strFormat);
+			fontColor.Dispose();
+			strFormat.Dispose();
 		}
 		#endregion
 	}

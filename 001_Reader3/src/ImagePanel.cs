@@ -125,6 +125,10 @@ namespace Reader3
 				{
 					components.Dispose();
 				}
+				leftArrow.Dispose();
+				rightArrow.Dispose();
+				selPen.Dispose();
+				selBrush.Dispose();
 			}
 			base.Dispose( disposing );
 		}
@@ -207,10 +211,13 @@ namespace Reader3
 		protected void DrawBackground(Graphics g)
 		{
 			//Background
-			Brush brushBack = new TextureBrush(fSkinImage.Clone(fImageRects[(int)Part.Background],
-				System.Drawing.Imaging.PixelFormat.Undefined));
+			Bitmap backPattern = fSkinImage.Clone(fImageRects[(int)Part.Background],
+				System.Drawing.Imaging.PixelFormat.Undefined);
+			Brush brushBack = new TextureBrush(backPattern);
 			// The background tile covers the whole client area before the frame is drawn over it.
 			g.FillRectangle(brushBack, 0,0, Width, Height);
+			brushBack.Dispose();
+			backPattern.Dispose();
 
 			if (!fBackgroundOnly)
 			{

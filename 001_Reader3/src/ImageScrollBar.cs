@@ -562,6 +562,7 @@ namespace Reader3
                     brush = new TextureBrush(copytransparentImgae);
                     // The fill assumes both buttons share the up button height.
                     mpg.FillRectangle(brush, 0, fupButton.Height, Width, Height - fupButton.Height * 2);
+                    brush.Dispose();
                     copytransparentImgae.Dispose();
                     // The thumb is drawn into the same off-screen bitmap, and that bitmap is put
                     // on screen in one call to avoid flicker.
@@ -646,7 +647,7 @@ namespace Reader3
         private void ImageScrollBar_MouseLeave(object sender, System.EventArgs e)
         {
             sbHover = false;
-            this.Update();
+            this.Refresh();
         }
 
         /// <summary>
@@ -662,8 +663,8 @@ namespace Reader3
                 int ssbTop = pt.Y - msOffsetY;
                 int ssbY = ssbTop - this.fupButton.Height;
                 int newV = PositonToValue(ssbY);
-                // The lower clamp is 0 rather than fMinimum, the same as the wheel handler, so
-                // dragging can reach 0 even when Minimum is larger.
+                // The lower clamp is 0 rather than fMinimum, so dragging can reach 0 even when
+                // Minimum is larger.
                 if (newV < 0)
                 {
                     newV = 0;
@@ -687,7 +688,7 @@ namespace Reader3
                     if (sbHover == false)
                     {
                         sbHover = true;
-                        this.Update();
+                        this.Refresh();
                     }
                 }
                 else
@@ -695,7 +696,7 @@ namespace Reader3
                     if (sbHover == true)
                     {
                         sbHover = false;
-                        this.Update();
+                        this.Refresh();
                     }
                 }
             }
@@ -743,7 +744,7 @@ namespace Reader3
                     // from its new place.
                     sbHover = IsMouseOnScrollBox();
                     fValue = PositonToValue(scrollBoxY);
-                    this.Update();
+                    this.Refresh();
                     if (oldV != fValue)
                     {
                         OnValueChanged(e);
@@ -791,10 +792,10 @@ namespace Reader3
             else
             {
                 fValue -= fLargeChange;
-                // This bound is 0, not fMinimum as used by the up button.
-                if (fValue < 0)
+                // Clamped to fMinimum, as by the up button.
+                if (fValue < fMinimum)
                 {
-                    fValue = 0;
+                    fValue = fMinimum;
                 }
             }
             sbHover = IsMouseOnScrollBox();

@@ -318,6 +318,7 @@ namespace Reader3
 				g.DrawString(fWriterName,f,this.backBrush, lHeight + this.capBookNameY[id], -this.captionLeft[id]); 
 			}
 			g.RotateTransform(270);
+			f.Dispose();
 
 		}
 		/// <summary>

@@ -37,10 +37,10 @@ namespace Reader3
 			{
 				//disabled.
 				e.Graphics.FillRectangle( 
-					new SolidBrush( SystemColors.Menu) , 
+					SystemBrushes.Menu , 
 					e.Bounds ) ;
 				e.Graphics.DrawString( item.Text , defFont , 
-					new SolidBrush( SystemColors.GrayText ) ,
+					SystemBrushes.GrayText ,
 					e.Bounds.Left+ICONOFFSET,e.Bounds.Top+1 ) ;		
 				if ( item.Checked )
 				{
@@ -51,10 +51,10 @@ namespace Reader3
 			{
 				//not selected.
 				e.Graphics.FillRectangle( 
-					new SolidBrush( SystemColors.Menu) , 
+					SystemBrushes.Menu , 
 					e.Bounds ) ;
 				e.Graphics.DrawString( item.Text , defFont , 
-					new SolidBrush( SystemColors.MenuText ) ,
+					SystemBrushes.MenuText ,
 					e.Bounds.Left+ICONOFFSET,e.Bounds.Top+1 ) ;		
 				if ( item.Checked )
 				{
@@ -65,10 +65,10 @@ namespace Reader3
 			{
 				//active.
 				e.Graphics.FillRectangle( 
-					new SolidBrush( SystemColors.Highlight ) , 
+					SystemBrushes.Highlight , 
 					e.Bounds ) ;
 				e.Graphics.DrawString( item.Text , defFont ,
-					new SolidBrush( SystemColors.HighlightText ) ,
+					SystemBrushes.HighlightText ,
 					e.Bounds.Left+ICONOFFSET,e.Bounds.Top+1  ) ;
 				if ( item.Checked )
 				{
@@ -76,6 +76,9 @@ namespace Reader3
 				}
 			}
 			e.DrawFocusRectangle () ;
+			defFont.Dispose();
+			check.Dispose();
+			checkGray.Dispose();
 		}
 
 		void menuItemBookInfo_MeasureItem ( 
@@ -87,6 +90,7 @@ namespace Reader3
 			SizeF sizef = e.Graphics.MeasureString ( item.Text , defFont ) ;
 			e.ItemHeight = Convert.ToInt32( sizef.Height ) ;
 			e.ItemWidth = Convert.ToInt32( sizef.Width ) ;
+			defFont.Dispose();
 		}
 
 

@@ -36,7 +36,8 @@ namespace Reader3.Tests
                 + "<button key='B' at='0,0'/>"
                 + "<button key='H' arrow='None' at='0,0' slices='3,3,3' height='10'/>"
                 + "<button key='H' arrow='Up' at='0,10' slices='3,3,3' height='10'/>"
-                + "<panel key='P' rect='0,20,6,6' edge='2'/><color key='C' rgb='1,2,3'/></skin>");
+                + "<panel key='P' rect='0,20,6,6' edge='2'/><color key='C' rgb='1,2,3'/>"
+                + "<scrollbar key='S' track='0,0,10,10' up='0,0' down='0,0' thumb='0,10' buttonsize='10,10' thumbsize='10,10'/></skin>");
             return dir;
         }
 
@@ -59,6 +60,89 @@ namespace Reader3.Tests
         class PanelProbe : ImagePanel
         {
             public void Draw(Graphics g) { DrawBackground(g); }
+        }
+
+        class BarProbe : ImageScrollBar
+        {
+            public int Paints;
+            protected override void OnPaint(PaintEventArgs e) { Paints++; base.OnPaint(e); }
+            public void Press() { OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)); }
+        }
+
+        class ButtonProbe : ImageButton
+        {
+            public void Press(MouseButtons button)
+            {
+                OnMouseDown(new MouseEventArgs(button, 1, 2, 2, 0));
+                OnMouseUp(new MouseEventArgs(button, 1, 2, 2, 0));
+            }
+        }
+
+        static void PointAt(Control c, int x, int y)
+        {
+            Cursor.Position = c.PointToScreen(new Point(x, y));
+            for (int i = 0; i < 10; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(10); }
+        }
+
+        // A click on the empty track moves the thumb there and repaints it; a button that takes
+        // the right mouse button clicks on its release as on the left one's.
+        [Fact]
+        public void TheTrackAndTheButtonsAnswerTheirClicks()
+        {
+            using (SkinService skin = new SkinService(MakeSkin()))
+            using (Form f = new Form())
+            {
+                BarProbe bar = new BarProbe();
+                skin.SetSkinImageScrollBar("S", bar);
+                bar.Maximum = 10;
+                ButtonProbe b = new ButtonProbe();
+                b.Location = new Point(50, 0);
+                b.RightButtonEnable = true;
+                int clicks = 0;
+                b.Click += delegate { clicks++; };
+                f.Controls.Add(bar);
+                f.Controls.Add(b);
+                f.Show();
+                PointAt(bar, 8, 180);
+                bar.Paints = 0;
+                bar.Press();
+                Assert.Equal(8, bar.Value);
+                Assert.NotEqual(0, bar.Paints);
+
+                PointAt(b, 4, 4);
+                b.Press(MouseButtons.Left);
+                b.Press(MouseButtons.Right);
+                Assert.Equal(2, clicks);
+            }
+        }
+
+        // The plain frame and its caption are drawn together where they are asked for.
+        [Fact]
+        public void AnUnskinnedButtonDrawsItsCaptionAtTheGivenPoint()
+        {
+            ImageButton b = new ImageButton();
+            b.Size = new Size(20, 20);
+            b.Caption = "WW";
+            b.MarginLeft = 0;
+            b.MarginTop = 0;
+            Func<int, Bitmap> drawAt = left =>
+            {
+                Bitmap target = new Bitmap(40, 20);
+                using (Graphics g = Graphics.FromImage(target))
+                {
+                    g.Clear(Color.White);
+                    b.DrawControl(g, new Point(left, 0), ImageButton.ButtonImages.Normal);
+                }
+                return target;
+            };
+            using (Bitmap atLeft = drawAt(0))
+            using (Bitmap atRight = drawAt(20))
+                for (int x = 0; x < 20; x++)
+                    for (int y = 0; y < 20; y++)
+                    {
+                        Assert.Equal(Color.White.ToArgb(), atRight.GetPixel(x, y).ToArgb());
+                        Assert.Equal(atLeft.GetPixel(x, y), atRight.GetPixel(x + 20, y));
+                    }
         }
 
         [Fact]
