@@ -448,9 +448,10 @@ namespace Reader3
             {
                 //ReaderがあるPath
                 string installDir = Path.GetDirectoryName(Application.ExecutablePath);
-                // The install folder is granted rights for the Users group on every start, on
-                // every NT platform.
-                ExecDosCommand(installDir, "Users");
+                // Only the system folder the reader writes in (its logs and temp) is granted
+                // rights for the Users group, on every start, on every NT platform; the program
+                // files keep the install folder's own rights.
+                ExecDosCommand(installDir + @"\system", "Users");
 
 
                 //取得失敗したとき、ロカールで設定しても、読み書きが管理者権限となってしまう。
@@ -573,6 +574,13 @@ namespace Reader3
                 sid = "";
                 System.Diagnostics.Trace.Write(e.Message);
             }
+            finally
+            {
+                if (en != null)
+                {
+                    en.Dispose();
+                }
+            }
 
             return sid;
         }
@@ -599,7 +607,7 @@ namespace Reader3
 
                 if (sidBytes[2] != 0 || sidBytes[3] != 0)
                 {
-                    string hex = string.Format("0x{0:2x}{1:2x}{2:2x}{3:2x}{4:2x}{5:2x}",
+                    string hex = string.Format("0x{0:x2}{1:x2}{2:x2}{3:x2}{4:x2}{5:x2}",
                         (Int16)sidBytes[2],
                         (Int16)sidBytes[3],
                         (Int16)sidBytes[4],

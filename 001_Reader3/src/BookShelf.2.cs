@@ -220,7 +220,7 @@ namespace Reader3
 				this.descButton.Left = num + this.splitter4.Width;
 				// The description header takes whatever width is left in the header panel after
 				// the visible columns.
-				this.descButton.Width = this.headerPanel.Width - num + this.splitter4.Width;
+				this.descButton.Width = this.headerPanel.Width - num - this.splitter4.Width;
 			}
 		}
 

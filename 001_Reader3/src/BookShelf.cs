@@ -67,7 +67,13 @@ namespace Reader3 {
             FileStream fs = null;
             try {
                 fs = new FileStream(strThumbBmpPath, FileMode.Open, FileAccess.Read);
-                thumbPicBox.Image = Image.FromStream(fs);
+                // A copy is shown, since an image must not outlive the stream it was read from;
+                // the one shown before is let go.
+                Image old = thumbPicBox.Image;
+                using (Image read = Image.FromStream(fs)) {
+                    thumbPicBox.Image = new Bitmap(read);
+                }
+                if (old != null) old.Dispose();
                 fs.Close();
                 this.thumbPicBox.Visible = true;
                 this.thumbPicBox.Update();
@@ -798,8 +804,8 @@ namespace Reader3 {
             bool isV2Org = (folderServer.GetFolderID(folderButtonList.SelectedIndex) == "V2");
             CustomListServer server = new CustomListServer(bPath, isV2Org);
             bool success = server.SaveListToFile(this.bookListView);
-            MessageBox.Show(mesServer.GetMessage("lb-mb-SaveCustom"), this.messageInformation, MessageBoxButtons.OK, MessageBoxIcon.Information
-                );
+            MessageBox.Show(mesServer.GetMessage(success ? "lb-mb-SaveCustom" : "lb-mb-SaveCustomFailed"), this.messageInformation, MessageBoxButtons.OK,
+                success ? MessageBoxIcon.Information : MessageBoxIcon.Stop);
         }
 
         private void menuUpdateListView_Click(object sender, EventArgs e) {

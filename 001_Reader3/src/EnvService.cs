@@ -311,9 +311,7 @@ namespace Reader3
 				if (GetTextFromXml(tag).Length == 0)
 					return 0;
 
-				// The text is parsed as a float and then widened, so precision is limited to about
-				// seven digits; "1.1" comes back as 1.10000002384186.
-				return (double)Convert.ToSingle(GetTextFromXml(tag));
+				return Convert.ToDouble(GetTextFromXml(tag));
 			}
 			catch(Exception)
 			{
@@ -1177,7 +1175,7 @@ namespace Reader3
 				if ( baseNode.SelectSingleNode("userpickersize") == null ) 
 				{
 					this.AppendNode("userpickersize", "1");
-					return -1;
+					return 1;
 				}
 				
 				return this.GetIntFromXml("userpickersize");

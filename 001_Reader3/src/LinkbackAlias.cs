@@ -144,9 +144,10 @@ namespace Reader3
             }
 
             string findNewUrl = null;
-            // Aliases are followed in a chain: a -> b -> c resolves to c. A cycle such as a -> b
-            // -> a never ends.
-            while (UrlExist(url, ref findNewUrl))
+            // Aliases are followed in a chain: a -> b -> c resolves to c. A chain without a cycle
+            // is no longer than the list, so a cycle such as a -> b -> a stops after that many
+            // steps.
+            for (int i = 0; i < nodes.Count && UrlExist(url, ref findNewUrl); i++)
             {
                 url = findNewUrl;
             }
@@ -449,11 +450,16 @@ namespace Reader3
                     return false;
                 }
 
-                // The writer truncates or creates outFile. An exception between open and Close
-                // leaves the file handle open until finalisation.
+                // The writer truncates or creates outFile, and is closed even when the write fails.
                 StreamWriter writer = new StreamWriter(outFile);
-                writer.Write(outString);
-                writer.Close();
+                try
+                {
+                    writer.Write(outString);
+                }
+                finally
+                {
+                    writer.Close();
+                }
                 return true;
 
             }

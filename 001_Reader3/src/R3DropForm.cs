@@ -26,7 +26,7 @@ namespace Reader3
 			dropListBox.IntegralHeight = false;
 			dropListBox.Items.AddRange(new object[] {
 				mes.GetMessage("zm-FitAll"), mes.GetMessage("zm-FitHeight"), mes.GetMessage("zm-FitWidth"),
-				"50%", "75%", "100%", "125%", "150%", "200%" });
+				mes.GetMessage("zm-FitHalfWidth"), "50%", "75%", "100%", "125%", "150%", "200%" });
 			dropListBox.SelectedIndexChanged += new EventHandler(dropListBox_SelectedIndexChanged);
 			Controls.Add(zoomTextBox);
 			Controls.Add(dropListBox);

@@ -527,8 +527,9 @@ namespace Reader3 {
     }
 
     /// <summary>
-    /// Flags are raised first so that both view boxes can ignore work started during shutdown. Any
-    /// exception is swallowed, so closing is never cancelled by this handler.
+    /// Flags are raised first so that both view boxes can ignore work started during shutdown. A
+    /// failed save is logged and the viewer still leaves the list and closes its grid; closing is
+    /// never cancelled by this handler.
     /// </summary>
     private void Viewer_Closing(object sender, CancelEventArgs e) {
       vClosing = true;
@@ -553,6 +554,11 @@ namespace Reader3 {
         else {
           SaveViewerEnvironment();
         }
+      }
+      catch (Exception ex) {
+        logServer.Log(LogService.LogType.Viewer, "Viewer Closing. Save failed. File=" + Path.GetFileName(fBookFileName) + "\n" + ex);
+      }
+      try {
         if (staticViewerList.IndexOf(this) != -1) {
           staticViewerList.Remove(this);
         }

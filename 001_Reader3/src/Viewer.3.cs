@@ -1075,10 +1075,9 @@ namespace Reader3
 							}
 							else
 							{
-								// Adds the full adjust here, while the ViewBox paths add only
-								// adjust/2, so a point on this page shifts by a different gap than
-								// the same point on the facing page.
-								workPoint.X += imageSize.Width + adjust;
+								// Half the gap, as in the ViewBox paths: the picker draws this page
+								// after the main page and half the gap.
+								workPoint.X += imageSize.Width + adjust/2;
 							}
 							pickerScreen.SetViewLocation(workPoint);
 							ViewBox.Update();

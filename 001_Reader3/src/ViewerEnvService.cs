@@ -271,9 +271,7 @@ namespace Reader3
 		{
 			try
 			{
-				// Parsed as single precision and widened, so a stored zoom like 1.1 reads back as
-				// about 1.10000002.
-				return Convert.ToSingle( GetXmlText(tag) );
+				return Convert.ToDouble( GetXmlText(tag) );
 			}
 			catch ( Exception )
 			{

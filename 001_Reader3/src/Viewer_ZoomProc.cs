@@ -613,10 +613,10 @@ namespace Reader3
 		/// </summary>
 		private void zoomDrop_SelectionChanged(object sender, EventArgs e, int selIndex) {
 			int selected = selIndex;
-			// Items 0 to 3 are fit commands (all, height, width, half width). From index 3 on, an
+			// Items 0 to 3 are fit commands (all, height, width, half width). After them, an
 			// item is read as a percentage only if its text contains '%'; otherwise nothing is
 			// changed. Example: "150%" gives 1.5.
-			if(selected >= 3 ) {
+			if(selected > 3 ) {
 				string str = this.zoomDrop.dropListBox.Items[selected].ToString();
 				if(str.IndexOf("%", 0) != -1) {
 					double tmp = (float)Convert.ToSingle(str.Replace("%", "")) / 100f;

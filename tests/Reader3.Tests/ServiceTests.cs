@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using System.Threading;
 using Microsoft.Win32;
 using Xunit;
 
@@ -185,10 +186,17 @@ namespace Reader3.Tests
                 + "<site><oldurl>http://a/</oldurl><newurl>http://b/</newurl></site>"
                 + "<site><oldurl>http://b/</oldurl><newurl>http://c/</newurl></site>"
                 + "<site><oldurl>http://shop/old?x=1</oldurl><newurl>http://shop/new?y=2</newurl></site>"
+                + "<site><oldurl>http://Same/</oldurl><newurl>http://same/</newurl></site>"
                 + "</alias>");
             LinkbackAlias alias = new LinkbackAlias(file);
             Assert.True(alias.HasFile);
             Assert.Equal("http://c/", alias.GetNewUrl("http://A/"));
+            // An entry that leads to itself (case aside) ends the chain.
+            string same = null;
+            Thread lookup = new Thread(() => same = alias.GetNewUrl("http://same/")) { IsBackground = true };
+            lookup.Start();
+            Assert.True(lookup.Join(5000));
+            Assert.Equal("http://same/", same);
             Assert.Equal("http://shop/new?id=7", alias.GetNewUrl("http://SHOP/old?id=7", true));
             Assert.Equal("http://other/?id=7", alias.GetNewUrl("http://other/?id=7", true));
         }

@@ -235,7 +235,15 @@ namespace Reader3.Tests
             try
             {
                 R3DropForm drop = Get<R3DropForm>(v, "zoomDrop");
-                drop.dropListBox.SelectedIndex = 5;
+                // The fit entries: width, height, then the half-width fit (by width, at most two
+                // heights).
+                drop.dropListBox.SelectedIndex = 2;
+                double width = Zoom(v);
+                drop.dropListBox.SelectedIndex = 1;
+                double height = Zoom(v);
+                drop.dropListBox.SelectedIndex = 3;
+                Assert.Equal(Math.Min(width, 2 * height), Zoom(v), 6);
+                drop.dropListBox.SelectedIndex = 6;
                 Assert.Equal(1.0, Zoom(v), 6);
                 Assert.Equal(200, Box(v).Width);
                 Call(v, "zoomUpButton_Click", v, EventArgs.Empty);

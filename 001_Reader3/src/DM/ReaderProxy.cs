@@ -86,6 +86,7 @@ namespace Reader3.DM
 					else {
 						if (GetServerResponse(downloadURL, testProxy, testPort)) {
 							WebProxy wProxy = new WebProxy(testProxy, testPort);
+							this.SetCredentialToProxy(ref wProxy);
 							return wProxy;
 						}
 
@@ -393,13 +394,18 @@ namespace Reader3.DM
 				// The script is fetched directly, without any proxy. Any failure returns null.
 				request.Proxy = GlobalProxySelection.GetEmptyWebProxy();
 				HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-				Stream stream = response.GetResponseStream();
-				StreamReader reader = new StreamReader(stream);
-				String streamData = reader.ReadToEnd();
-				reader.Close();
-				stream.Close();
-				response.Close();
-				return streamData;
+				try {
+					Stream stream = response.GetResponseStream();
+					StreamReader reader = new StreamReader(stream);
+					String streamData = reader.ReadToEnd();
+					reader.Close();
+					stream.Close();
+					return streamData;
+				}
+				finally {
+					// Closing the response also releases its stream when reading fails partway.
+					response.Close();
+				}
 			}
 			catch (Exception e) {
 				return null;

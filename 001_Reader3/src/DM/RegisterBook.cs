@@ -151,7 +151,7 @@ namespace Reader3.DM {
 					}
 					string langID = System.IO.Path.GetFileNameWithoutExtension(mJallelixFilename);
 					langID = System.IO.Path.GetExtension( langID ) ;
-					if ((langID.Length != 0) && (mBookService.langDataFile == null) && langID.ToUpper() != "JP") {
+					if ((langID.Length != 0) && (mBookService.langDataFile == null) && langID.ToUpper() != ".JP") {
 						ls.Log(LogService.LogType.Downloader, "Book Regist: Language file unscramble failed.");
 					}
 					CreateBookInfo(langID, linkBack, dealerID) ;
@@ -197,36 +197,39 @@ namespace Reader3.DM {
 			UserPreference.GetInstance().RejectReadOnly(infFile);
 			// An existing info file is overwritten, and the file is written as UTF-16.
 			System.IO.StreamWriter sw = new System.IO.StreamWriter(infFile, false, sjisEncode);
-			sw.WriteLine("[Book]");
-			sw.WriteLine("BookClassID=" + mBookService.BookClassID);
-			sw.WriteLine("BookDate=" + mBookService.BookDate);
-			sw.WriteLine("BookName=" + mBookService.BookName);
-			sw.WriteLine("BookNameK=" + mBookService.BookNameK);
-			// Line breaks and spaces at both ends are removed so the value does not add blank
-			// lines to the key=value file.
-			sw.WriteLine("Comment=" + mBookService.Comment.Trim(new char[]{'\n', '\r', ' ', '\t'}));
-			sw.WriteLine("File=" + System.IO.Path.GetFileName(mJallelixFilename));
-			sw.WriteLine("FolderName=ライブラリ");
-			sw.WriteLine("ISBN=" + mBookService.Id);
-			sw.WriteLine("Id=" + BookID);//ファイル名からライブラリIDに表示をかえる
-			// Invariant culture keeps '/' as the separator whatever the user's locale is.
-			sw.WriteLine("LstAccess=" + System.DateTime.Now.Date.ToString("yyyy/MM/dd", System.Globalization.DateTimeFormatInfo.InvariantInfo));
-			sw.WriteLine("Page=" + mBookService.Page);
-			sw.WriteLine("PublisherName=" + mBookService.PublisherName);
-			sw.WriteLine("PublisherNameK=" + mBookService.PublisherNameK);
-			sw.WriteLine("SeriesName=" + mBookService.SeriesName);
-			sw.WriteLine("SeriesNameK=" + mBookService.SeriesNameK);
-			sw.WriteLine("WriterName=" + mBookService.WriterName);
-			sw.WriteLine("WriterNameK=" + mBookService.WriterNameK);
-			//リンクバックとディラーIDを追加
-			if (linkBack != null && linkBack.Length != 0) {
-				sw.WriteLine("LinkBack=" + linkBack);
+			try {
+				sw.WriteLine("[Book]");
+				sw.WriteLine("BookClassID=" + mBookService.BookClassID);
+				sw.WriteLine("BookDate=" + mBookService.BookDate);
+				sw.WriteLine("BookName=" + mBookService.BookName);
+				sw.WriteLine("BookNameK=" + mBookService.BookNameK);
+				// Line breaks and spaces at both ends are removed so the value does not add blank
+				// lines to the key=value file.
+				sw.WriteLine("Comment=" + mBookService.Comment.Trim(new char[]{'\n', '\r', ' ', '\t'}));
+				sw.WriteLine("File=" + System.IO.Path.GetFileName(mJallelixFilename));
+				sw.WriteLine("FolderName=ライブラリ");
+				sw.WriteLine("ISBN=" + mBookService.Id);
+				sw.WriteLine("Id=" + BookID);//ファイル名からライブラリIDに表示をかえる
+				// Invariant culture keeps '/' as the separator whatever the user's locale is.
+				sw.WriteLine("LstAccess=" + System.DateTime.Now.Date.ToString("yyyy/MM/dd", System.Globalization.DateTimeFormatInfo.InvariantInfo));
+				sw.WriteLine("Page=" + mBookService.Page);
+				sw.WriteLine("PublisherName=" + mBookService.PublisherName);
+				sw.WriteLine("PublisherNameK=" + mBookService.PublisherNameK);
+				sw.WriteLine("SeriesName=" + mBookService.SeriesName);
+				sw.WriteLine("SeriesNameK=" + mBookService.SeriesNameK);
+				sw.WriteLine("WriterName=" + mBookService.WriterName);
+				sw.WriteLine("WriterNameK=" + mBookService.WriterNameK);
+				//リンクバックとディラーIDを追加
+				if (linkBack != null && linkBack.Length != 0) {
+					sw.WriteLine("LinkBack=" + linkBack);
+				}
+				if (dealerID != null && dealerID.Length != 0) {
+					sw.WriteLine("DealerID=" + dealerID);
+				}
 			}
-			if (dealerID != null && dealerID.Length != 0) {
-				sw.WriteLine("DealerID=" + dealerID);
+			finally {
+				sw.Close();
 			}
-
-			sw.Close();
 		}
 
 		/// <summary>
