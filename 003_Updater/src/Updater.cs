@@ -299,6 +299,7 @@ namespace Updater
 								System.IO.File.Delete(filename);
 							} catch (Exception ex) {
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+								success = false;
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
 							}
 						}
@@ -337,7 +338,7 @@ namespace Updater
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 								if (Obsaza.Utility.VersionChecker.isNew(current_lang, locale)) {
 									try {
-										System.IO.File.Copy(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\lang\\" + locale + ".xml", Environment.GetEnvironmentVariable("AppData") + "\\lang\\" + locale + ".xml");
+										System.IO.File.Copy(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\lang\\" + locale + ".xml", this.tempfolder + "\\lang\\" + locale + ".xml");
 										Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("Lang_AP", locale);
 									} catch (Exception copyEx) {
 										global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(copyEx);
@@ -361,7 +362,7 @@ namespace Updater
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 								if (Obsaza.Utility.VersionChecker.isNew(current_lang, locale)) {
 									try {
-										System.IO.File.Copy(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\lang\\" + locale + ".xml", Environment.GetEnvironmentVariable("AppData") + "\\lang\\" + locale + ".xml");
+										System.IO.File.Copy(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\lang\\" + locale + ".xml", this.tempfolder + "\\lang\\" + locale + ".xml");
 										Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("Lang_AP", locale);
 									} catch (Exception copyEx) {
 										global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(copyEx);
@@ -385,6 +386,7 @@ namespace Updater
 								System.IO.File.Delete(filename);
 							} catch (Exception ex) {
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+								success = false;
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
 							}
 						} else {
@@ -396,7 +398,7 @@ namespace Updater
 					{
 						if (Obsaza.Utility.VersionChecker.isNew(current_lang, locale)) {
 							try {
-								System.IO.File.Copy(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\lang\\" + locale + ".xml", Environment.GetEnvironmentVariable("AppData") + "\\lang\\" + locale + ".xml");
+								System.IO.File.Copy(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\lang\\" + locale + ".xml", this.tempfolder + "\\lang\\" + locale + ".xml");
 								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("Lang_AP", locale);
 							} catch (Exception ex) {
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
@@ -581,6 +583,7 @@ namespace Updater
 								System.IO.File.Delete(filename);
 							} catch (Exception ex) {
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+								success = false;
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
 							}
 						} else {
@@ -640,6 +643,7 @@ namespace Updater
 								System.IO.File.Delete(filename);
 							} catch (Exception ex) {
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+								success = false;
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
 							}
 						} else {
@@ -691,10 +695,16 @@ namespace Updater
 			if (curLang.Length == 0)
 				curLang = "en_US";
 			doc = new System.Xml.XmlDocument();
-			doc.Load(resourceDir + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + curLang + ".xml");
-			node = doc.DocumentElement.SelectSingleNode("update");
-			if ((node != null)) {
-				updateProgressText = node.InnerText;
+			// A language file not there yet (the update may bring it) leaves the tray text without its word.
+			try {
+				doc.Load(resourceDir + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + curLang + ".xml");
+				node = doc.DocumentElement.SelectSingleNode("update");
+				if ((node != null)) {
+					updateProgressText = node.InnerText;
+				}
+			} catch (Exception ex) {
+				global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+				global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
 			}
 			return updateProgressText;
 		}
@@ -726,7 +736,7 @@ namespace Updater
 
 		private void timer2_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
 		{
-			this.NotifyIcon1.Text = this.updateProgressText + global::Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA Vibe", true).GetValue("dlprogress").ToString();
+			this.NotifyIcon1.Text = this.updateProgressText + VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("dlprogress");
 		}
 	}
 

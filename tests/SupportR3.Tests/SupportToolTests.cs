@@ -162,6 +162,28 @@ namespace SupportR3.Tests
         }
 
         [Fact]
+        public void CancelWhileTheInfFilesAreCopiedLeavesNoSupportFile()
+        {
+            Fresh(@"keyring\k1.ck", "ck1", @"keyring\k1.pk", "pk1", @"info\a.inf", "[book]\nA", @"info\b.inf", "[book]\nB");
+
+            List<string> boxes = Run(() =>
+            {
+                SupportMainForm form = new SupportMainForm();
+                // Cancel is clicked as soon as the copy lets the window's messages run: the timer is
+                // due by then, as nothing runs them before.
+                System.Windows.Forms.Timer click = new System.Windows.Forms.Timer { Interval = 1 };
+                click.Tick += (s, e) => { click.Stop(); Call(form, "buttonCancel_Click", null, EventArgs.Empty); };
+                click.Start();
+                Thread.Sleep(50);
+                Call(form, "buttonOk_Click", null, EventArgs.Empty);
+            });
+
+            Assert.Empty(boxes);
+            Assert.False(File.Exists(Books + @"\temp\support.tmp"));
+            Assert.False(File.Exists(Books + @"\temp\support.spo"));
+        }
+
+        [Fact]
         public void RestoresTheKeysFromNewInfoSpoGivenAsArgument()
         {
             Fresh(@"keyring\k1.ck", "old", @"keyring\k1.pk", "old");
@@ -249,6 +271,13 @@ namespace SupportR3.Tests
 
             Assert.Equal(new[] { Mes("sys-029"), Mes("sys-022") }, boxes);
             Assert.False(File.Exists(Books + @"\temp\support.spo"));
+        }
+
+        // The tests run as root, whom Mono counts in the built-in Administrators role.
+        [Fact]
+        public void TheAdministratorIsSeenAsSuch()
+        {
+            Assert.True(new Role().IsAdmin());
         }
     }
 }

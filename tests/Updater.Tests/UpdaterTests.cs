@@ -133,6 +133,16 @@ namespace Updater.Tests
         }
 
         [Fact]
+        public void UpdatesWithoutALanguageFile()
+        {
+            File.Delete(Path.Combine(folder, "lang", "en_US.xml"));
+            Set(Vibe, "Player_AP", "1.0", "dlstat", "");
+            Run();
+            Assert.Equal(new string('p', 3000), File.ReadAllText(Path.Combine(folder, "ASUSVIBE.swf")));
+            Assert.Equal("2", Get(Vibe, "dlstat"));
+        }
+
+        [Fact]
         public void NewerVersionStartsTheDownloadedSetup()
         {
             Set(Vibe, "Version", "1.9");

@@ -35,15 +35,15 @@ namespace Reader3
 		{
 			System.OperatingSystem osInfo = System.Environment.OSVersion;
 			System.Version verinfo = osInfo.Version;
-			// Versions 6 and above return true; among 5.x only minor 1 does, so 5.0 and every
-			// other 5.x minor return false.
+			// Versions 6 and above return true; among 5.x every minor from 1 (XP) on does, 5.2
+			// (XP x64, Server 2003) too, so only 5.0 returns false.
 			if (verinfo.Major >= 6)
 				return true;
 			if (verinfo.Major != 5)
 				return false;
 			if (verinfo.Minor == 0)
 				return false;
-			if (verinfo.Minor == 1)
+			if (verinfo.Minor >= 1)
 				return true;
 			return false;
 		}
@@ -60,8 +60,8 @@ namespace Reader3
 			System.Security.Principal.WindowsIdentity identity = System.Security.Principal.WindowsIdentity.GetCurrent();
 			
 			System.Security.Principal.WindowsPrincipal principal  = new System.Security.Principal.WindowsPrincipal(identity);
-			string sss = "BUILTIN\\Administrators";
-			if (!principal.IsInRole(sss))
+			// The built-in role, not its English name, which other languages of Windows spell otherwise.
+			if (!principal.IsInRole(System.Security.Principal.WindowsBuiltInRole.Administrator))
 			{
 				return false;
 			}

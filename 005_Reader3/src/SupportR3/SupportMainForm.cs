@@ -100,8 +100,8 @@ namespace SupportR3
 			// マイブックスパスをレジストリから取得
 			myBooksPath = GetMyBooksPath();
 			// A value holding two separator characters in a row, as in "...\\My Books", becomes
-			// "...\My Books".
-			myBooksPath = myBooksPath.Replace("\\\\","\\");	// \\→\置き換え
+			// "...\My Books"; the two that start a network path (\\server\share) stay.
+			myBooksPath = (myBooksPath.StartsWith("\\\\") ? "\\" : "") + myBooksPath.Replace("\\\\","\\");	// \\→\置き換え
 
 			// メッセージ初期化
 			mesServer = MessageService.Initialize(this.GetLangID());
@@ -618,6 +618,7 @@ namespace SupportR3
 			if (this.streamOpened == true)
 			{
 				fs.Close();
+				this.streamOpened = false;
 				this.RemoveTempFile();
 			}
 
@@ -755,7 +756,7 @@ namespace SupportR3
 				this.fs.WriteByte(0xff);
 
 				// ckファイル書き込み
-				FileStream tempfs;
+				FileStream tempfs = null;
 				try
 				{
 					tempfs = new FileStream(fi.FullName, FileMode.Open, FileAccess.Read);
@@ -773,6 +774,10 @@ namespace SupportR3
 				}
 				catch (Exception ex)
 				{
+					if (tempfs != null)
+					{
+						tempfs.Close();
+					}
 					this.fs.Close();
 					// CannotOpenEr5 is shared with .inf failures. The file name is put in front of
 					// the message.
@@ -802,6 +807,10 @@ namespace SupportR3
 				}
 				catch (Exception ex)
 				{
+					if (tempfs != null)
+					{
+						tempfs.Close();
+					}
 					this.fs.Close();
 					this.ShowMesBox(ErrorCode.CannotOpenEr7, fName);
 					this.AppExit();
@@ -854,6 +863,11 @@ namespace SupportR3
 					this.progressBar.Value++;
 					// Lets the window repaint during long copies; only the .inf loop does this.
 					Application.DoEvents();
+					// Cancel, clicked meanwhile, has closed the stream and ended the tool.
+					if (this.streamOpened == false)
+					{
+						return;
+					}
 
 					string fName = Path.GetFileName(fi.FullName);
 					for (int i = 0; i < fName.Length; i++)
@@ -862,7 +876,7 @@ namespace SupportR3
 					}
 					this.fs.WriteByte(0xff);
 
-					FileStream tempfs;
+					FileStream tempfs = null;
 					try
 					{
 						tempfs = new FileStream(fi.FullName, FileMode.Open, FileAccess.Read);
@@ -880,6 +894,10 @@ namespace SupportR3
 					}
 					catch (Exception ex)
 					{
+						if (tempfs != null)
+						{
+							tempfs.Close();
+						}
 						this.fs.Close();
 						this.ShowMesBox(ErrorCode.CannotOpenEr5, fName);
 						this.AppExit();
@@ -905,6 +923,11 @@ namespace SupportR3
 			{
 				this.ShowMesBox(ErrorCode.InvalidInstall, null);
 				this.AppExit();
+				return;
+			}
+			// MakeTempToSpo reports a failed encoding itself and its AppExit removes support.tmp.
+			if (File.Exists(this.supportTempPath) == false)
+			{
 				return;
 			}
 
@@ -973,8 +996,9 @@ namespace SupportR3
 			// temp\NewInfo.spoファイル検索、なければコピー
 			string newInfoPath = this.myBooksPath + "\\temp\\NewInfo.spo";
 
-			// Doubled backslashes are collapsed before the path comparison.
-			this.textBoxSpoPath.Text = this.textBoxSpoPath.Text.Replace("\\\\", "\\");	// \\→\置き換え
+			// Doubled backslashes are collapsed before the path comparison, but for the two that
+			// start a network path.
+			this.textBoxSpoPath.Text = (this.textBoxSpoPath.Text.StartsWith("\\\\") ? "\\" : "") + this.textBoxSpoPath.Text.Replace("\\\\", "\\");	// \\→\置き換え
 
 			// The chosen file is copied over temp\NewInfo.spo, because DoDecode only reads that
 			// fixed name. The copy is skipped when the path already is that file, compared without
