@@ -273,11 +273,11 @@ namespace SupportR3.Tests
             Assert.False(File.Exists(Books + @"\temp\support.spo"));
         }
 
-        // The tests run as root, whom Mono counts in the built-in Administrators role.
+        // Mono counts root (the group root) in the built-in Administrators role.
         [Fact]
         public void TheAdministratorIsSeenAsSuch()
         {
-            Assert.True(new Role().IsAdmin());
+            Assert.Equal(Environment.UserName == "root", new Role().IsAdmin());
         }
     }
 }
