@@ -1,4 +1,4 @@
-// Stand-in for the storage service that 004_GarnoVik (and through it 006_DraveLor) talks to:
+// Stand-in for the storage service that GarnoVik (and through it DraveLor) talks to:
 // the service portal, the service gateway, the info relay and the file relay,
 // plus the CAS login that TalriLor.CasServer uses and the region call of TalriLor.RssService.
 // One process on 127.0.0.1 answers them all and keeps users, folders and files in memory.

@@ -1,4 +1,4 @@
-// Stand-in for the update service that the tray updater (003_Updater) asks: not the real server.
+// Stand-in for the update service that the tray updater asks: not the real server.
 // Usage: mono UpdateServer.exe <port> <releases folder>; listens on http://127.0.0.1:<port>/.
 // The folder holds <kind>/<version>/<file> for the kinds winsetup, winplay, winsetup_lite and
 // winplay_lite, and lang/<version>/<locale>.xml for the language packs.

@@ -1,5 +1,5 @@
 /* Stand-in for Windows' user32.dll (no such library off Windows), with the entry points that
- * Win32API (001_Reader3) declares. The desktop and the work area are the X display's real size
+ * Win32API (Reader3) declares. The desktop and the work area are the X display's real size
  * (the work area is the window manager's _NET_WORKAREA where one sets it, else the whole
  * screen). The drag and border settings are kept here. Window styles are kept per window and
  * change nothing on screen, and there is no taskbar or other window to find, move or show:
