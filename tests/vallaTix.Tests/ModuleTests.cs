@@ -18,11 +18,11 @@ namespace vallaTix.Tests
             File.WriteAllBytes(path, new byte[] { 0xA5, 0x3C });
             DalriRo.bit_file bf = new DalriRo.bit_file { file = fopen(path, "rb"), mask = 128 };
 
-            Assert.Equal(0xAu, Module.m(null, &bf, 4));
-            Assert.Equal(0, Module.l(null, &bf));
-            Assert.Equal(1, Module.l(null, &bf));
-            Assert.Equal(0x13u, Module.m(null, &bf, 6));   // 01 of 0xA5, then 0011 of 0x3C
-            Assert.Equal(0xCu, Module.m(null, &bf, 4));
+            Assert.Equal(0xAu, Module.InputBits(null, &bf, 4));
+            Assert.Equal(0, Module.InputBit(null, &bf));
+            Assert.Equal(1, Module.InputBit(null, &bf));
+            Assert.Equal(0x13u, Module.InputBits(null, &bf, 6));   // 01 of 0xA5, then 0011 of 0x3C
+            Assert.Equal(0xCu, Module.InputBits(null, &bf, 4));
 
             fclose(bf.file);
             File.Delete(path);
@@ -37,15 +37,15 @@ namespace vallaTix.Tests
         {
             _FILETIME a = new _FILETIME { dwHighDateTime = high1, dwLowDateTime = low1 };
             _FILETIME b = new _FILETIME { dwHighDateTime = high2, dwLowDateTime = low2 };
-            Assert.Equal(firstNotLater, Module.v(&a, &b));
+            Assert.Equal(firstNotLater, Module.FileTimeNotLater(&a, &b));
         }
 
         [Fact]
         public void MemoryFromTheCRuntimeIsFreedAndNullIsSkipped()
         {
             void* mem = Marshal.AllocHGlobal(16).ToPointer();
-            Module.t(mem);
-            Module.t(null);
+            Module.DeleteIfAllocated(mem);
+            Module.DeleteIfAllocated(null);
         }
     }
 }

@@ -7,53 +7,53 @@ internal class Module
 {
     // C++ delete of memory from the C runtime is the runtime's free.
     [DllImport("msvcrt.dll", EntryPoint = "free"), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void delete(void* p0);
+    public static extern unsafe void delete(void* pointer);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe uint fwrite(void* p0, uint p1, uint p2, _iobuf* p3);
+    public static extern unsafe uint fwrite(void* buffer, uint size, uint count, _iobuf* stream);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe _iobuf* fopen(sbyte* p0, sbyte* p1);
+    public static extern unsafe _iobuf* fopen(sbyte* filename, sbyte* mode);
     [DllImport("msvcrt.dll"), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int getc(_iobuf* p0);
+    public static extern unsafe int getc(_iobuf* stream);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int fclose(_iobuf* p0);
+    public static extern unsafe int fclose(_iobuf* stream);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void free(void* p0);
+    public static extern unsafe void free(void* memory);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe uint fread(void* p0, uint p1, uint p2, _iobuf* p3);
+    public static extern unsafe uint fread(void* buffer, uint size, uint count, _iobuf* stream);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void* malloc(uint p0);
+    public static extern unsafe void* malloc(uint size);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe sbyte* gets(sbyte* p0);
+    public static extern unsafe sbyte* gets(sbyte* buffer);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void* calloc(uint p0, uint p1);
+    public static extern unsafe void* calloc(uint count, uint size);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern double ceil(double p0);
+    public static extern double ceil(double value);
     [DllImport("msvcrt.dll"), SuppressUnmanagedCodeSecurity]
-    public static extern void exit(int p0);
+    public static extern void exit(int status);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void* @new(uint p0);
+    public static extern unsafe void* @new(uint size);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int CloseHandle(void* p0);
+    public static extern unsafe int CloseHandle(void* handle);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int ReadFile(void* p0, void* p1, uint p2, uint* p3, _OVERLAPPED* p4);
+    public static extern unsafe int ReadFile(void* file, void* buffer, uint bytesToRead, uint* bytesRead, _OVERLAPPED* overlapped);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe uint GetFileSize(void* p0, uint* p1);
+    public static extern unsafe uint GetFileSize(void* file, uint* fileSizeHigh);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void* CreateFileA(sbyte* p0, uint p1, uint p2, _SECURITY_ATTRIBUTES* p3, uint p4, uint p5, void* p6);
+    public static extern unsafe void* CreateFileA(sbyte* fileName, uint desiredAccess, uint shareMode, _SECURITY_ATTRIBUTES* securityAttributes, uint creationDisposition, uint flagsAndAttributes, void* templateFile);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int CopyFileA(sbyte* p0, sbyte* p1, int p2);
+    public static extern unsafe int CopyFileA(sbyte* existingFileName, sbyte* newFileName, int failIfExists);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int FindClose(void* p0);
+    public static extern unsafe int FindClose(void* findFile);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void* FindFirstFileA(sbyte* p0, _WIN32_FIND_DATAA* p1);
+    public static extern unsafe void* FindFirstFileA(sbyte* fileName, _WIN32_FIND_DATAA* findData);
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int WriteFile(void* p0, void* p1, uint p2, uint* p3, _OVERLAPPED* p4);
+    public static extern unsafe int WriteFile(void* file, void* buffer, uint bytesToWrite, uint* bytesWritten, _OVERLAPPED* overlapped);
 
     /// <summary>
     /// Returns the next single bit of the stream as 0 or 1, reading a new byte only when the
     /// previous one is used up.
     /// </summary>
-    public static unsafe int l(DalriRo* p, DalriRo.bit_file* bit_file)
+    public static unsafe int InputBit(DalriRo* self, DalriRo.bit_file* bit_file)
     {
         // The stream pointer is bit_file's first field; the mask byte and the rack int follow it,
         // at offsets that depend on the pointer size.
@@ -87,7 +87,7 @@ internal class Module
     /// Reads bit_count bits and packs them into the result, with the first bit read in the highest
     /// position. The stream is left mid-byte for the next call.
     /// </summary>
-    public static unsafe uint m(DalriRo* p, DalriRo.bit_file* bit_file, int bit_count)
+    public static unsafe uint InputBits(DalriRo* self, DalriRo.bit_file* bit_file, int bit_count)
     {
         byte* mask = &bit_file->mask;
         int* rack = &bit_file->rack;
@@ -123,12 +123,12 @@ internal class Module
         return result;
     }
 
-    public static unsafe void ReleaseColRed(ColRed* p)
+    public static unsafe void ReleaseColRed(ColRed* colRed)
     {
-        delete(p);
+        delete(colRed);
     }
 
-    public static unsafe void t(void* mem)
+    public static unsafe void DeleteIfAllocated(void* mem)
     {
         // A null pointer is skipped, so the same pointer can be passed in whether or not it was
         // allocated.
@@ -139,17 +139,17 @@ internal class Module
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    public static unsafe bool v(_FILETIME* ft1, _FILETIME* ft2)
+    public static unsafe bool FileTimeNotLater(_FILETIME* ft1, _FILETIME* ft2)
     {
-        // The high 32-bit half is at offset 4 and the low half at offset 0. The halves are
-        // compared unsigned so that large values order correctly.
-        uint high1 = (uint)(*(int*)((byte*)ft1 + 4));
-        uint high2 = (uint)(*(int*)((byte*)ft2 + 4));
+        // The high 32-bit halves decide first, then the low halves. The halves are compared
+        // unsigned so that large values order correctly.
+        uint high1 = ft1->dwHighDateTime;
+        uint high2 = ft2->dwHighDateTime;
         if (high1 < high2)
         {
             return true;
         }
-        if ((high1 == high2) && (uint)(*(int*)ft1) <= (uint)(*(int*)ft2))
+        if ((high1 == high2) && ft1->dwLowDateTime <= ft2->dwLowDateTime)
         {
             return true;
         }
@@ -157,12 +157,12 @@ internal class Module
     }
 
     [SpecialName]
-    public static unsafe utl* y(utl* p)
+    public static unsafe utl* ConstructUtl(utl* self)
     {
-        return p;
+        return self;
     }
 
-    public static unsafe void z(utl* p)
+    public static unsafe void DestroyUtl(utl* self)
     {
     }
 }
