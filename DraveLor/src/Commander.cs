@@ -7,7 +7,7 @@ using VelteTro.Entity;
 using VelteTro.Handler;
 namespace DraveLor
 {
-	class X_Commander
+	class Commander
 	{
 		static private string programPath = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\BrivetixStorageCommandlineTool";
 		static private string trunkPath = programPath + "\\Trunk";
@@ -235,24 +235,24 @@ namespace DraveLor
 			return relay;
 		}
 		static string selfActivate(MachineInfo mi) {
-			GarnoVik.ServicePortal carrier = new GarnoVik.ServicePortal(servicePortalURL, "", "");
-			carrier.selfActivate(mi);
-			if (carrier.status == "0") {
-				return carrier.serviceGatewayURL;
+			GarnoVik.ServicePortal portal = new GarnoVik.ServicePortal(servicePortalURL, "", "");
+			portal.selfActivate(mi);
+			if (portal.status == "0") {
+				return portal.serviceGatewayURL;
 			}
-			log.Warn("selfActivate Fail:" + carrier.errMsg);
+			log.Warn("selfActivate Fail:" + portal.errMsg);
 			return null;
 		}
 		static string requestServiceGateway(string uid, string pwd) {
-			GarnoVik.ServicePortal carrier = null;
+			GarnoVik.ServicePortal portal = null;
 			try {
-				carrier = new GarnoVik.ServicePortal(servicePortalURL, uid, pwd);
+				portal = new GarnoVik.ServicePortal(servicePortalURL, uid, pwd);
 			} catch {}
-			carrier.requestServiceGateway();
-			if (carrier.status == "0") {
-				return carrier.serviceGatewayURL;
+			portal.requestServiceGateway();
+			if (portal.status == "0") {
+				return portal.serviceGatewayURL;
 			}
-			log.Warn("RequestServiceGateway Fail:" + carrier.errMsg);
+			log.Warn("RequestServiceGateway Fail:" + portal.errMsg);
 			return null;
 		}
 	}
