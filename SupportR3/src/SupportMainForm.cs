@@ -42,19 +42,19 @@ namespace SupportR3
 		private System.Windows.Forms.ProgressBar progressBar;
 		MessageService	mesServer = null;
 
-		private System.Windows.Forms.Label label1;
-		private System.Windows.Forms.PictureBox pictureBox1;
-		private System.Windows.Forms.Label label2;
+		private System.Windows.Forms.Label labelMenu;
+		private System.Windows.Forms.PictureBox pictureBoxIcon;
+		private System.Windows.Forms.Label labelTitle;
 		private System.Windows.Forms.Button buttonNext1;
 		private System.Windows.Forms.Button buttonCancel1;
-		private System.Windows.Forms.Label label3;
+		private System.Windows.Forms.Label labelSupport;
 		private System.Windows.Forms.Button buttonPrev2;
 		private System.Windows.Forms.RadioButton radioButtonSupport;
 		private System.Windows.Forms.RadioButton radioButtonSetNew;
 		private System.Windows.Forms.Panel panelMenu;
 		private System.Windows.Forms.Panel panelSupport;
 		private System.Windows.Forms.Panel panelSetNew;
-		private System.Windows.Forms.Label label4;
+		private System.Windows.Forms.Label labelSetNew;
 		private System.Windows.Forms.Button buttonPrev3;
 		private System.Windows.Forms.ProgressBar progressBarSetNew;
 		private System.Windows.Forms.Button buttonUpdate;
@@ -137,9 +137,9 @@ namespace SupportR3
 			this.Font = new Font(mesServer.FontFace, 9, GraphicsUnit.Point);
 
 			// main
-			this.label2.Text = Mes("sys-001");
-			this.label2.Font = new Font(mesServer.FontFace, 11, GraphicsUnit.Point);
-			this.label1.Text = Mes("sys-002");
+			this.labelTitle.Text = Mes("sys-001");
+			this.labelTitle.Font = new Font(mesServer.FontFace, 11, GraphicsUnit.Point);
+			this.labelMenu.Text = Mes("sys-002");
 			this.radioButtonSupport.Text = Mes("sys-003");
 			this.radioButtonSetNew.Text = Mes("sys-004");
 
@@ -148,13 +148,13 @@ namespace SupportR3
 			this.buttonCancel1.Text = Mes("sys-006");
 
 			// support
-			this.label3.Text = Mes("sys-007");
+			this.labelSupport.Text = Mes("sys-007");
 			this.buttonPrev2.Text = Mes("sys-008");
 			this.buttonOk.Text = Mes("sys-009");
 			this.buttonCancel.Text = Mes("sys-006");
 
 			// setnew
-			this.label4.Text = Mes("sys-010");
+			this.labelSetNew.Text = Mes("sys-010");
 			this.buttonPrev3.Text = Mes("sys-008");
 			this.buttonUpdate.Text = Mes("sys-011");
 			this.buttonCancelNewSet.Text = Mes("sys-006");
@@ -225,18 +225,18 @@ namespace SupportR3
 			this.buttonNext1 = new System.Windows.Forms.Button();
 			this.radioButtonSetNew = new System.Windows.Forms.RadioButton();
 			this.radioButtonSupport = new System.Windows.Forms.RadioButton();
-			this.label1 = new System.Windows.Forms.Label();
+			this.labelMenu = new System.Windows.Forms.Label();
 			this.panelHead = new System.Windows.Forms.Panel();
 			this.labelVersion = new System.Windows.Forms.Label();
-			this.label2 = new System.Windows.Forms.Label();
-			this.pictureBox1 = new System.Windows.Forms.PictureBox();
+			this.labelTitle = new System.Windows.Forms.Label();
+			this.pictureBoxIcon = new System.Windows.Forms.PictureBox();
 			this.panelSupport = new System.Windows.Forms.Panel();
 			this.buttonPrev2 = new System.Windows.Forms.Button();
-			this.label3 = new System.Windows.Forms.Label();
+			this.labelSupport = new System.Windows.Forms.Label();
 			this.panelSetNew = new System.Windows.Forms.Panel();
 			this.buttonRefer = new System.Windows.Forms.Button();
 			this.textBoxSpoPath = new System.Windows.Forms.TextBox();
-			this.label4 = new System.Windows.Forms.Label();
+			this.labelSetNew = new System.Windows.Forms.Label();
 			this.buttonCancelNewSet = new System.Windows.Forms.Button();
 			this.buttonUpdate = new System.Windows.Forms.Button();
 			this.buttonPrev3 = new System.Windows.Forms.Button();
@@ -289,7 +289,7 @@ namespace SupportR3
 			this.panelMenu.Controls.Add(this.buttonNext1);
 			this.panelMenu.Controls.Add(this.radioButtonSetNew);
 			this.panelMenu.Controls.Add(this.radioButtonSupport);
-			this.panelMenu.Controls.Add(this.label1);
+			this.panelMenu.Controls.Add(this.labelMenu);
 			this.panelMenu.Location = new System.Drawing.Point(0, 48);
 			this.panelMenu.Name = "panelMenu";
 			this.panelMenu.Size = new System.Drawing.Size(352, 312);
@@ -351,24 +351,24 @@ namespace SupportR3
 			this.radioButtonSupport.DragOver += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragOver);
 			this.radioButtonSupport.CheckedChanged += new System.EventHandler(this.radioButtonSupport_CheckedChanged);
 			// 
-			// label1
+			// labelMenu
 			// 
-			this.label1.AllowDrop = true;
-			this.label1.Location = new System.Drawing.Point(32, 8);
-			this.label1.Name = "label1";
-			this.label1.Size = new System.Drawing.Size(280, 23);
-			this.label1.TabIndex = 0;
-			this.label1.Text = "実行する処理を選択してください。";
-			this.label1.DragDrop += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragDrop);
-			this.label1.DragOver += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragOver);
+			this.labelMenu.AllowDrop = true;
+			this.labelMenu.Location = new System.Drawing.Point(32, 8);
+			this.labelMenu.Name = "labelMenu";
+			this.labelMenu.Size = new System.Drawing.Size(280, 23);
+			this.labelMenu.TabIndex = 0;
+			this.labelMenu.Text = "実行する処理を選択してください。";
+			this.labelMenu.DragDrop += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragDrop);
+			this.labelMenu.DragOver += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragOver);
 			// 
 			// panelHead
 			// 
 			this.panelHead.AllowDrop = true;
 			this.panelHead.BackColor = System.Drawing.Color.White;
 			this.panelHead.Controls.Add(this.labelVersion);
-			this.panelHead.Controls.Add(this.label2);
-			this.panelHead.Controls.Add(this.pictureBox1);
+			this.panelHead.Controls.Add(this.labelTitle);
+			this.panelHead.Controls.Add(this.pictureBoxIcon);
 			this.panelHead.Location = new System.Drawing.Point(0, 0);
 			this.panelHead.Name = "panelHead";
 			this.panelHead.Size = new System.Drawing.Size(352, 48);
@@ -384,32 +384,32 @@ namespace SupportR3
 			this.labelVersion.TabIndex = 2;
 			this.labelVersion.Text = "Version";
 			// 
-			// label2
+			// labelTitle
 			// 
-			this.label2.Font = new System.Drawing.Font("MS UI Gothic", 11F, ((System.Drawing.FontStyle)(System.Drawing.FontStyle.Regular)), System.Drawing.GraphicsUnit.Point, ((System.Byte)(128)));
-			this.label2.Location = new System.Drawing.Point(48, 16);
-			this.label2.Name = "label2";
-			this.label2.Size = new System.Drawing.Size(168, 24);
-			this.label2.TabIndex = 1;
-			this.label2.Text = "書籍データ サポートツール";
-			this.label2.DragDrop += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragDrop);
-			this.label2.DragOver += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragOver);
+			this.labelTitle.Font = new System.Drawing.Font("MS UI Gothic", 11F, ((System.Drawing.FontStyle)(System.Drawing.FontStyle.Regular)), System.Drawing.GraphicsUnit.Point, ((System.Byte)(128)));
+			this.labelTitle.Location = new System.Drawing.Point(48, 16);
+			this.labelTitle.Name = "labelTitle";
+			this.labelTitle.Size = new System.Drawing.Size(168, 24);
+			this.labelTitle.TabIndex = 1;
+			this.labelTitle.Text = "書籍データ サポートツール";
+			this.labelTitle.DragDrop += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragDrop);
+			this.labelTitle.DragOver += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragOver);
 			// 
-			// pictureBox1
+			// pictureBoxIcon
 			// 
-			this.pictureBox1.Image = ((System.Drawing.Image)(resources.GetObject("pictureBox1.Image")));
-			this.pictureBox1.Location = new System.Drawing.Point(8, 8);
-			this.pictureBox1.Name = "pictureBox1";
-			this.pictureBox1.Size = new System.Drawing.Size(32, 32);
-			this.pictureBox1.TabIndex = 0;
-			this.pictureBox1.TabStop = false;
-			this.pictureBox1.DragOver += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragOver);
+			this.pictureBoxIcon.Image = ((System.Drawing.Image)(resources.GetObject("pictureBoxIcon.Image")));
+			this.pictureBoxIcon.Location = new System.Drawing.Point(8, 8);
+			this.pictureBoxIcon.Name = "pictureBoxIcon";
+			this.pictureBoxIcon.Size = new System.Drawing.Size(32, 32);
+			this.pictureBoxIcon.TabIndex = 0;
+			this.pictureBoxIcon.TabStop = false;
+			this.pictureBoxIcon.DragOver += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragOver);
 			// 
 			// panelSupport
 			// 
 			this.panelSupport.AllowDrop = true;
 			this.panelSupport.Controls.Add(this.buttonPrev2);
-			this.panelSupport.Controls.Add(this.label3);
+			this.panelSupport.Controls.Add(this.labelSupport);
 			this.panelSupport.Controls.Add(this.progressBar);
 			this.panelSupport.Controls.Add(this.buttonOk);
 			this.panelSupport.Controls.Add(this.buttonCancel);
@@ -433,23 +433,23 @@ namespace SupportR3
 			this.buttonPrev2.DragDrop += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragDrop);
 			this.buttonPrev2.DragOver += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragOver);
 			// 
-			// label3
+			// labelSupport
 			// 
-			this.label3.AllowDrop = true;
-			this.label3.Location = new System.Drawing.Point(8, 8);
-			this.label3.Name = "label3";
-			this.label3.Size = new System.Drawing.Size(280, 24);
-			this.label3.TabIndex = 3;
-			this.label3.Text = "サポート情報ファイル（support.spo）を作成します。";
-			this.label3.DragDrop += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragDrop);
-			this.label3.DragOver += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragOver);
+			this.labelSupport.AllowDrop = true;
+			this.labelSupport.Location = new System.Drawing.Point(8, 8);
+			this.labelSupport.Name = "labelSupport";
+			this.labelSupport.Size = new System.Drawing.Size(280, 24);
+			this.labelSupport.TabIndex = 3;
+			this.labelSupport.Text = "サポート情報ファイル（support.spo）を作成します。";
+			this.labelSupport.DragDrop += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragDrop);
+			this.labelSupport.DragOver += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragOver);
 			// 
 			// panelSetNew
 			// 
 			this.panelSetNew.AllowDrop = true;
 			this.panelSetNew.Controls.Add(this.buttonRefer);
 			this.panelSetNew.Controls.Add(this.textBoxSpoPath);
-			this.panelSetNew.Controls.Add(this.label4);
+			this.panelSetNew.Controls.Add(this.labelSetNew);
 			this.panelSetNew.Controls.Add(this.buttonCancelNewSet);
 			this.panelSetNew.Controls.Add(this.buttonUpdate);
 			this.panelSetNew.Controls.Add(this.buttonPrev3);
@@ -486,16 +486,16 @@ namespace SupportR3
 			this.textBoxSpoPath.DragOver += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragOver);
 			this.textBoxSpoPath.DragDrop += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragDrop);
 			// 
-			// label4
+			// labelSetNew
 			// 
-			this.label4.AllowDrop = true;
-			this.label4.Location = new System.Drawing.Point(8, 8);
-			this.label4.Name = "label4";
-			this.label4.Size = new System.Drawing.Size(336, 16);
-			this.label4.TabIndex = 8;
-			this.label4.Text = "サポート情報ファイル（NewInfo.spo）から構成を更新します。";
-			this.label4.DragDrop += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragDrop);
-			this.label4.DragOver += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragOver);
+			this.labelSetNew.AllowDrop = true;
+			this.labelSetNew.Location = new System.Drawing.Point(8, 8);
+			this.labelSetNew.Name = "labelSetNew";
+			this.labelSetNew.Size = new System.Drawing.Size(336, 16);
+			this.labelSetNew.TabIndex = 8;
+			this.labelSetNew.Text = "サポート情報ファイル（NewInfo.spo）から構成を更新します。";
+			this.labelSetNew.DragDrop += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragDrop);
+			this.labelSetNew.DragOver += new System.Windows.Forms.DragEventHandler(this.SupportMainForm_DragOver);
 			// 
 			// buttonCancelNewSet
 			// 
