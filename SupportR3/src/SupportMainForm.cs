@@ -109,7 +109,7 @@ namespace SupportR3
 			this.supportTempPath = this.myBooksPath + @"\temp\support.tmp";
 			this.openFileDialogSPO.InitialDirectory = myBooksPath + @"\temp";
 			
-			this.labelVersion.Text = "version " + Application.ProductVersion.ToString();			// バージョン表示
+			this.labelVersion.Text = "version " + Application.ProductVersion;			// バージョン表示
 
 			// Needs mesServer, so it comes after MessageService.Initialize.
 			SetLanguage();	//言語設定
@@ -788,11 +788,10 @@ namespace SupportR3
 				this.fs.WriteByte(0xff);
 
 				// pkファイル書き込み
-				string fullPathpk2 = Path.ChangeExtension(fi.FullName, ".pk");
-				fName = Path.GetFileName(fullPathpk2);
+				fName = Path.GetFileName(fullPathpk);
 				try
 				{
-					tempfs = new FileStream(fullPathpk2, FileMode.Open, FileAccess.Read);
+					tempfs = new FileStream(fullPathpk, FileMode.Open, FileAccess.Read);
 					if (tempfs == null)
 					{
 						throw new Exception();
@@ -1158,8 +1157,7 @@ namespace SupportR3
 		// マイブックスパス取得
 		private string GetMyBooksPath()
 		{
-			string path = GetMovedMyBooks(GetLoginUserRootPath());
-			return path;
+			return GetMovedMyBooks(GetLoginUserRootPath());
 		}
 
 		// MyBooksフォルダを取得します（移動フォルダのチェックを行います）
@@ -1181,8 +1179,7 @@ namespace SupportR3
 		public static string GetMyBooksPathFromRegistry()
 		{
 			string path = null;
-			RegistryKey curu = Registry.CurrentUser;
-			RegistryKey sreg = curu.OpenSubKey(@"Software\JALLELIX\jallelix.BookReader3J\Settings", true);
+			RegistryKey sreg = Registry.CurrentUser.OpenSubKey(@"Software\JALLELIX\jallelix.BookReader3J\Settings", true);
 			if (sreg == null)
 			{
 				return "";
@@ -1511,20 +1508,15 @@ namespace SupportR3
 			}
 			// ASCII decoding matches the one-byte-per-char writing of names.
 			System.Text.Encoding enc = System.Text.Encoding.GetEncoding("ASCII");
-			string ret = enc.GetString(this.byteBuffer, start, length);
-
-			return ret;
+			return enc.GetString(this.byteBuffer, start, length);
 		}
 
 		// ディレクトリ内データ長
 		private int GetDataNextLength()
 		{
 			int start = this.dataPtr;
-			int length;
 			while(this.byteBuffer[this.dataPtr++] != 0xff);
-			length = this.dataPtr - start - 1;
-
-			return length;
+			return this.dataPtr - start - 1;
 		}  
 
 		// D&Dが何か確認
@@ -1605,8 +1597,7 @@ namespace SupportR3
 		// マイブックス移動中か？
 		private bool GetMyBooksMoving()
 		{
-			RegistryKey curu = Registry.CurrentUser;
-			RegistryKey sreg = curu.OpenSubKey(@"Software\JALLELIX\jallelix.BookReader3J\Settings", true);
+			RegistryKey sreg = Registry.CurrentUser.OpenSubKey(@"Software\JALLELIX\jallelix.BookReader3J\Settings", true);
 			if (sreg == null)
 			{
 				return false;
