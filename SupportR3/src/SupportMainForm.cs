@@ -954,12 +954,12 @@ namespace SupportR3
 				// folder first. support.spo is written beside support.tmp.
 				Directory.SetCurrentDirectory(tempPath);
 
-				COMPCORECOMLib.CompCoreClass CompCoreClass = new COMPCORECOMLib.CompCoreClass();
-				if (CompCoreClass == null)
+				COMPCORECOMLib.CompCoreClass compCore = new COMPCORECOMLib.CompCoreClass();
+				if (compCore == null)
 				{
 					throw new Exception(); // create error
 				}
-				if ((CompCoreClass.DoEncode("support.spo", ".\\", "support.tmp"
+				if ((compCore.DoEncode("support.spo", ".\\", "support.tmp"
 					, 0, COMPCORECOMLib.CmpKind.COMP_KIND_COPY_CHAL_OK)) != COMPCORECOMLib.CmpError.COMP_ERROR_NONE)
 				{
 					throw new Exception("Error DoEncode");
@@ -1026,13 +1026,13 @@ namespace SupportR3
 				// output support.tmp is supportTempPath, which buttonUpdate checks next.
 				Directory.SetCurrentDirectory(this.myBooksPath + "\\temp");
 
-				COMPCORECOMLib.CompCoreClass CompCoreClass = new COMPCORECOMLib.CompCoreClass();
-				if (CompCoreClass == null)
+				COMPCORECOMLib.CompCoreClass compCore = new COMPCORECOMLib.CompCoreClass();
+				if (compCore == null)
 				{
 					throw new Exception(); // create error
 				}
 
-				if ((CompCoreClass.DoDecode("NewInfo.spo", ".\\", "support.tmp"
+				if ((compCore.DoDecode("NewInfo.spo", ".\\", "support.tmp"
 					, 0)) != COMPCORECOMLib.CmpError.COMP_ERROR_NONE)
 				{
 					throw new Exception("Error DoDecode");
