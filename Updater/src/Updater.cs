@@ -127,14 +127,14 @@ namespace Updater
 		[global::System.STAThread()]
 		public static void Main(System.String[] args)
 		{
-			if (global::Microsoft.VisualBasic.Information.UBound(global::System.Diagnostics.Process.GetProcessesByName(global::System.Diagnostics.Process.GetCurrentProcess().ProcessName.ToString()), 1) > 0) {
+			if (global::Microsoft.VisualBasic.Information.UBound(global::System.Diagnostics.Process.GetProcessesByName(global::System.Diagnostics.Process.GetCurrentProcess().ProcessName), 1) > 0) {
 				global::System.Windows.Forms.Application.Exit();
 				return;
 			}
 			try {
-				if (global::Microsoft.VisualBasic.CompilerServices.Operators.CompareString(args[0], "asusvibelite", false) == 0) {
+				if (args[0] == "asusvibelite") {
 					Vibelite = true;
-				} else if (global::Microsoft.VisualBasic.CompilerServices.Operators.CompareString(args[1], "asusvibelite", false) == 0) {
+				} else if (args[1] == "asusvibelite") {
 					Vibelite = true;
 				}
 			} catch (global::System.Exception ex) {
@@ -145,7 +145,7 @@ namespace Updater
 		}
 		private void Updater_Load(object sender, global::System.EventArgs e)
 		{
-			if (global::Microsoft.VisualBasic.Information.UBound(global::System.Diagnostics.Process.GetProcessesByName(global::System.Diagnostics.Process.GetCurrentProcess().ProcessName.ToString()), 1) > 0) {
+			if (global::Microsoft.VisualBasic.Information.UBound(global::System.Diagnostics.Process.GetProcessesByName(global::System.Diagnostics.Process.GetCurrentProcess().ProcessName), 1) > 0) {
 				global::System.Windows.Forms.Application.Exit();
 				return;
 			}
@@ -156,7 +156,7 @@ namespace Updater
 			if (!Vibelite)
                 this.updateEMagic(true);
 			this.timer1.Start();
-			this.timer1.Interval = Convert.ToDouble(1000);
+			this.timer1.Interval = 1000;
 		}
 
 		private bool updateVibeLite()
@@ -273,7 +273,7 @@ namespace Updater
 							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
 						}
 						string filename;
-						filename = this.tempfolder + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "ASUSVIBELITE.swf.tmp";
+						filename = this.tempfolder + System.IO.Path.DirectorySeparatorChar + "ASUSVIBELITE.swf.tmp";
 						try {
 							System.IO.File.Delete(filename);
 						} catch (Exception ex) {
@@ -289,7 +289,7 @@ namespace Updater
 							Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "4");
 							success = false;
 							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
-							return Convert.ToBoolean(success);
+							return success;
 						}
 						if (httpStatus == Obsaza.Utility.SimpleHttp.STATUS.OK)
 						{
@@ -313,13 +313,13 @@ namespace Updater
 					{
 						// AppData\Briveria\Briveria Vibe lang
 						try {
-							System.IO.Directory.CreateDirectory(this.tempfolder + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "lang");
+							System.IO.Directory.CreateDirectory(this.tempfolder + System.IO.Path.DirectorySeparatorChar + "lang");
 						} catch (Exception ex) {
 							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
 						}
 						string filename;
-						filename = this.tempfolder + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "lang\\" + locale + ".xml.tmp";
+						filename = this.tempfolder + System.IO.Path.DirectorySeparatorChar + "lang\\" + locale + ".xml.tmp";
 
 						try {
 							System.IO.File.Delete(filename);
@@ -349,7 +349,7 @@ namespace Updater
 								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "4");
 								success = false;
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
-								return Convert.ToBoolean(success);
+								return success;
 
 							}
 						}
@@ -373,7 +373,7 @@ namespace Updater
 								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "4");
 								success = false;
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
-								return Convert.ToBoolean(success);
+								return success;
 							}
 
 						}
@@ -574,7 +574,7 @@ namespace Updater
 							Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
 							success = false;
 							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
-							return Convert.ToBoolean(success);
+							return success;
 						}
 						if (httpStatus == Obsaza.Utility.SimpleHttp.STATUS.OK) {
 							try {
@@ -594,13 +594,13 @@ namespace Updater
 					if (!Obsaza.Utility.VersionChecker.isNew(current_lang, remote_lang)) {
 						// AppData\Briveria\Briveria Vibe lang
 						try {
-							System.IO.Directory.CreateDirectory(this.tempfolder + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "lang");
+							System.IO.Directory.CreateDirectory(this.tempfolder + System.IO.Path.DirectorySeparatorChar + "lang");
 						} catch (Exception ex) {
 							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
 						}
 						string filename;
-						filename = this.tempfolder + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "lang\\" + locale + ".xml.tmp";
+						filename = this.tempfolder + System.IO.Path.DirectorySeparatorChar + "lang\\" + locale + ".xml.tmp";
 						try {
 							System.IO.File.Delete(filename);
 						} catch (Exception ex) {
@@ -620,7 +620,7 @@ namespace Updater
 								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
 								success = false;
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
-								return Convert.ToBoolean(success);
+								return success;
 							}
 						} else {
 							try {
@@ -632,7 +632,7 @@ namespace Updater
 								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
 								success = false;
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
-								return Convert.ToBoolean(success);
+								return success;
 							}
 						}
 
@@ -689,7 +689,7 @@ namespace Updater
 			string curLang;
 			System.Xml.XmlDocument doc;
 			System.Xml.XmlNode node;
-			string resourceDir = Environment.GetEnvironmentVariable("AppData") + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "Briveria" + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "BRIVERIA Vibe" + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "lang";
+			string resourceDir = Environment.GetEnvironmentVariable("AppData") + System.IO.Path.DirectorySeparatorChar + "Briveria" + System.IO.Path.DirectorySeparatorChar + "BRIVERIA Vibe" + System.IO.Path.DirectorySeparatorChar + "lang";
 			// AppData\Briveria\Briveria Vibe lang
 			curLang = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("Language");
 			if (curLang.Length == 0)
@@ -697,7 +697,7 @@ namespace Updater
 			doc = new System.Xml.XmlDocument();
 			// A language file not there yet (the update may bring it) leaves the tray text without its word.
 			try {
-				doc.Load(resourceDir + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + curLang + ".xml");
+				doc.Load(resourceDir + System.IO.Path.DirectorySeparatorChar + curLang + ".xml");
 				node = doc.DocumentElement.SelectSingleNode("update");
 				if ((node != null)) {
 					updateProgressText = node.InnerText;
