@@ -165,11 +165,11 @@ namespace Updater
 			this.tempfolder += "\\" + "\\Briveria" + "\\" + "\\BRIVERIA Vibe";
 			Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "1");
 			Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlprogress", " ");
-			string translator;
-			translator = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("RssServiceU");
-			if (string.IsNullOrEmpty(translator)) {
-				translator = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("RssService");
-				if (string.IsNullOrEmpty(translator)) {
+			string serviceURL;
+			serviceURL = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("RssServiceU");
+			if (string.IsNullOrEmpty(serviceURL)) {
+				serviceURL = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("RssService");
+				if (string.IsNullOrEmpty(serviceURL)) {
 					Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "4");
 					return false;
 				}
@@ -186,11 +186,11 @@ namespace Updater
 				current_player = "0.0";
 			if (string.IsNullOrEmpty(current_lang))
 				current_lang = "0.0";
-			translator += "/dravelor/";
+			serviceURL += "/dravelor/";
 			string catalogURL = "";
 			string result = "";
 			bool doesNeedFlash = false;
-			catalogURL = translator + "versions/?v=" + current_version + "&p=" + current_player + "&l=" + current_lang +"&a=2";
+			catalogURL = serviceURL + "versions/?v=" + current_version + "&p=" + current_player + "&l=" + current_lang +"&a=2";
 			result = Obsaza.Utility.SimpleHttp.SimplyGet(catalogURL);
 			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
 			bool hasUpdate = false;
@@ -219,16 +219,14 @@ namespace Updater
 						global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 						global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
 					}
-					result = translator + "versions/winsetup_lite/" + remote_version + "/BRIVERIAVibeLiteSetup.exe";
 					Obsaza.Utility.SimpleHttp.STATUS HTTPStatus;
 					try {
-						HTTPStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(result, filename, 0, 0, false);
+						HTTPStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(serviceURL + "versions/winsetup_lite/" + remote_version + "/BRIVERIAVibeLiteSetup.exe", filename, 0, 0, false);
 					} catch (Exception ex) {
 						global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "4");
-						translator = false.ToString();
 						global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
-						return Convert.ToBoolean(translator);
+						return false;
 					}
 
 					if (HTTPStatus == Obsaza.Utility.SimpleHttp.STATUS.OK)
@@ -282,7 +280,7 @@ namespace Updater
 						}
 						Obsaza.Utility.SimpleHttp.STATUS httpStatus;
 						try {
-							httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(translator + "versions/winplay_lite/" + remote_player + "\\ASUSVIBELITE.swf", filename, 
+							httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(serviceURL + "versions/winplay_lite/" + remote_player + "\\ASUSVIBELITE.swf", filename, 
 								num1, 1, true);
 						} catch (Exception ex) {
 							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
@@ -332,7 +330,7 @@ namespace Updater
 						if (num1 == 2)
 						{
 							try {
-								string langURL = translator + "versions/lang/?locale=" + locale;
+								string langURL = serviceURL + "versions/lang/?locale=" + locale;
 								httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(langURL, filename, num1, 2, true);
 							} catch (Exception ex) {
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
@@ -355,7 +353,7 @@ namespace Updater
 						}
 						else {
 							try {
-								string langURL = translator + "versions/lang/?locale=" + locale;
+								string langURL = serviceURL + "versions/lang/?locale=" + locale;
 								httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(langURL, filename, 
 									num1, 1, true);
 							} catch (Exception ex) {
@@ -427,18 +425,16 @@ namespace Updater
 					global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 					global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
 				}
-				translator = success.ToString();
+				return success;
 			} catch (Exception ex) {
 				global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 				Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "4");
 
 				if (hasUpdate)
 					Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlprogress", "100 %");
-				translator = false.ToString();
 				global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+				return false;
 			}
-
-			return Convert.ToBoolean(translator);
 		}
 
 		private bool updateEMagic(bool isForSwf = false)
@@ -447,11 +443,11 @@ namespace Updater
 			this.tempfolder += "\\" + "\\Briveria" + "\\" + "\\BRIVERIA Vibe";
 			Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "1");
 			Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlprogress", " ");
-			string translator;
-			translator = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("RssServiceU");
-			if (string.IsNullOrEmpty(translator)) {
-				translator = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("RssService");
-				if (string.IsNullOrEmpty(translator)) {
+			string serviceURL;
+			serviceURL = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("RssServiceU");
+			if (string.IsNullOrEmpty(serviceURL)) {
+				serviceURL = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("RssService");
+				if (string.IsNullOrEmpty(serviceURL)) {
 					Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
 					return false;
 				}
@@ -468,11 +464,11 @@ namespace Updater
 				current_player = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("Player");
 			if (string.IsNullOrEmpty(current_lang))
 				current_lang = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("Lang");
-			translator += "/dravelor/";
+			serviceURL += "/dravelor/";
 			string catalogURL = "";
 			string result = "";
 			bool doesNeedFlash = false;
-			catalogURL = translator + "versions/?v=" + current_version + "&p=" + current_player + "&l=" + current_lang;
+			catalogURL = serviceURL + "versions/?v=" + current_version + "&p=" + current_player + "&l=" + current_lang;
 			result = Obsaza.Utility.SimpleHttp.SimplyGet(catalogURL);
 			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
 			bool hasUpdate = false;
@@ -503,14 +499,13 @@ namespace Updater
 					}
 					Obsaza.Utility.SimpleHttp.STATUS HTTPStatus;
 					try {
-						HTTPStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(translator + "versions/winsetup/" + remote_version + "/BRIVERIAVibeSetup.exe", filename, 
+						HTTPStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(serviceURL + "versions/winsetup/" + remote_version + "/BRIVERIAVibeSetup.exe", filename, 
 							1, 0, true);
 					} catch (Exception ex) {
 						global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
-						translator = false.ToString();
 						global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
-						return Convert.ToBoolean(translator);
+						return false;
 					}
 
 					if (HTTPStatus == Obsaza.Utility.SimpleHttp.STATUS.OK) {
@@ -567,7 +562,7 @@ namespace Updater
 						}
 						Obsaza.Utility.SimpleHttp.STATUS httpStatus;
 						try {
-							httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(translator + "versions/winplay/" + remote_player + "\\ASUSVIBE.swf", filename, 
+							httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(serviceURL + "versions/winplay/" + remote_player + "\\ASUSVIBE.swf", filename, 
 								num1, 1, true);
 						} catch (Exception ex) {
 							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
@@ -612,7 +607,7 @@ namespace Updater
 						if (num1 == 2)
 						{
 							try {
-								string langURL = translator + "versions/lang/?locale=" + locale;
+								string langURL = serviceURL + "versions/lang/?locale=" + locale;
 								httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(langURL, filename, 
 									num1, 2, true);
 							} catch (Exception ex) {
@@ -624,7 +619,7 @@ namespace Updater
 							}
 						} else {
 							try {
-								string langURL = translator + "versions/lang/?locale=" + locale;
+								string langURL = serviceURL + "versions/lang/?locale=" + locale;
 								httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(langURL, filename, 
 									num1, 1, true);
 							} catch (Exception ex) {
@@ -671,17 +666,15 @@ namespace Updater
 					global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
 				}
 
-				translator =  success.ToString();
+				return success;
 			} catch (Exception ex) {
 				global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 				Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
 				if (hasUpdate)
 					Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlprogress", "100 %");
-				translator = false.ToString();
 				global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+				return false;
 			}
-				
-			return Convert.ToBoolean(translator);
 		}
 
 		private string getNotifyText()
