@@ -249,13 +249,13 @@ namespace Updater
 					}
 				}
 				else {
-					int num1;
-					num1 = 0;
+					int fileCount;
+					fileCount = 0;
 					if (!Obsaza.Utility.VersionChecker.isNew(current_player, remote_player))
-						num1 += 1;
+						fileCount += 1;
 					if (!Obsaza.Utility.VersionChecker.isNew(current_lang, remote_lang))
-						num1 += 1;
-					if (num1 > 0)
+						fileCount += 1;
+					if (fileCount > 0)
 					{
 						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "1");
 						hasUpdate = true;
@@ -281,7 +281,7 @@ namespace Updater
 						Obsaza.Utility.SimpleHttp.STATUS httpStatus;
 						try {
 							httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(serviceURL + "versions/winplay_lite/" + remote_player + "\\ASUSVIBELITE.swf", filename, 
-								num1, 1, true);
+								fileCount, 1, true);
 						} catch (Exception ex) {
 							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 							Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "4");
@@ -327,11 +327,11 @@ namespace Updater
 						}
 
 						Obsaza.Utility.SimpleHttp.STATUS httpStatus;
-						if (num1 == 2)
+						if (fileCount == 2)
 						{
 							try {
 								string langURL = serviceURL + "versions/lang/?locale=" + locale;
-								httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(langURL, filename, num1, 2, true);
+								httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(langURL, filename, fileCount, 2, true);
 							} catch (Exception ex) {
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 								if (Obsaza.Utility.VersionChecker.isNew(current_lang, locale)) {
@@ -355,7 +355,7 @@ namespace Updater
 							try {
 								string langURL = serviceURL + "versions/lang/?locale=" + locale;
 								httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(langURL, filename, 
-									num1, 1, true);
+									fileCount, 1, true);
 							} catch (Exception ex) {
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 								if (Obsaza.Utility.VersionChecker.isNew(current_lang, locale)) {
@@ -525,13 +525,13 @@ namespace Updater
 						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
 					}
 				} else {
-					int num1;
-					num1 = 0;
+					int fileCount;
+					fileCount = 0;
 					if (!Obsaza.Utility.VersionChecker.isNew(current_player, remote_player))
-						num1 += 1;
+						fileCount += 1;
 					if (!Obsaza.Utility.VersionChecker.isNew(current_lang, remote_lang))
-						num1 += 1;
-					if (num1 > 0)
+						fileCount += 1;
+					if (fileCount > 0)
 					{
 						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "1");
 						hasUpdate = true;
@@ -563,7 +563,7 @@ namespace Updater
 						Obsaza.Utility.SimpleHttp.STATUS httpStatus;
 						try {
 							httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(serviceURL + "versions/winplay/" + remote_player + "\\ASUSVIBE.swf", filename, 
-								num1, 1, true);
+								fileCount, 1, true);
 						} catch (Exception ex) {
 							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 							Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
@@ -604,12 +604,12 @@ namespace Updater
 						}
 
 						Obsaza.Utility.SimpleHttp.STATUS httpStatus;
-						if (num1 == 2)
+						if (fileCount == 2)
 						{
 							try {
 								string langURL = serviceURL + "versions/lang/?locale=" + locale;
 								httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(langURL, filename, 
-									num1, 2, true);
+									fileCount, 2, true);
 							} catch (Exception ex) {
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
@@ -621,7 +621,7 @@ namespace Updater
 							try {
 								string langURL = serviceURL + "versions/lang/?locale=" + locale;
 								httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(langURL, filename, 
-									num1, 1, true);
+									fileCount, 1, true);
 							} catch (Exception ex) {
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
