@@ -10,7 +10,7 @@ namespace Updater
 			Load += Updater_Load;
 			tempfolder = "";
 			timer1 = new System.Timers.Timer();
-			timer2 = new System.Timers.Timer();
+			progressTimer = new System.Timers.Timer();
 			UpdateIsExe = false;
 			//This call is required by the designer.
 			InitializeComponent();
@@ -104,21 +104,21 @@ namespace Updater
 			}
 		}
 
-		private global::System.Timers.Timer _timer2;
+		private global::System.Timers.Timer _progressTimer;
 
-		private global::System.Timers.Timer timer2 {
+		private global::System.Timers.Timer progressTimer {
 			get {
-				return this._timer2;
+				return this._progressTimer;
 			}
 			[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 			set {
-				global::System.Timers.ElapsedEventHandler eventHandler = this.timer2_Elapsed;
-				if (this._timer2 != null) {
-					this._timer2.Elapsed -= eventHandler;
+				global::System.Timers.ElapsedEventHandler eventHandler = this.progressTimer_Elapsed;
+				if (this._progressTimer != null) {
+					this._progressTimer.Elapsed -= eventHandler;
 				}
-				this._timer2 = value;
-				if (this._timer2 != null) {
-					this._timer2.Elapsed += eventHandler;
+				this._progressTimer = value;
+				if (this._progressTimer != null) {
+					this._progressTimer.Elapsed += eventHandler;
 				}
 			}
 		}
@@ -709,14 +709,14 @@ namespace Updater
 			if (global::System.Diagnostics.Process.GetProcessesByName("VIBE Splash").Length > 0 | global::System.Diagnostics.Process.GetProcessesByName("VIBE MAIN").Length > 0) {
 			} else if (global::System.Diagnostics.Process.GetProcessesByName("VIBE Splash Lite").Length > 0 | global::System.Diagnostics.Process.GetProcessesByName("VIBE MAIN Lite").Length > 0) {
             } else {
-					this.timer2.Start();
+					this.progressTimer.Start();
 					this.NotifyIcon1.Visible = true;
 					if (Vibelite) {
 						this.updateVibeLite();
 					} else {
 						this.updateEMagic(false);
 					}
-					this.timer2.Stop();
+					this.progressTimer.Stop();
 					this.NotifyIcon1.Visible = false;
 					System.Windows.Forms.Application.Exit();
 				}
@@ -727,7 +727,7 @@ namespace Updater
 			this.timer1.Start();
 		}
 
-		private void timer2_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
+		private void progressTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
 		{
 			this.NotifyIcon1.Text = this.updateProgressText + VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("dlprogress");
 		}
