@@ -35,19 +35,19 @@ namespace Updater
 
 		//Required by the Windows Form Designer
 		private global::System.ComponentModel.IContainer components;
-		private global::System.Windows.Forms.NotifyIcon _NotifyIcon1;
-		internal virtual global::System.Windows.Forms.NotifyIcon NotifyIcon1
+		private global::System.Windows.Forms.NotifyIcon _ProgressIcon;
+		internal virtual global::System.Windows.Forms.NotifyIcon ProgressIcon
 		{
 			[global::System.Diagnostics.DebuggerNonUserCode()]
 			get
 			{
-				return this._NotifyIcon1;
+				return this._ProgressIcon;
 			}
 			[global::System.Diagnostics.DebuggerNonUserCode()]
 			[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 			set
 			{
-				this._NotifyIcon1 = value;
+				this._ProgressIcon = value;
 			}
 		}
 		//NOTE: The following procedure is required by the Windows Form Designer
@@ -58,13 +58,13 @@ namespace Updater
 		{
 			this.components = new global::System.ComponentModel.Container();
 			global::System.ComponentModel.ComponentResourceManager resources = new global::System.ComponentModel.ComponentResourceManager(typeof(Updater));
-			this.NotifyIcon1 = new global::System.Windows.Forms.NotifyIcon(this.components);
+			this.ProgressIcon = new global::System.Windows.Forms.NotifyIcon(this.components);
 			this.SuspendLayout();
 			//
-			//NotifyIcon1
+			//ProgressIcon
 			//
-			this.NotifyIcon1.Icon = (global::System.Drawing.Icon)resources.GetObject("NotifyIcon1.Icon");
-			this.NotifyIcon1.Text = "NotifyIcon1";
+			this.ProgressIcon.Icon = (global::System.Drawing.Icon)resources.GetObject("ProgressIcon.Icon");
+			this.ProgressIcon.Text = "NotifyIcon1";
 			//
 			//Updater
 			//
@@ -710,14 +710,14 @@ namespace Updater
 			} else if (global::System.Diagnostics.Process.GetProcessesByName("VIBE Splash Lite").Length > 0 | global::System.Diagnostics.Process.GetProcessesByName("VIBE MAIN Lite").Length > 0) {
             } else {
 					this.progressTimer.Start();
-					this.NotifyIcon1.Visible = true;
+					this.ProgressIcon.Visible = true;
 					if (Vibelite) {
 						this.updateVibeLite();
 					} else {
 						this.updateEMagic(false);
 					}
 					this.progressTimer.Stop();
-					this.NotifyIcon1.Visible = false;
+					this.ProgressIcon.Visible = false;
 					System.Windows.Forms.Application.Exit();
 				}
 			} catch (Exception ex) {
@@ -729,7 +729,7 @@ namespace Updater
 
 		private void progressTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
 		{
-			this.NotifyIcon1.Text = this.updateProgressText + VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("dlprogress");
+			this.ProgressIcon.Text = this.updateProgressText + VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("dlprogress");
 		}
 	}
 
