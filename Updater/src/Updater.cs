@@ -10,7 +10,7 @@ namespace Updater
 			Load += Updater_Load;
 			tempfolder = "";
 			timer1 = new System.Timers.Timer();
-			timer2 = new System.Timers.Timer();
+			progressTimer = new System.Timers.Timer();
 			UpdateIsExe = false;
 			//This call is required by the designer.
 			InitializeComponent();
@@ -35,19 +35,19 @@ namespace Updater
 
 		//Required by the Windows Form Designer
 		private global::System.ComponentModel.IContainer components;
-		private global::System.Windows.Forms.NotifyIcon _NotifyIcon1;
-		internal virtual global::System.Windows.Forms.NotifyIcon NotifyIcon1
+		private global::System.Windows.Forms.NotifyIcon _ProgressIcon;
+		internal virtual global::System.Windows.Forms.NotifyIcon ProgressIcon
 		{
 			[global::System.Diagnostics.DebuggerNonUserCode()]
 			get
 			{
-				return this._NotifyIcon1;
+				return this._ProgressIcon;
 			}
 			[global::System.Diagnostics.DebuggerNonUserCode()]
 			[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 			set
 			{
-				this._NotifyIcon1 = value;
+				this._ProgressIcon = value;
 			}
 		}
 		//NOTE: The following procedure is required by the Windows Form Designer
@@ -58,13 +58,13 @@ namespace Updater
 		{
 			this.components = new global::System.ComponentModel.Container();
 			global::System.ComponentModel.ComponentResourceManager resources = new global::System.ComponentModel.ComponentResourceManager(typeof(Updater));
-			this.NotifyIcon1 = new global::System.Windows.Forms.NotifyIcon(this.components);
+			this.ProgressIcon = new global::System.Windows.Forms.NotifyIcon(this.components);
 			this.SuspendLayout();
 			//
-			//NotifyIcon1
+			//ProgressIcon
 			//
-			this.NotifyIcon1.Icon = (global::System.Drawing.Icon)resources.GetObject("NotifyIcon1.Icon");
-			this.NotifyIcon1.Text = "NotifyIcon1";
+			this.ProgressIcon.Icon = (global::System.Drawing.Icon)resources.GetObject("ProgressIcon.Icon");
+			this.ProgressIcon.Text = "NotifyIcon1";
 			//
 			//Updater
 			//
@@ -104,21 +104,21 @@ namespace Updater
 			}
 		}
 
-		private global::System.Timers.Timer _timer2;
+		private global::System.Timers.Timer _progressTimer;
 
-		private global::System.Timers.Timer timer2 {
+		private global::System.Timers.Timer progressTimer {
 			get {
-				return this._timer2;
+				return this._progressTimer;
 			}
 			[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 			set {
-				global::System.Timers.ElapsedEventHandler eventHandler = this.timer2_Elapsed;
-				if (this._timer2 != null) {
-					this._timer2.Elapsed -= eventHandler;
+				global::System.Timers.ElapsedEventHandler eventHandler = this.progressTimer_Elapsed;
+				if (this._progressTimer != null) {
+					this._progressTimer.Elapsed -= eventHandler;
 				}
-				this._timer2 = value;
-				if (this._timer2 != null) {
-					this._timer2.Elapsed += eventHandler;
+				this._progressTimer = value;
+				if (this._progressTimer != null) {
+					this._progressTimer.Elapsed += eventHandler;
 				}
 			}
 		}
@@ -127,14 +127,14 @@ namespace Updater
 		[global::System.STAThread()]
 		public static void Main(System.String[] args)
 		{
-			if (global::Microsoft.VisualBasic.Information.UBound(global::System.Diagnostics.Process.GetProcessesByName(global::System.Diagnostics.Process.GetCurrentProcess().ProcessName.ToString()), 1) > 0) {
+			if (global::Microsoft.VisualBasic.Information.UBound(global::System.Diagnostics.Process.GetProcessesByName(global::System.Diagnostics.Process.GetCurrentProcess().ProcessName), 1) > 0) {
 				global::System.Windows.Forms.Application.Exit();
 				return;
 			}
 			try {
-				if (global::Microsoft.VisualBasic.CompilerServices.Operators.CompareString(args[0], "asusvibelite", false) == 0) {
+				if (args[0] == "asusvibelite") {
 					Vibelite = true;
-				} else if (global::Microsoft.VisualBasic.CompilerServices.Operators.CompareString(args[1], "asusvibelite", false) == 0) {
+				} else if (args[1] == "asusvibelite") {
 					Vibelite = true;
 				}
 			} catch (global::System.Exception ex) {
@@ -145,7 +145,7 @@ namespace Updater
 		}
 		private void Updater_Load(object sender, global::System.EventArgs e)
 		{
-			if (global::Microsoft.VisualBasic.Information.UBound(global::System.Diagnostics.Process.GetProcessesByName(global::System.Diagnostics.Process.GetCurrentProcess().ProcessName.ToString()), 1) > 0) {
+			if (global::Microsoft.VisualBasic.Information.UBound(global::System.Diagnostics.Process.GetProcessesByName(global::System.Diagnostics.Process.GetCurrentProcess().ProcessName), 1) > 0) {
 				global::System.Windows.Forms.Application.Exit();
 				return;
 			}
@@ -156,7 +156,7 @@ namespace Updater
 			if (!Vibelite)
                 this.updateEMagic(true);
 			this.timer1.Start();
-			this.timer1.Interval = Convert.ToDouble(1000);
+			this.timer1.Interval = 1000;
 		}
 
 		private bool updateVibeLite()
@@ -165,11 +165,11 @@ namespace Updater
 			this.tempfolder += "\\" + "\\Briveria" + "\\" + "\\BRIVERIA Vibe";
 			Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "1");
 			Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlprogress", " ");
-			string translator;
-			translator = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("RssServiceU");
-			if (string.IsNullOrEmpty(translator)) {
-				translator = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("RssService");
-				if (string.IsNullOrEmpty(translator)) {
+			string serviceURL;
+			serviceURL = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("RssServiceU");
+			if (string.IsNullOrEmpty(serviceURL)) {
+				serviceURL = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("RssService");
+				if (string.IsNullOrEmpty(serviceURL)) {
 					Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "4");
 					return false;
 				}
@@ -186,11 +186,11 @@ namespace Updater
 				current_player = "0.0";
 			if (string.IsNullOrEmpty(current_lang))
 				current_lang = "0.0";
-			translator += "/dravelor/";
+			serviceURL += "/dravelor/";
 			string catalogURL = "";
 			string result = "";
 			bool doesNeedFlash = false;
-			catalogURL = translator + "versions/?v=" + current_version + "&p=" + current_player + "&l=" + current_lang +"&a=2";
+			catalogURL = serviceURL + "versions/?v=" + current_version + "&p=" + current_player + "&l=" + current_lang +"&a=2";
 			result = Obsaza.Utility.SimpleHttp.SimplyGet(catalogURL);
 			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
 			bool hasUpdate = false;
@@ -219,16 +219,14 @@ namespace Updater
 						global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 						global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
 					}
-					result = translator + "versions/winsetup_lite/" + remote_version + "/BRIVERIAVibeLiteSetup.exe";
 					Obsaza.Utility.SimpleHttp.STATUS HTTPStatus;
 					try {
-						HTTPStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(result, filename, 0, 0, false);
+						HTTPStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(serviceURL + "versions/winsetup_lite/" + remote_version + "/BRIVERIAVibeLiteSetup.exe", filename, 0, 0, false);
 					} catch (Exception ex) {
 						global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "4");
-						translator = false.ToString();
 						global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
-						return Convert.ToBoolean(translator);
+						return false;
 					}
 
 					if (HTTPStatus == Obsaza.Utility.SimpleHttp.STATUS.OK)
@@ -251,13 +249,13 @@ namespace Updater
 					}
 				}
 				else {
-					int num1;
-					num1 = 0;
+					int fileCount;
+					fileCount = 0;
 					if (!Obsaza.Utility.VersionChecker.isNew(current_player, remote_player))
-						num1 += 1;
+						fileCount += 1;
 					if (!Obsaza.Utility.VersionChecker.isNew(current_lang, remote_lang))
-						num1 += 1;
-					if (num1 > 0)
+						fileCount += 1;
+					if (fileCount > 0)
 					{
 						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "1");
 						hasUpdate = true;
@@ -273,7 +271,7 @@ namespace Updater
 							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
 						}
 						string filename;
-						filename = this.tempfolder + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "ASUSVIBELITE.swf.tmp";
+						filename = this.tempfolder + System.IO.Path.DirectorySeparatorChar + "ASUSVIBELITE.swf.tmp";
 						try {
 							System.IO.File.Delete(filename);
 						} catch (Exception ex) {
@@ -282,14 +280,14 @@ namespace Updater
 						}
 						Obsaza.Utility.SimpleHttp.STATUS httpStatus;
 						try {
-							httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(translator + "versions/winplay_lite/" + remote_player + "\\ASUSVIBELITE.swf", filename, 
-								num1, 1, true);
+							httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(serviceURL + "versions/winplay_lite/" + remote_player + "\\ASUSVIBELITE.swf", filename, 
+								fileCount, 1, true);
 						} catch (Exception ex) {
 							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 							Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "4");
 							success = false;
 							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
-							return Convert.ToBoolean(success);
+							return success;
 						}
 						if (httpStatus == Obsaza.Utility.SimpleHttp.STATUS.OK)
 						{
@@ -313,13 +311,13 @@ namespace Updater
 					{
 						// AppData\Briveria\Briveria Vibe lang
 						try {
-							System.IO.Directory.CreateDirectory(this.tempfolder + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "lang");
+							System.IO.Directory.CreateDirectory(this.tempfolder + System.IO.Path.DirectorySeparatorChar + "lang");
 						} catch (Exception ex) {
 							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
 						}
 						string filename;
-						filename = this.tempfolder + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "lang\\" + locale + ".xml.tmp";
+						filename = this.tempfolder + System.IO.Path.DirectorySeparatorChar + "lang\\" + locale + ".xml.tmp";
 
 						try {
 							System.IO.File.Delete(filename);
@@ -329,11 +327,11 @@ namespace Updater
 						}
 
 						Obsaza.Utility.SimpleHttp.STATUS httpStatus;
-						if (num1 == 2)
+						if (fileCount == 2)
 						{
 							try {
-								string langURL = translator + "versions/lang/?locale=" + locale;
-								httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(langURL, filename, num1, 2, true);
+								string langURL = serviceURL + "versions/lang/?locale=" + locale;
+								httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(langURL, filename, fileCount, 2, true);
 							} catch (Exception ex) {
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 								if (Obsaza.Utility.VersionChecker.isNew(current_lang, locale)) {
@@ -349,15 +347,15 @@ namespace Updater
 								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "4");
 								success = false;
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
-								return Convert.ToBoolean(success);
+								return success;
 
 							}
 						}
 						else {
 							try {
-								string langURL = translator + "versions/lang/?locale=" + locale;
+								string langURL = serviceURL + "versions/lang/?locale=" + locale;
 								httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(langURL, filename, 
-									num1, 1, true);
+									fileCount, 1, true);
 							} catch (Exception ex) {
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 								if (Obsaza.Utility.VersionChecker.isNew(current_lang, locale)) {
@@ -373,7 +371,7 @@ namespace Updater
 								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "4");
 								success = false;
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
-								return Convert.ToBoolean(success);
+								return success;
 							}
 
 						}
@@ -427,18 +425,16 @@ namespace Updater
 					global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 					global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
 				}
-				translator = success.ToString();
+				return success;
 			} catch (Exception ex) {
 				global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 				Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlstat", "4");
 
 				if (hasUpdate)
 					Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE Lite", true).SetValue("dlprogress", "100 %");
-				translator = false.ToString();
 				global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+				return false;
 			}
-
-			return Convert.ToBoolean(translator);
 		}
 
 		private bool updateEMagic(bool isForSwf = false)
@@ -447,11 +443,11 @@ namespace Updater
 			this.tempfolder += "\\" + "\\Briveria" + "\\" + "\\BRIVERIA Vibe";
 			Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "1");
 			Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlprogress", " ");
-			string translator;
-			translator = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("RssServiceU");
-			if (string.IsNullOrEmpty(translator)) {
-				translator = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("RssService");
-				if (string.IsNullOrEmpty(translator)) {
+			string serviceURL;
+			serviceURL = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("RssServiceU");
+			if (string.IsNullOrEmpty(serviceURL)) {
+				serviceURL = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("RssService");
+				if (string.IsNullOrEmpty(serviceURL)) {
 					Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
 					return false;
 				}
@@ -468,11 +464,11 @@ namespace Updater
 				current_player = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("Player");
 			if (string.IsNullOrEmpty(current_lang))
 				current_lang = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("Lang");
-			translator += "/dravelor/";
+			serviceURL += "/dravelor/";
 			string catalogURL = "";
 			string result = "";
 			bool doesNeedFlash = false;
-			catalogURL = translator + "versions/?v=" + current_version + "&p=" + current_player + "&l=" + current_lang;
+			catalogURL = serviceURL + "versions/?v=" + current_version + "&p=" + current_player + "&l=" + current_lang;
 			result = Obsaza.Utility.SimpleHttp.SimplyGet(catalogURL);
 			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
 			bool hasUpdate = false;
@@ -503,14 +499,13 @@ namespace Updater
 					}
 					Obsaza.Utility.SimpleHttp.STATUS HTTPStatus;
 					try {
-						HTTPStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(translator + "versions/winsetup/" + remote_version + "/BRIVERIAVibeSetup.exe", filename, 
+						HTTPStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(serviceURL + "versions/winsetup/" + remote_version + "/BRIVERIAVibeSetup.exe", filename, 
 							1, 0, true);
 					} catch (Exception ex) {
 						global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
-						translator = false.ToString();
 						global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
-						return Convert.ToBoolean(translator);
+						return false;
 					}
 
 					if (HTTPStatus == Obsaza.Utility.SimpleHttp.STATUS.OK) {
@@ -530,13 +525,13 @@ namespace Updater
 						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
 					}
 				} else {
-					int num1;
-					num1 = 0;
+					int fileCount;
+					fileCount = 0;
 					if (!Obsaza.Utility.VersionChecker.isNew(current_player, remote_player))
-						num1 += 1;
+						fileCount += 1;
 					if (!Obsaza.Utility.VersionChecker.isNew(current_lang, remote_lang))
-						num1 += 1;
-					if (num1 > 0)
+						fileCount += 1;
+					if (fileCount > 0)
 					{
 						Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "1");
 						hasUpdate = true;
@@ -567,14 +562,14 @@ namespace Updater
 						}
 						Obsaza.Utility.SimpleHttp.STATUS httpStatus;
 						try {
-							httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(translator + "versions/winplay/" + remote_player + "\\ASUSVIBE.swf", filename, 
-								num1, 1, true);
+							httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(serviceURL + "versions/winplay/" + remote_player + "\\ASUSVIBE.swf", filename, 
+								fileCount, 1, true);
 						} catch (Exception ex) {
 							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 							Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
 							success = false;
 							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
-							return Convert.ToBoolean(success);
+							return success;
 						}
 						if (httpStatus == Obsaza.Utility.SimpleHttp.STATUS.OK) {
 							try {
@@ -594,13 +589,13 @@ namespace Updater
 					if (!Obsaza.Utility.VersionChecker.isNew(current_lang, remote_lang)) {
 						// AppData\Briveria\Briveria Vibe lang
 						try {
-							System.IO.Directory.CreateDirectory(this.tempfolder + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "lang");
+							System.IO.Directory.CreateDirectory(this.tempfolder + System.IO.Path.DirectorySeparatorChar + "lang");
 						} catch (Exception ex) {
 							global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 							global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
 						}
 						string filename;
-						filename = this.tempfolder + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "lang\\" + locale + ".xml.tmp";
+						filename = this.tempfolder + System.IO.Path.DirectorySeparatorChar + "lang\\" + locale + ".xml.tmp";
 						try {
 							System.IO.File.Delete(filename);
 						} catch (Exception ex) {
@@ -609,30 +604,30 @@ namespace Updater
 						}
 
 						Obsaza.Utility.SimpleHttp.STATUS httpStatus;
-						if (num1 == 2)
+						if (fileCount == 2)
 						{
 							try {
-								string langURL = translator + "versions/lang/?locale=" + locale;
+								string langURL = serviceURL + "versions/lang/?locale=" + locale;
 								httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(langURL, filename, 
-									num1, 2, true);
+									fileCount, 2, true);
 							} catch (Exception ex) {
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
 								success = false;
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
-								return Convert.ToBoolean(success);
+								return success;
 							}
 						} else {
 							try {
-								string langURL = translator + "versions/lang/?locale=" + locale;
+								string langURL = serviceURL + "versions/lang/?locale=" + locale;
 								httpStatus = Obsaza.Utility.SimpleHttp.SimplyDownload1(langURL, filename, 
-									num1, 1, true);
+									fileCount, 1, true);
 							} catch (Exception ex) {
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 								Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
 								success = false;
 								global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
-								return Convert.ToBoolean(success);
+								return success;
 							}
 						}
 
@@ -671,17 +666,15 @@ namespace Updater
 					global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
 				}
 
-				translator =  success.ToString();
+				return success;
 			} catch (Exception ex) {
 				global::Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
 				Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlstat", "4");
 				if (hasUpdate)
 					Microsoft.Win32.Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA VIBE", true).SetValue("dlprogress", "100 %");
-				translator = false.ToString();
 				global::Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
+				return false;
 			}
-				
-			return Convert.ToBoolean(translator);
 		}
 
 		private string getNotifyText()
@@ -689,7 +682,7 @@ namespace Updater
 			string curLang;
 			System.Xml.XmlDocument doc;
 			System.Xml.XmlNode node;
-			string resourceDir = Environment.GetEnvironmentVariable("AppData") + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "Briveria" + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "BRIVERIA Vibe" + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + "lang";
+			string resourceDir = Environment.GetEnvironmentVariable("AppData") + System.IO.Path.DirectorySeparatorChar + "Briveria" + System.IO.Path.DirectorySeparatorChar + "BRIVERIA Vibe" + System.IO.Path.DirectorySeparatorChar + "lang";
 			// AppData\Briveria\Briveria Vibe lang
 			curLang = VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("Language");
 			if (curLang.Length == 0)
@@ -697,7 +690,7 @@ namespace Updater
 			doc = new System.Xml.XmlDocument();
 			// A language file not there yet (the update may bring it) leaves the tray text without its word.
 			try {
-				doc.Load(resourceDir + Convert.ToString(System.IO.Path.DirectorySeparatorChar) + curLang + ".xml");
+				doc.Load(resourceDir + System.IO.Path.DirectorySeparatorChar + curLang + ".xml");
 				node = doc.DocumentElement.SelectSingleNode("update");
 				if ((node != null)) {
 					updateProgressText = node.InnerText;
@@ -716,15 +709,15 @@ namespace Updater
 			if (global::System.Diagnostics.Process.GetProcessesByName("VIBE Splash").Length > 0 | global::System.Diagnostics.Process.GetProcessesByName("VIBE MAIN").Length > 0) {
 			} else if (global::System.Diagnostics.Process.GetProcessesByName("VIBE Splash Lite").Length > 0 | global::System.Diagnostics.Process.GetProcessesByName("VIBE MAIN Lite").Length > 0) {
             } else {
-					this.timer2.Start();
-					this.NotifyIcon1.Visible = true;
+					this.progressTimer.Start();
+					this.ProgressIcon.Visible = true;
 					if (Vibelite) {
 						this.updateVibeLite();
 					} else {
 						this.updateEMagic(false);
 					}
-					this.timer2.Stop();
-					this.NotifyIcon1.Visible = false;
+					this.progressTimer.Stop();
+					this.ProgressIcon.Visible = false;
 					System.Windows.Forms.Application.Exit();
 				}
 			} catch (Exception ex) {
@@ -734,9 +727,9 @@ namespace Updater
 			this.timer1.Start();
 		}
 
-		private void timer2_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
+		private void progressTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
 		{
-			this.NotifyIcon1.Text = this.updateProgressText + VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("dlprogress");
+			this.ProgressIcon.Text = this.updateProgressText + VelteTro.Handler.RegistryHandler.GetBriveriaBrivetixArenaValue("dlprogress");
 		}
 	}
 
