@@ -1,4 +1,3 @@
-// RBView3.cs
 using System;
 using System.Collections;
 using System.Drawing;
