@@ -711,13 +711,13 @@ namespace Reader3 {
       switch (fViewMode) {
         case BookViewStyles.Dual:
         case BookViewStyles.Single:
-          return 0;
+          return FIT_ALL;
         case BookViewStyles.Wide3:
-          return 2;
+          return FIT_HORIZONTAL;
         case BookViewStyles.Wide2:
-          return 3;
+          return FIT_HORIZONTAL_HALF;
         default:
-          return 0;
+          return FIT_ALL;
       }
     }
     #endregion
@@ -764,7 +764,7 @@ namespace Reader3 {
         }
         if (pickerMode) {
           int fSize = pickerScreen.GetFrameSize();
-          if (fSize == 3) {
+          if (fSize == (int)ImagePicker.FrameSize.Half) {
             pickerScreen.SetFrameSize((ImagePicker.FrameSize)fSize);
           }
         }

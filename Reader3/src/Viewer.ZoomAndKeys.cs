@@ -523,16 +523,16 @@ namespace Reader3
 			// An unknown fit type falls through with a factor of 0.1, which is 10%.
 			double factor = 0.1f;
 			switch(type) {
-				case 0: //全体表示
+				case FIT_ALL: //全体表示
 					factor = MakeFitZoomFactor(imgSize.Width, imgSize.Height, Viewer.FitType.All);
 					break;
-				case 1: //高さ調整
+				case FIT_VERTICAL: //高さ調整
 					factor = MakeFitZoomFactor(imgSize.Width, imgSize.Height, Viewer.FitType.Height);
 					break;
-				case 2: //幅調整
+				case FIT_HORIZONTAL: //幅調整
 					factor = MakeFitZoomFactor(imgSize.Width, imgSize.Height, Viewer.FitType.Width);
 					break;
-				case 3:
+				case FIT_HORIZONTAL_HALF:
 					factor = MakeFitZoomFactor(imgSize.Width, imgSize.Height, Viewer.FitType.WidthHalf);
 					break;
 			}

@@ -184,7 +184,7 @@ namespace Reader3
             this.CloseButton.ShowText = false;
             this.CloseButton.Size = new System.Drawing.Size(24, 24);
             this.CloseButton.Status = ImageButton.ButtonImages.Normal;
-            this.CloseButton.TabIndex = ICONOFFSET;
+            this.CloseButton.TabIndex = 14;
             this.CloseButton.TabStop = false;
             this.CloseButton.Tag = "BUTTON";
             this.CloseButton.TagText = "";
@@ -1393,7 +1393,7 @@ namespace Reader3
             // 
             // wsBPanel
             // 
-            this.wsBPanel.Anchor = ((System.Windows.Forms.AnchorStyles)(ICONOFFSET));
+            this.wsBPanel.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
             this.wsBPanel.BackColor = System.Drawing.Color.White;
             this.wsBPanel.BackgroundOnly = true;
             this.wsBPanel.CauseExpose = false;
@@ -1469,7 +1469,7 @@ namespace Reader3
             this.pnlCenter.Name = "pnlCenter";
             this.pnlCenter.PageIndex = 0;
             this.pnlCenter.PickerMode = false;
-            this.pnlCenter.Size = new System.Drawing.Size(STAY_TIME, 32);
+            this.pnlCenter.Size = new System.Drawing.Size(200, 32);
             this.pnlCenter.TabIndex = 30;
             this.pnlCenter.ViewMode = Reader3.Viewer.BookViewStyles.Dual;
             this.pnlCenter.Visible = false;
@@ -1547,7 +1547,7 @@ namespace Reader3
             this.ViewBoxNext.BookServer = null;
             this.ViewBoxNext.ImageDirectDrawMode = false;
             this.ViewBoxNext.LangHitCancel = false;
-            this.ViewBoxNext.Location = new System.Drawing.Point(248, STAY_TIME);
+            this.ViewBoxNext.Location = new System.Drawing.Point(248, 200);
             this.ViewBoxNext.MainScreen = false;
             this.ViewBoxNext.MarkerColor = System.Drawing.Color.White;
             this.ViewBoxNext.MarkerHeight = 32;
@@ -1602,7 +1602,7 @@ namespace Reader3
             this.ViewBox.BookServer = null;
             this.ViewBox.ImageDirectDrawMode = false;
             this.ViewBox.LangHitCancel = false;
-            this.ViewBox.Location = new System.Drawing.Point(368, STAY_TIME);
+            this.ViewBox.Location = new System.Drawing.Point(368, 200);
             this.ViewBox.MainScreen = true;
             this.ViewBox.MarkerColor = System.Drawing.Color.White;
             this.ViewBox.MarkerHeight = 32;
@@ -1758,7 +1758,7 @@ namespace Reader3
             this.pnlCenterX.Cursor = System.Windows.Forms.Cursors.Default;
             this.pnlCenterX.Location = new System.Drawing.Point(496, 24);
             this.pnlCenterX.Name = "pnlCenterX";
-            this.pnlCenterX.Size = new System.Drawing.Size(STAY_TIME, 152);
+            this.pnlCenterX.Size = new System.Drawing.Size(200, 152);
             this.pnlCenterX.TabIndex = 29;
             this.pnlCenterX.Visible = false;
             this.pnlCenterX.MouseUp += new System.Windows.Forms.MouseEventHandler(this.ViewBox_MouseUp);
@@ -1805,7 +1805,7 @@ namespace Reader3
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.ImeMode = System.Windows.Forms.ImeMode.Disable;
             this.MaximumSize = new System.Drawing.Size(0, 0);
-            this.MinimumSize = new System.Drawing.Size(480, STAY_TIME);
+            this.MinimumSize = new System.Drawing.Size(480, 200);
             this.Name = "Viewer";
             this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.Viewer_KeyDown);
             this.Resize += new System.EventHandler(this.Viewer_Resize);
