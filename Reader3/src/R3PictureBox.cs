@@ -69,9 +69,9 @@ namespace Reader3
 		public string ReadFinishDate { get; set; }
 		public int ReadFinishNumber { get; set; }
 		public int ReadFinishPageIndex { get; set; }
-		public int ReqestIndex { get; set; }
+		public int RequestIndex { get; set; }
 		public bool SampleMode { get; set; }
-		public bool ShowAllBlaoon { get; set; }
+		public bool ShowAllBaloon { get; set; }
 		public bool ToolMode { get; set; }
 		public Viewer.BookViewStyles ViewMode { get; set; }
 		public double ZoomFactor { get; set; }
@@ -280,7 +280,7 @@ namespace Reader3
 
 		private bool IsBaloonShown(int i)
 		{
-			return ShowAllBlaoon || shown[i] || (BaloonFlyMode && i == BaloonFlyIndex);
+			return ShowAllBaloon || shown[i] || (BaloonFlyMode && i == BaloonFlyIndex);
 		}
 
 		private void DrawBaloons(Graphics g)
@@ -310,7 +310,7 @@ namespace Reader3
 		#region マウス
 		private int BaloonAt(Point p)
 		{
-			if (!MessageVisible || LangHitCancel || ShowAllBlaoon) return -1;
+			if (!MessageVisible || LangHitCancel || ShowAllBaloon) return -1;
 			for (int i = 0; i < messages.Length; i++)
 			{
 				if (ToClient(messages[i].Area).Contains(p)) return i;

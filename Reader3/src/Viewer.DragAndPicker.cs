@@ -55,7 +55,7 @@ namespace Reader3
 			{
 				// A zero base gap collapses the panel to an empty rectangle instead of hiding it,
 				// so visibility is left to CenterPanelVisibleControl.
-				if (CenterMerginBase == 0)
+				if (CenterMarginBase == 0)
 				{
 					pnlCenter.SetBounds(0, 0, 0, 0);
 				}
@@ -97,12 +97,12 @@ namespace Reader3
 			if (this.CenterPanelUse)
 			{
 				// 基準の間隔を、倍率に合わせて拡大する
-				double work = Convert.ToDouble(CenterMerginBase) * zoomfactor;
-				CenterMergin = Convert.ToInt32(work)/2;
+				double work = Convert.ToDouble(CenterMarginBase) * zoomfactor;
+				CenterMargin = Convert.ToInt32(work)/2;
 			}
 			else
 			{
-				CenterMergin = 0;
+				CenterMargin = 0;
 			}
 		}
 
@@ -156,7 +156,7 @@ namespace Reader3
 			}
 			if (workBox.Height <= WorkPanel.Height)
 			{
-				work = nextBox.Left + nowX + CenterMergin;
+				work = nextBox.Left + nowX + CenterMargin;
 				if (work > 0)
 				{
 					work = 0;
@@ -168,17 +168,17 @@ namespace Reader3
 				{
 					work = border;
 				}
-				nextBox.Left = work - CenterMergin;
+				nextBox.Left = work - CenterMargin;
 				if (workBox.ZoomFactor > 1)
 				{
 					// At zoom above 1 the right page is pulled one pixel left to overlap the
 					// neighbour and hide a seam; the same -1 appears wherever workBox is placed
 					// after nextBox.
-					workBox.Left = work + nextBox.Width - 1 + CenterMergin;		// 隙間よけ
+					workBox.Left = work + nextBox.Width - 1 + CenterMargin;		// 隙間よけ
 				}
 				else
 				{
-					workBox.Left = work + nextBox.Width + CenterMergin;
+					workBox.Left = work + nextBox.Width + CenterMargin;
 				}
 				CenterPanelMove();
 				workBox.BringToFront();
@@ -199,7 +199,7 @@ namespace Reader3
 					work = border;
 				}
 
-				int work2 = workBox.Left + nowX - CenterMergin;
+				int work2 = workBox.Left + nowX - CenterMargin;
 				if ((work2 - workBox.Width) > 0)
 				{
 					work2 = workBox.Width;
@@ -210,14 +210,14 @@ namespace Reader3
 				{
 					work2 = border;
 				}
-				nextBox.Location = new Point(work2 - workBox.Width - CenterMergin, work);
+				nextBox.Location = new Point(work2 - workBox.Width - CenterMargin, work);
 				if (workBox.ZoomFactor > 1)
 				{
-					workBox.Location = new Point(work2 - 1 + CenterMergin, work);
+					workBox.Location = new Point(work2 - 1 + CenterMargin, work);
 				}
 				else
 				{
-					workBox.Location = new Point(work2 + CenterMergin, work);
+					workBox.Location = new Point(work2 + CenterMargin, work);
 				}
 				CenterPanelMove();
 				workBox.BringToFront();
@@ -281,7 +281,7 @@ namespace Reader3
 			}
 			if (workBox.Height <= WorkPanel.Height)
 			{
-				work = workBox.Left + nowX - CenterMergin;
+				work = workBox.Left + nowX - CenterMargin;
 				//				1-0-(-1)
 				if ((work - workBox.Width) >= 0)
 				{
@@ -293,14 +293,14 @@ namespace Reader3
 				{
 					work = border;
 				}
-				nextBox.Left = work - workBox.Width - CenterMergin;
+				nextBox.Left = work - workBox.Width - CenterMargin;
 				if (workBox.ZoomFactor > 1)
 				{
-					workBox.Left = work - workBox.Width + nextBox.Width - 1 + CenterMergin;
+					workBox.Left = work - workBox.Width + nextBox.Width - 1 + CenterMargin;
 				}
 				else
 				{
-					workBox.Left = work - workBox.Width + nextBox.Width + CenterMergin;
+					workBox.Left = work - workBox.Width + nextBox.Width + CenterMargin;
 				}
 				CenterPanelMove();
 				workBox.BringToFront();
@@ -325,7 +325,7 @@ namespace Reader3
 				workBox.Top = work;
 				nextBox.Top = work;
 
-				work = workBox.Left + nowX - CenterMergin;
+				work = workBox.Left + nowX - CenterMargin;
 				//				1-0-(-1)
 				if ((work - workBox.Width) >= 0)
 				{
@@ -337,14 +337,14 @@ namespace Reader3
 				{
 					work = border;
 				}
-				nextBox.Left = work - workBox.Width - CenterMergin;
+				nextBox.Left = work - workBox.Width - CenterMargin;
 				if (workBox.ZoomFactor > 1)
 				{
-					workBox.Left = work - workBox.Width + nextBox.Width - 1 + CenterMergin;
+					workBox.Left = work - workBox.Width + nextBox.Width - 1 + CenterMargin;
 				}
 				else
 				{
-					workBox.Left = work - workBox.Width + nextBox.Width + CenterMergin;
+					workBox.Left = work - workBox.Width + nextBox.Width + CenterMargin;
 				}
 				CenterPanelMove();
 				workBox.BringToFront();
@@ -396,7 +396,7 @@ namespace Reader3
 				if (bookOpenType == 0)
 				{
 					// 見開き移動計算
-					work = ViewBox.Left + nowX + CenterMergin;
+					work = ViewBox.Left + nowX + CenterMargin;
 					//				1-0-(-1)
 					if (work >= 0)
 					{
@@ -410,12 +410,12 @@ namespace Reader3
 						work = border;
 					}
 
-					ViewBox.Left = work - CenterMergin;
+					ViewBox.Left = work - CenterMargin;
 				}
 				else
 				{
 					// 見開き移動計算
-					work = ViewBox.Left + nowX - CenterMergin;
+					work = ViewBox.Left + nowX - CenterMargin;
 
 					//				1-0-(-1)
 					if ((work - ViewBox.Width) >= 0)
@@ -429,7 +429,7 @@ namespace Reader3
 						work = border;
 					}
 
-					ViewBox.Left = work + CenterMergin;
+					ViewBox.Left = work + CenterMargin;
 				}
 				return;
 			}
@@ -454,7 +454,7 @@ namespace Reader3
 				if (bookOpenType == 0)
 				{
 					// 見開き移動計算
-					work = ViewBox.Left + nowX + CenterMergin;
+					work = ViewBox.Left + nowX + CenterMargin;
 					//				1-0-(-1)
 					if (work >= 0)
 					{
@@ -466,11 +466,11 @@ namespace Reader3
 						work = border;
 					}
 
-					ViewBox.Left = work - CenterMergin;
+					ViewBox.Left = work - CenterMargin;
 				}
 				else
 				{
-					work = ViewBox.Left + nowX - CenterMergin;
+					work = ViewBox.Left + nowX - CenterMargin;
 					//				1-0-(-1)
 					if ((work - ViewBox.Width) >= 0)
 					{
@@ -482,7 +482,7 @@ namespace Reader3
 					{
 						work = border;
 					}
-					ViewBox.Left = work + CenterMergin;
+					ViewBox.Left = work + CenterMargin;
 				}
 			}
 		}
@@ -533,7 +533,7 @@ namespace Reader3
 				if (bookOpenType == 0)
 				{
 					// 見開き移動計算
-					work = ViewBox.Left + nowX - CenterMergin;
+					work = ViewBox.Left + nowX - CenterMargin;
 					//				1-0-(-1)
 					if ((work - ViewBox.Width / 2) > 0)
 					{
@@ -547,11 +547,11 @@ namespace Reader3
 					}
 
 					ViewBoxNext.Left = work - ViewBox.Width;
-					ViewBox.Left = ViewBoxNext.Left + ViewBoxNext.Width + CenterMergin;
+					ViewBox.Left = ViewBoxNext.Left + ViewBoxNext.Width + CenterMargin;
 				}
 				else
 				{
-					work = ViewBox.Left + nowX + CenterMergin;
+					work = ViewBox.Left + nowX + CenterMargin;
 					//				1-0-(-1)
 					if (work >= 0)
 					{
@@ -562,7 +562,7 @@ namespace Reader3
 					{
 						work = border;
 					}
-					ViewBox.Left = work - CenterMergin;
+					ViewBox.Left = work - CenterMargin;
 				}
 				return;
 			}
@@ -585,7 +585,7 @@ namespace Reader3
 
 				if (bookOpenType == 0)
 				{
-					work = ViewBox.Left + nowX - CenterMergin;
+					work = ViewBox.Left + nowX - CenterMargin;
 					//				1-0-(-1)
 					if ((work - WorkPanel.Width / 2) > 0)
 					{
@@ -599,12 +599,12 @@ namespace Reader3
 					}
 
 					// The gap is added after clamping, so the final Left can lie up to
-					// CenterMergin past the clamped range.
-					work += CenterMergin;
+					// CenterMargin past the clamped range.
+					work += CenterMargin;
 				}
 				else
 				{
-					work = ViewBox.Left + nowX + CenterMergin;
+					work = ViewBox.Left + nowX + CenterMargin;
 					//				1-0-(-1)
 					if (work >= 0)
 					{
@@ -615,7 +615,7 @@ namespace Reader3
 					{
 						work = border;
 					}
-					work -= CenterMergin;
+					work -= CenterMargin;
 				}
 				ViewBox.Left = work;
 			}
@@ -798,7 +798,7 @@ namespace Reader3
 				pickerScreen.UseSubScreen = ussub;
 				pickerScreen.Rotate = rotate;
 				pickerScreen.CenterMarginEnabled = this.envServer.CenterMarginEnabled;
-				pickerScreen.CenterMarginBase = this.envServer.CnterMarginValue;
+				pickerScreen.CenterMarginBase = this.envServer.CenterMarginValue;
 
 				pickerScreen.UpdateZoom();
 				pickerScreen.SetHandCursor(fViewMode);
@@ -946,7 +946,7 @@ namespace Reader3
 			// The centre panel covers the gap between pages, so with a non-zero gap the pointer is
 			// tested against it first, before either page.
 			if (this.envServer.CenterMarginEnabled
-				&& this.envServer.CnterMarginValue != 0
+				&& this.envServer.CenterMarginValue != 0
 				&& vmRect.Contains(centerPanelLocal))
 			{
 				if (pickerScreen.IsMouseDown())		// ピッカーをクリックして領域窓を動かしている時
@@ -971,7 +971,7 @@ namespace Reader3
 						workPoint = ViewBox.ConvertPointToAbsolute(viewBoxLocal);
 						if (ViewBoxNext.Visible)
 						{
-							int adjust = this.envServer.CenterMarginEnabled ? this.CenterMerginBase : 0;
+							int adjust = this.envServer.CenterMarginEnabled ? this.CenterMarginBase : 0;
 
 							if (bookOpenType == 0)
 							{
@@ -1020,7 +1020,7 @@ namespace Reader3
 						{
 							// 検索
 
-							int adjust = this.envServer.CenterMarginEnabled ? this.CenterMerginBase : 0;
+							int adjust = this.envServer.CenterMarginEnabled ? this.CenterMarginBase : 0;
 							workPoint = ViewBox.ConvertPointToAbsolute(viewBoxLocal);
 							if (ViewBoxNext.Visible)
 							{
@@ -1067,7 +1067,7 @@ namespace Reader3
 						if (pickerMode && ViewBoxNext.Visible)
 						{
 							// 検索
-							int adjust = this.envServer.CenterMarginEnabled ? this.CenterMerginBase : 0;
+							int adjust = this.envServer.CenterMarginEnabled ? this.CenterMarginBase : 0;
 							workPoint = ViewBoxNext.ConvertPointToAbsolute(viewBoxNextLocal);
 							if (bookOpenType == 0)
 							{

@@ -107,7 +107,7 @@ namespace Reader3 {
       toolBarPanels[1] = historyGroupPanel;
       toolBarPanels[2] = viewGroupPanel;
       toolBarPanels[3] = moveGroupPanel;
-      UpdateTooBarMenuChecked();
+      UpdateToolBarMenuChecked();
     }
     #endregion
 
@@ -201,7 +201,7 @@ namespace Reader3 {
     #endregion
 
     #region ToolBarMenu
-    private void UpdateTooBarMenuChecked() {
+    private void UpdateToolBarMenuChecked() {
       ToolBarVisibleSet();
       // In borderless full-screen mode the toolbars float as pop-ups, so their position must be
       // recomputed after any toolbar change.
@@ -221,22 +221,22 @@ namespace Reader3 {
 
     private void menuChapterGroup_Click(object sender, EventArgs e) {
       toolBarVisible[0] = !toolBarVisible[0];
-      UpdateTooBarMenuChecked();
+      UpdateToolBarMenuChecked();
     }
 
     private void menuHistoryGroup_Click(object sender, EventArgs e) {
       toolBarVisible[1] = !toolBarVisible[1];
-      UpdateTooBarMenuChecked();
+      UpdateToolBarMenuChecked();
     }
 
-    private void menuViewGropu_Click(object sender, EventArgs e) {
+    private void menuViewGroup_Click(object sender, EventArgs e) {
       toolBarVisible[2] = !toolBarVisible[2];
-      UpdateTooBarMenuChecked();
+      UpdateToolBarMenuChecked();
     }
 
     private void menuMoveGroup_Click(object sender, EventArgs e) {
       toolBarVisible[3] = !toolBarVisible[3];
-      UpdateTooBarMenuChecked();
+      UpdateToolBarMenuChecked();
     }
     #endregion
 
@@ -586,7 +586,7 @@ namespace Reader3 {
     }
 
     private void WinSizeButton_Click(object sender, EventArgs e) {
-      ChageWindowState();
+      ChangeWindowState();
       PostOperation();
     }
 
@@ -595,7 +595,7 @@ namespace Reader3 {
     /// instead of restoring the window. Otherwise the saved normal bounds are reapplied after
     /// switching to Normal, and the group panels are relocated.
     /// </summary>
-    private void ChageWindowState() {
+    private void ChangeWindowState() {
       if (this.WindowState == FormWindowState.Maximized) {
         if (maximumStateFlag) {
           NoFrameMaxSize();
@@ -607,7 +607,7 @@ namespace Reader3 {
         Location = normalLocation;
         Size = normalSize;
         ResumeLayout();
-        RelocationGropuPanel();
+        RelocationGroupPanel();
         return;
       }
       normalLocation = Location;
@@ -696,10 +696,10 @@ namespace Reader3 {
     /// </summary>
     private void Viewer_Resize(object sender, EventArgs e) {
       if (IsDisaplayChanged) {
-        reqDiaplayRotate = true;
+        reqDisplayRotate = true;
       }
       if (!maximumStateFlag) {
-        RelocationGropuPanel();
+        RelocationGroupPanel();
       }
     }
 
@@ -777,7 +777,7 @@ namespace Reader3 {
       // A double-click counts as a title-bar double-click only within the top 24 pixels of the
       // client area, which matches the dummy bar height.
       if (PointToClient(Control.MousePosition).Y < 24) {
-        ChageWindowState();
+        ChangeWindowState();
         PostOperation();
       }
     }
@@ -878,14 +878,14 @@ namespace Reader3 {
       historyGroupPanel.Visible = false;
       moveGroupPanel.Visible = false;
       viewGroupPanel.Visible = false;
-      comandPanelLocations[0].Location = chapterGroupPanel.Location;
-      comandPanelLocations[0].Size = chapterGroupPanel.Size;
-      comandPanelLocations[1].Location = historyGroupPanel.Location;
-      comandPanelLocations[1].Size = historyGroupPanel.Size;
-      comandPanelLocations[2].Location = viewGroupPanel.Location;
-      comandPanelLocations[2].Size = viewGroupPanel.Size;
-      comandPanelLocations[3].Location = moveGroupPanel.Location;
-      comandPanelLocations[3].Size = moveGroupPanel.Size;
+      commandPanelLocations[0].Location = chapterGroupPanel.Location;
+      commandPanelLocations[0].Size = chapterGroupPanel.Size;
+      commandPanelLocations[1].Location = historyGroupPanel.Location;
+      commandPanelLocations[1].Size = historyGroupPanel.Size;
+      commandPanelLocations[2].Location = viewGroupPanel.Location;
+      commandPanelLocations[2].Size = viewGroupPanel.Size;
+      commandPanelLocations[3].Location = moveGroupPanel.Location;
+      commandPanelLocations[3].Size = moveGroupPanel.Size;
       cmdSaved = true;
     }
 
@@ -897,10 +897,10 @@ namespace Reader3 {
     /// </summary>
     private void RestoreCommandPanels() {
       Point location = new Point(0, 0);
-      chapterGroupPanel.Location = comandPanelLocations[0].Location;
-      historyGroupPanel.Location = comandPanelLocations[1].Location;
-      viewGroupPanel.Location = comandPanelLocations[2].Location;
-      moveGroupPanel.Location = comandPanelLocations[3].Location;
+      chapterGroupPanel.Location = commandPanelLocations[0].Location;
+      historyGroupPanel.Location = commandPanelLocations[1].Location;
+      viewGroupPanel.Location = commandPanelLocations[2].Location;
+      moveGroupPanel.Location = commandPanelLocations[3].Location;
       moveGroupPanel.Width = WorkPanel.Width - moveGroupPanel.Left + 8;
       ///////////////////////////////////////////////////////////////////
       location.X = imageButtonShop.Left - historyGroupPanel.Width;       // *** R3ver3.2 ***

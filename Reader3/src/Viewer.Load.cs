@@ -48,7 +48,7 @@ namespace Reader3
 
 			toolBarVisible = new bool[4];
 			toolBarPanels = new ImagePanel[4];
-			comandPanelLocations = new Rectangle[4];
+			commandPanelLocations = new Rectangle[4];
 			InitToolBar();
 
 			StartPosition = FormStartPosition.Manual;
@@ -118,7 +118,7 @@ namespace Reader3
 			WorkPanel.BookOpenType = pnlCenter.BookOpenType = bookServer.BookOpenType;
 			bookSlider.BookOpenType = pickerScreen.BookOpenType = bookServer.BookOpenType;
 			markerPanelList.BookOpenType = markerPanelListAfter.BookOpenType = bookServer.BookOpenType;
-			bookSlider.Maximun = pageMaxCount - 1;
+			bookSlider.Maximum = pageMaxCount - 1;
 
 			okuzukePageIndex = -1;
 			SetBookInfoContextMenu();
@@ -145,7 +145,7 @@ namespace Reader3
 			baloonDisplayMode = (BaloonState)envServer.BaloonDisplayMode;
 			// The spine gap is one setting, kept with the book.
 			CenterPanelUse = envServer.CenterMarginEnabled;
-			CenterMerginBase = envServer.CnterMarginValue;
+			CenterMarginBase = envServer.CenterMarginValue;
 			linkBackURL = envServer.LinkbackURL;
 			dealerID = envServer.DealerID;
 			imageButtonBaloonDispMode.Visible = bookServer.HasLangFile;
@@ -199,7 +199,7 @@ namespace Reader3
 			}
 			fCurrentIndex = Math.Max(0, Math.Min(envServer.Page, pageMaxCount - 1));
 			ViewBox.PageIndex = fCurrentIndex;
-			ChageViewStyle((BookViewStyles)style);
+			ChangeViewStyle((BookViewStyles)style);
 			if (fSkinUsed)
 			{
 				PageStyleButtonSkinChange(fViewMode);
@@ -240,12 +240,12 @@ namespace Reader3
 				reqInitialLoad = false;
 				InitialLoad();
 			}
-			if (reqDiaplayRotate)
+			if (reqDisplayRotate)
 			{
-				reqDiaplayRotate = false;
-				if (maximumStateFlag || reqDiaplayRotateNoFrame)
+				reqDisplayRotate = false;
+				if (maximumStateFlag || reqDisplayRotateNoFrame)
 				{
-					reqDiaplayRotateNoFrame = false;
+					reqDisplayRotateNoFrame = false;
 					DisplayRotateNoFrame();
 				}
 				else

@@ -183,7 +183,7 @@ namespace Reader3
 			foreach (R3PictureBox box in new R3PictureBox[] { ViewBox, ViewBoxNext })
 			{
 				box.MessageVisible = show;
-				box.ShowAllBlaoon = baloonDisplayMode == BaloonState.ShowMode;
+				box.ShowAllBaloon = baloonDisplayMode == BaloonState.ShowMode;
 				box.BaloonFlyMode = baloonDisplayMode == BaloonState.FlyMode;
 				box.BaloonFlyIndex = -1;
 			}

@@ -579,7 +579,7 @@ namespace Reader3
 			historyRestoring = true;
 			if (item.Mode != fViewMode)
 			{
-				ChageViewStyle(item.Mode);
+				ChangeViewStyle(item.Mode);
 				DivideStyleChange();
 				if (fSkinUsed)
 				{

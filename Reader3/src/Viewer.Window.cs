@@ -251,7 +251,7 @@ namespace Reader3
 		/// After the window is restored: the history group beside the shop button, the move group
 		/// as wide as the window.
 		/// </summary>
-		private void RelocationGropuPanel()
+		private void RelocationGroupPanel()
 		{
 			historyGroupPanel.Left = imageButtonShop.Left - historyGroupPanel.Width;
 			int wOffset = ( roleObj.IsVista() ) ? 24 : 16;

@@ -55,7 +55,7 @@ namespace Reader3
 
 			// The strip-paging marker is reset only after the new mode is in place, because
 			// DivideStyleChange sizes the work panel and places the marker from fViewMode.
-			ChageViewStyle(nextViewMode);
+			ChangeViewStyle(nextViewMode);
 
 			DivideStyleChange();
 
@@ -65,15 +65,15 @@ namespace Reader3
 		/// <summary>
 		/// 表示モードの切り替えのたびに呼び出され,ビューアコンポーネントの状態を切り替える
 		/// </summary>
-		/// <param name="reqest"></param>
-		private void ChageViewStyle(BookViewStyles reqest){
+		/// <param name="request"></param>
+		private void ChangeViewStyle(BookViewStyles request){
 			ResetPickMode();
 			// The page index is saved while the old mode is still Dual, because fViewMode is
 			// overwritten just below.
 			if( this.fViewMode == BookViewStyles.Dual ){
 				fCurrentIndex = ViewBox.PageIndex;
 			}
-			fViewMode = reqest;
+			fViewMode = request;
 			ViewBox.ViewMode = fViewMode;
 			this.bookmarkTag.Cursor = ViewBox.BookmarkCursor;
 
@@ -308,29 +308,29 @@ namespace Reader3
 				this.WorkPanel.BeginUpdate();
 			}
 			if( this.bookOpenType == 0 ){
-				// CenterMergin pushes each page away from the spine, so the gap is twice its
+				// CenterMargin pushes each page away from the spine, so the gap is twice its
 				// value.
-				ViewBoxNext.SetBounds(viewBoxNextLeft - this.CenterMergin, viewBoxTop, viewBoxNextWidth, viewBoxHeight);
+				ViewBoxNext.SetBounds(viewBoxNextLeft - this.CenterMargin, viewBoxTop, viewBoxNextWidth, viewBoxHeight);
 				// When zoomed above 100%, the left page is moved 1 pixel further left; the
 				// opposite open type always adds 1 pixel instead.
 				int sub = (ViewBox.ZoomFactor > 1) ? 1 : 0;
 				if( fCurrentIndex == 0){
-					ViewBox.SetBounds(viewBoxLeft - sub - this.CenterMergin, viewBoxTop, viewBoxWidth, viewBoxHeight);
+					ViewBox.SetBounds(viewBoxLeft - sub - this.CenterMargin, viewBoxTop, viewBoxWidth, viewBoxHeight);
 				}
 				else{
-					ViewBox.SetBounds(viewBoxLeft - sub + this.CenterMergin, viewBoxTop, viewBoxWidth, viewBoxHeight);
+					ViewBox.SetBounds(viewBoxLeft - sub + this.CenterMargin, viewBoxTop, viewBoxWidth, viewBoxHeight);
 				}
 				// The page nearer the spine is brought to the front so it is the one painted over
 				// any 1-pixel overlap.
 				ViewBox.BringToFront();
 			}
 			else{
-				ViewBoxNext.SetBounds(viewBoxNextLeft + this.CenterMergin, viewBoxTop, viewBoxNextWidth, viewBoxHeight);
+				ViewBoxNext.SetBounds(viewBoxNextLeft + this.CenterMargin, viewBoxTop, viewBoxNextWidth, viewBoxHeight);
 				if( fCurrentIndex == 0){
-					ViewBox.SetBounds(viewBoxLeft + 1  + this.CenterMergin, viewBoxTop, viewBoxWidth, viewBoxHeight);
+					ViewBox.SetBounds(viewBoxLeft + 1  + this.CenterMargin, viewBoxTop, viewBoxWidth, viewBoxHeight);
 				}
 				else{
-					ViewBox.SetBounds(viewBoxLeft + 1  - this.CenterMergin, viewBoxTop, viewBoxWidth, viewBoxHeight);
+					ViewBox.SetBounds(viewBoxLeft + 1  - this.CenterMargin, viewBoxTop, viewBoxWidth, viewBoxHeight);
 				}
 				ViewBoxNext.BringToFront();
 			}
@@ -428,18 +428,18 @@ namespace Reader3
 				if(value < 0) {		//下方向
 					// The gap base is kept in the range 0 to 500 and saved to the environment
 					// settings on every change.
-					this.CenterMerginBase --;
-					if(this.CenterMerginBase < 0) {
-						CenterMerginBase = 0;
+					this.CenterMarginBase --;
+					if(this.CenterMarginBase < 0) {
+						CenterMarginBase = 0;
 					}
 				}
 				else {			//上方向
-					this.CenterMerginBase ++;
-					if(this.CenterMerginBase > 500) {
-						CenterMerginBase = 500;
+					this.CenterMarginBase ++;
+					if(this.CenterMarginBase > 500) {
+						CenterMarginBase = 500;
 					}
 				}
-				this.envServer.CnterMarginValue = this.CenterMerginBase;
+				this.envServer.CenterMarginValue = this.CenterMarginBase;
 				this.Zooming(ViewBox.ZoomFactor, true);
 				return;
 			}
@@ -548,7 +548,7 @@ namespace Reader3
 			SetPageImageSize();
 			switch(this.fViewMode) {
 				case BookViewStyles.Dual:
-					int space = this.CenterPanelUse ? this.CenterMerginBase: 0;
+					int space = this.CenterPanelUse ? this.CenterMarginBase: 0;
 					// The Dual fit width includes both pages and the spine gap. Example: 800 + 800
 					// + 20 gives 1620.
 					imgSize.Width = this.imageSize.Width + imageSizeNext.Width + space;
@@ -760,11 +760,11 @@ namespace Reader3
 					// clamped to 0–500.
 					if(e.Control && e.Shift && this.ViewBox.ViewMode == BookViewStyles.Dual) {
 						if(this.envServer.CenterMarginEnabled) {
-							this.CenterMerginBase++;
-							if(this.CenterMerginBase > 500) {
-								CenterMerginBase = 500;
+							this.CenterMarginBase++;
+							if(this.CenterMarginBase > 500) {
+								CenterMarginBase = 500;
 							}
-							this.envServer.CnterMarginValue = this.CenterMerginBase;
+							this.envServer.CenterMarginValue = this.CenterMarginBase;
 							this.Zooming(ViewBox.ZoomFactor, true);
 						}
 					}
@@ -790,11 +790,11 @@ namespace Reader3
 				case Keys.Right:
 					if(e.Control && e.Shift && this.ViewBox.ViewMode == BookViewStyles.Dual) {
 						if(this.envServer.CenterMarginEnabled) {
-							this.CenterMerginBase--;
-							if(this.CenterMerginBase < 0) {
-								CenterMerginBase = 0;
+							this.CenterMarginBase--;
+							if(this.CenterMarginBase < 0) {
+								CenterMarginBase = 0;
 							}
-							this.envServer.CnterMarginValue = this.CenterMerginBase;
+							this.envServer.CenterMarginValue = this.CenterMarginBase;
 							this.Zooming(ViewBox.ZoomFactor, true);
 						}
 					}

@@ -95,7 +95,7 @@ namespace Reader3
 		private SoundService				soundPlayer;
 
 		//ウインドウレイアウト
-		private Rectangle[]					comandPanelLocations;
+		private Rectangle[]					commandPanelLocations;
 		private bool						cmdSaved				= false;		//メニューバーの設定を保持したか
 
 		private	bool[]						toolBarVisible;
@@ -153,8 +153,8 @@ namespace Reader3
 		private ImageButton imageButtonShopSub;
 
 		private string dealerID = "";
-		private bool reqDiaplayRotate = false;
-		private bool reqDiaplayRotateNoFrame = false;
+		private bool reqDisplayRotate = false;
+		private bool reqDisplayRotateNoFrame = false;
 
 		private R3PictureBox		ToolViewBox;
 		
@@ -167,8 +167,8 @@ namespace Reader3
 		private System.Windows.Forms.Panel				pnlCenterX;
 		private R3Panel									pnlCenter;
 		private bool									CenterPanelUse = true;
-		private int										CenterMerginBase = 4;
-		private int										CenterMergin;
+		private int										CenterMarginBase = 4;
+		private int										CenterMargin;
 
 		//矢印カーソル管理
 		private Role									roleObj;
@@ -210,7 +210,7 @@ namespace Reader3
 		private System.Windows.Forms.ContextMenu contextMenuToolBar;
 		private System.Windows.Forms.MenuItem menuChapterGroup;
 		private System.Windows.Forms.MenuItem menuHistoryGroup;
-		private System.Windows.Forms.MenuItem menuViewGropu;
+		private System.Windows.Forms.MenuItem menuViewGroup;
 		private System.Windows.Forms.MenuItem menuMoveGroup;
 		private ImagePanel imagePanelDummy;
 		private System.Windows.Forms.MenuItem menuItemBookmark;
@@ -496,7 +496,7 @@ namespace Reader3
 			historyList = null;
 			bookServer = null;
 			soundPlayer = null;
-			comandPanelLocations = null;
+			commandPanelLocations = null;
 			toolBarVisible = null;
 			toolBarPanels = null;
 

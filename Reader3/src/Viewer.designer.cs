@@ -41,7 +41,7 @@ namespace Reader3
             this.contextMenuToolBar = new System.Windows.Forms.ContextMenu();
             this.menuChapterGroup = new System.Windows.Forms.MenuItem();
             this.menuHistoryGroup = new System.Windows.Forms.MenuItem();
-            this.menuViewGropu = new System.Windows.Forms.MenuItem();
+            this.menuViewGroup = new System.Windows.Forms.MenuItem();
             this.menuMoveGroup = new System.Windows.Forms.MenuItem();
             this.autoButton = new ImageButton();
             this.zoomUpButton = new ImageButton();
@@ -468,7 +468,7 @@ namespace Reader3
             this.bookSlider.GuideStyle = Reader3.R3BookSlider.ENGuideStyle.Down;
             this.bookSlider.GuideWidth = 2;
             this.bookSlider.Location = new System.Drawing.Point(72, 0);
-            this.bookSlider.Maximun = 100;
+            this.bookSlider.Maximum = 100;
             this.bookSlider.Minimum = 0;
             this.bookSlider.Name = "bookSlider";
             this.bookSlider.ProgressImageMode = false;
@@ -596,7 +596,7 @@ namespace Reader3
             this.contextMenuToolBar.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.menuChapterGroup,
             this.menuHistoryGroup,
-            this.menuViewGropu,
+            this.menuViewGroup,
             this.menuMoveGroup});
             // 
             // menuChapterGroup
@@ -612,11 +612,11 @@ namespace Reader3
             this.menuHistoryGroup.Text = "履歴グループの表示";
             this.menuHistoryGroup.Click += new System.EventHandler(this.menuHistoryGroup_Click);
             // 
-            // menuViewGropu
+            // menuViewGroup
             // 
-            this.menuViewGropu.Index = 2;
-            this.menuViewGropu.Text = "表示グループの表示";
-            this.menuViewGropu.Click += new System.EventHandler(this.menuViewGropu_Click);
+            this.menuViewGroup.Index = 2;
+            this.menuViewGroup.Text = "表示グループの表示";
+            this.menuViewGroup.Click += new System.EventHandler(this.menuViewGroup_Click);
             // 
             // menuMoveGroup
             // 
@@ -1521,9 +1521,9 @@ namespace Reader3
             this.ToolViewBox.ReadFinishImages = "";
             this.ToolViewBox.ReadFinishNumber = 0;
             this.ToolViewBox.ReadFinishPageIndex = -1;
-            this.ToolViewBox.ReqestIndex = 0;
+            this.ToolViewBox.RequestIndex = 0;
             this.ToolViewBox.SampleMode = true;
-            this.ToolViewBox.ShowAllBlaoon = false;
+            this.ToolViewBox.ShowAllBaloon = false;
             this.ToolViewBox.Size = new System.Drawing.Size(312, 472);
             this.ToolViewBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
             this.ToolViewBox.TabIndex = 28;
@@ -1569,9 +1569,9 @@ namespace Reader3
             this.ViewBoxNext.ReadFinishImages = "";
             this.ViewBoxNext.ReadFinishNumber = 0;
             this.ViewBoxNext.ReadFinishPageIndex = -1;
-            this.ViewBoxNext.ReqestIndex = 0;
+            this.ViewBoxNext.RequestIndex = 0;
             this.ViewBoxNext.SampleMode = true;
-            this.ViewBoxNext.ShowAllBlaoon = false;
+            this.ViewBoxNext.ShowAllBaloon = false;
             this.ViewBoxNext.Size = new System.Drawing.Size(100, 96);
             this.ViewBoxNext.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
             this.ViewBoxNext.TabIndex = 27;
@@ -1624,9 +1624,9 @@ namespace Reader3
             this.ViewBox.ReadFinishImages = "";
             this.ViewBox.ReadFinishNumber = 0;
             this.ViewBox.ReadFinishPageIndex = -1;
-            this.ViewBox.ReqestIndex = 0;
+            this.ViewBox.RequestIndex = 0;
             this.ViewBox.SampleMode = true;
-            this.ViewBox.ShowAllBlaoon = false;
+            this.ViewBox.ShowAllBaloon = false;
             this.ViewBox.Size = new System.Drawing.Size(100, 96);
             this.ViewBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
             this.ViewBox.TabIndex = 26;

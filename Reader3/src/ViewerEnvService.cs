@@ -499,7 +499,7 @@ namespace Reader3
 			set { SetXmlText ( "adv2bookid" , value ); }
 		}
 
-		public bool LangageVisible
+		public bool LanguageVisible
 		{
 			get 
 			{
@@ -547,7 +547,7 @@ namespace Reader3
 			set { SetXmlText ( "centermargin" , value?"true":"false" ); }
 		}
 
-		public int CnterMarginValue
+		public int CenterMarginValue
 		{
 			get { return GetIntFromXml ( "centermarginvalue" , 0 ); }
 			set { SetXmlText ( "centermarginvalue", value.ToString() ); }

@@ -275,10 +275,10 @@ namespace Reader3.Tests
                 Key(v, Keys.Down);
                 Assert.True(Box(v).Top < top);
                 Assert.Equal(Box(v).Top, Next(v).Top);
-                int gap = Get<int>(v, "CenterMerginBase");
+                int gap = Get<int>(v, "CenterMarginBase");
                 Key(v, Keys.Control | Keys.Shift | Keys.Left);
-                Assert.Equal(gap + 1, Get<int>(v, "CenterMerginBase"));
-                Assert.Equal(gap + 1, Get<ViewerEnvService>(v, "envServer").CnterMarginValue);
+                Assert.Equal(gap + 1, Get<int>(v, "CenterMarginBase"));
+                Assert.Equal(gap + 1, Get<ViewerEnvService>(v, "envServer").CenterMarginValue);
             }
             finally { Close(v); }
         }
@@ -339,11 +339,11 @@ namespace Reader3.Tests
             try
             {
                 Key(v, Keys.Left);
-                Assert.True(Box(v).MessageVisible && Box(v).ShowAllBlaoon);
+                Assert.True(Box(v).MessageVisible && Box(v).ShowAllBaloon);
                 Key(v, Keys.F8);
                 Assert.False(Box(v).MessageVisible);
                 Key(v, Keys.Control | Keys.D);
-                Assert.True(Box(v).MessageVisible && !Box(v).ShowAllBlaoon && !Box(v).BaloonFlyMode);
+                Assert.True(Box(v).MessageVisible && !Box(v).ShowAllBaloon && !Box(v).BaloonFlyMode);
                 Key(v, Keys.F8);
                 Assert.True(Box(v).BaloonFlyMode);
             }
