@@ -199,25 +199,25 @@ namespace Reader3
 					work = border;
 				}
 
-				int work2 = workBox.Left + nowX - CenterMargin;
-				if ((work2 - workBox.Width) > 0)
+				int workLeft = workBox.Left + nowX - CenterMargin;
+				if ((workLeft - workBox.Width) > 0)
 				{
-					work2 = workBox.Width;
+					workLeft = workBox.Width;
 				}
 
 				border = WorkPanel.Width - workBox.Width;
-				if (work2 < border)
+				if (workLeft < border)
 				{
-					work2 = border;
+					workLeft = border;
 				}
-				nextBox.Location = new Point(work2 - workBox.Width - CenterMargin, work);
+				nextBox.Location = new Point(workLeft - workBox.Width - CenterMargin, work);
 				if (workBox.ZoomFactor > 1)
 				{
-					workBox.Location = new Point(work2 - 1 + CenterMargin, work);
+					workBox.Location = new Point(workLeft - 1 + CenterMargin, work);
 				}
 				else
 				{
-					workBox.Location = new Point(work2 + CenterMargin, work);
+					workBox.Location = new Point(workLeft + CenterMargin, work);
 				}
 				CenterPanelMove();
 				workBox.BringToFront();
@@ -767,13 +767,13 @@ namespace Reader3
 				// nothing to show.
 				MappingPickerImage();		// モードオフの時に画像が入っておらず、ピッカー不良起こすの対策
 
-				bool ussub = false;
+				bool useSub = false;
 				bool rotate = false;
 				
 				switch (fViewMode)
 				{
 					case BookViewStyles.Dual:
-						ussub = ViewBoxNext.Visible;
+						useSub = ViewBoxNext.Visible;
 						rotate = false;
 						break;
 					case BookViewStyles.Left:
@@ -795,7 +795,7 @@ namespace Reader3
 				{
 					pickerScreen.PickUpZoomFactor = 1.5;
 				}
-				pickerScreen.UseSubScreen = ussub;
+				pickerScreen.UseSubScreen = useSub;
 				pickerScreen.Rotate = rotate;
 				pickerScreen.CenterMarginEnabled = this.envServer.CenterMarginEnabled;
 				pickerScreen.CenterMarginBase = this.envServer.CenterMarginValue;
@@ -926,8 +926,8 @@ namespace Reader3
 			Point workPoint;
 			CommandPanelVisible();
 
-			vmRect.X = 0;
-			vmRect.Y = 0;
+			hitRect.X = 0;
+			hitRect.Y = 0;
 
 			// ピッカーを他のViewerWindowより後ろに回して、最上位にする
 			//
@@ -940,14 +940,14 @@ namespace Reader3
 
 			// 中央パネルの表示がOnのとき、表示確認範囲を変える
 
-			vmRect.Width = pnlCenter.Width;
-			vmRect.Height = pnlCenter.Height;
+			hitRect.Width = pnlCenter.Width;
+			hitRect.Height = pnlCenter.Height;
 
 			// The centre panel covers the gap between pages, so with a non-zero gap the pointer is
 			// tested against it first, before either page.
 			if (this.envServer.CenterMarginEnabled
 				&& this.envServer.CenterMarginValue != 0
-				&& vmRect.Contains(centerPanelLocal))
+				&& hitRect.Contains(centerPanelLocal))
 			{
 				if (pickerScreen.IsMouseDown())		// ピッカーをクリックして領域窓を動かしている時
 				{
@@ -997,10 +997,10 @@ namespace Reader3
 			}
 			else
 			{
-				vmRect.Width = ViewBox.Width;
-				vmRect.Height = ViewBox.Height;
+				hitRect.Width = ViewBox.Width;
+				hitRect.Height = ViewBox.Height;
 
-				if (vmRect.Contains(viewBoxLocal))
+				if (hitRect.Contains(viewBoxLocal))
 				{
 					if (pickerScreen.IsMouseDown())		// ピッカーをクリックして領域窓を動かしている時
 					{
@@ -1045,10 +1045,10 @@ namespace Reader3
 				}
 				else
 				{
-					vmRect.Width = ViewBoxNext.Width;
-					vmRect.Height = ViewBoxNext.Height;
+					hitRect.Width = ViewBoxNext.Width;
+					hitRect.Height = ViewBoxNext.Height;
 
-					if (vmRect.Contains(viewBoxNextLocal))
+					if (hitRect.Contains(viewBoxNextLocal))
 					{
 						if (pickerScreen.IsMouseDown())		// ピッカーをクリックして領域窓を動かしている時
 						{

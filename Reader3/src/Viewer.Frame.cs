@@ -145,7 +145,7 @@ namespace Reader3 {
     private void SetBookInfoContextMenu() {
       contextMenuBook.MenuItems.Clear();
       contextMenuBook.MenuItems.Add(menuItemBookInfo);
-      contextMenuBook.MenuItems.Add(menuItem2);
+      contextMenuBook.MenuItems.Add(menuItemSeparator);
       contextMenuBook.MenuItems.Add(menuItemBookmark);
       chapterItemList = new ArrayList();
       if (chapterNodes != null) {

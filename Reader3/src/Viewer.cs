@@ -186,7 +186,7 @@ namespace Reader3
 		private System.Windows.Forms.Timer watchTimer;
 		private System.Windows.Forms.Timer waitTimer;
 		private System.Windows.Forms.ContextMenu contextMenuBook;
-		private System.Windows.Forms.MenuItem menuItem2;
+		private System.Windows.Forms.MenuItem menuItemSeparator;
 		private System.Windows.Forms.MenuItem menuItemBookInfo;
 		private ImageButton infoButton;
 		private ImageButton pickerButton;
@@ -274,7 +274,7 @@ namespace Reader3
 		private	BaloonState				baloonDisplayMode;
 		private	bool					baloonPageChangeReq = false;
 		private int						displayIndex = 0;
-		private Rectangle				vmRect;
+		private Rectangle				hitRect;
 
 		private int						panelDelta;
 		private ArrayList				upperArea;

@@ -24,7 +24,7 @@ namespace Reader3
             this.PageStyleButton = new ImageButton();
             this.contextMenuBook = new System.Windows.Forms.ContextMenu();
             this.menuItemBookInfo = new System.Windows.Forms.MenuItem();
-            this.menuItem2 = new System.Windows.Forms.MenuItem();
+            this.menuItemSeparator = new System.Windows.Forms.MenuItem();
             this.menuItemBookmark = new System.Windows.Forms.MenuItem();
             this.BookShelfButton = new ImageButton();
             this.PageNumCaptionBox = new ImageCaptionBox();
@@ -285,7 +285,7 @@ namespace Reader3
             // 
             this.contextMenuBook.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.menuItemBookInfo,
-            this.menuItem2,
+            this.menuItemSeparator,
             this.menuItemBookmark});
             // 
             // menuItemBookInfo
@@ -297,10 +297,10 @@ namespace Reader3
             this.menuItemBookInfo.Click += new System.EventHandler(this.infoButton_Click);
             this.menuItemBookInfo.MeasureItem += new System.Windows.Forms.MeasureItemEventHandler(this.menuItemBookInfo_MeasureItem);
             // 
-            // menuItem2
+            // menuItemSeparator
             // 
-            this.menuItem2.Index = 1;
-            this.menuItem2.Text = "-";
+            this.menuItemSeparator.Index = 1;
+            this.menuItemSeparator.Text = "-";
             // 
             // menuItemBookmark
             // 

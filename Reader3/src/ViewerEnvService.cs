@@ -53,7 +53,7 @@ namespace Reader3
 		{
 			envFilename = filename;
 
-			string chkioFile;
+			string infFile;
 			if ( File.Exists ( filename ) )
 			{
 				#region 通常の場合は対象のXMLファイルを読み込む
@@ -96,12 +96,12 @@ namespace Reader3
 			// jallelix を作った元の EBB スクリプトが配置している .inf から LinkBack / DealerID
 			// を取得して settings.xml を作成する
 
-			chkioFile = Path.ChangeExtension( filename, ".inf" );
+			infFile = Path.ChangeExtension( filename, ".inf" );
 			// Unlike the sync path, this writes empty tags when the .inf lacks a value, so
 			// linkback and dealerid always exist afterwards.
-			if( File.Exists( chkioFile ) )
+			if( File.Exists( infFile ) )
 			{	
-				SetLinkBackAndDealerIDFromINF( chkioFile );
+				SetLinkBackAndDealerIDFromINF( infFile );
 				if ( linkBackURL != null )
 					SetXmlText("linkback", linkBackURL );
 				else
