@@ -21,7 +21,7 @@ namespace Reader3 {
       envServer.BookmarkIndex = ViewBox.BookmarkPageIndex;
       // ReadFinish is true whenever the view box reports a finish page index of zero or more. A
       // negative index means the book has not been marked as finished.
-      envServer.ReadFinish = ((ViewBox.ReadFinishPageIndex < 0) ? 0 : 1) != 0;
+      envServer.ReadFinish = ViewBox.ReadFinishPageIndex >= 0;
       envServer.FinishDate = ViewBox.ReadFinishDate;
       envServer.FinishNumber = ViewBox.ReadFinishNumber;
       envServer.MaxFromWinState = maxFromWinState;

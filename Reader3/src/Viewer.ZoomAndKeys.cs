@@ -135,7 +135,7 @@ namespace Reader3
 				case BookViewStyles.Wide2:
 					CenterPanelVisibleControl(false);
 					if(imageButtonBaloonDispMode.Visible) {
-						bool isVisible = (this.baloonDisplayMode == BaloonState.HideMode)? false: true;
+						bool isVisible = this.baloonDisplayMode != BaloonState.HideMode;
 						BaloonSwitch(isVisible) ;
 					}				
 					ViewBoxNext.Visible = false;
@@ -612,19 +612,18 @@ namespace Reader3
 		/// メニュー（全体表示等）か 数字値（%）を抽出して処理する
 		/// </summary>
 		private void zoomDrop_SelectionChanged(object sender, EventArgs e, int selIndex) {
-			int selected = selIndex;
 			// Items 0 to 3 are fit commands (all, height, width, half width). After them, an
 			// item is read as a percentage only if its text contains '%'; otherwise nothing is
 			// changed. Example: "150%" gives 1.5.
-			if(selected > 3 ) {
-				string str = this.zoomDrop.dropListBox.Items[selected].ToString();
+			if(selIndex > 3 ) {
+				string str = this.zoomDrop.dropListBox.Items[selIndex].ToString();
 				if(str.IndexOf("%", 0) != -1) {
-					double tmp = (float)Convert.ToSingle(str.Replace("%", "")) / 100f;
+					double tmp = Convert.ToSingle(str.Replace("%", "")) / 100f;
 					this.SetZoomByValue(tmp);
 				}
 			}
 			else {
-				this.OrderResizeByFitType(selected);
+				this.OrderResizeByFitType(selIndex);
 			}
 			// The post-operation step runs only once a history entry exists.
 			if(this.historyList.Count != 0) {
@@ -968,8 +967,7 @@ namespace Reader3
 								, MessageBoxIcon.Warning);
 							break;
 						}
-						ReaderApplication app = ReaderApplication.Instance;
-						app.CloseReader();
+						ReaderApplication.Instance.CloseReader();
 					}
 					break;
 

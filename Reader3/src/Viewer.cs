@@ -288,8 +288,7 @@ namespace Reader3
 		/// </summary>
 		public static Viewer CreateViewer(string jallelixFilename) {
 			if (jallelixFilename.Length != 0) {
-				Viewer viewer = ReaderApplication.Instance.CreateViewer(jallelixFilename, false);
-				return viewer;
+				return ReaderApplication.Instance.CreateViewer(jallelixFilename, false);
 			}
 			return null;
 		}
@@ -299,8 +298,7 @@ namespace Reader3
 		/// </summary>
 		public static Viewer CreateViewerForTool(string jallelixFilename, bool post) {
 			if (jallelixFilename.Length != 0) {
-				Viewer viewer = ReaderApplication.Instance.CreateViewerForTool(jallelixFilename, post);
-				return viewer;
+				return ReaderApplication.Instance.CreateViewerForTool(jallelixFilename, post);
 			}
 			return null;
 		}

@@ -221,7 +221,7 @@ namespace Reader3
 		/// </summary>
 		private void SetXmlText( string tag , string text )
 		{
-			XmlNode node = envRoot.SelectSingleNode( tag ) as XmlNode;
+			XmlNode node = envRoot.SelectSingleNode( tag );
 			if ( node != null )
 			{
 				node.InnerText = text;
@@ -287,7 +287,7 @@ namespace Reader3
 		{
 			XmlNode bookmarks = envRoot.SelectSingleNode( "bookmarks" ) ;
 			XmlNode bookmark = bookmarks.SelectSingleNode( "bookmark" ) ;
-			XmlNode node = bookmark.SelectSingleNode( tag ) as XmlNode;
+			XmlNode node = bookmark.SelectSingleNode( tag );
 			if ( node != null )
 			{
 				node.InnerText = text;
