@@ -5,8 +5,8 @@ using System.Windows.Forms;
 namespace Reader3
 {
 	/// <summary>
-	/// The viewer's zoom drop-down: a box for a typed percentage over a list whose first three
-	/// items fit the page (whole, height, width) and whose others are percentages.
+	/// The viewer's zoom drop-down: a box for a typed percentage over a list whose first four
+	/// items fit the page (whole, height, width, half width) and whose others are percentages.
 	/// </summary>
 	public class R3DropForm : Form
 	{

@@ -414,7 +414,7 @@ namespace Reader3
 			}
 			
 			// Registration happens only after a successful load; every entry in the list has
-			// BookFileName set at line 380.
+			// BookFileName set above.
 			staticViewerList.Add(this);
 
 			SetDeskTopSize(true);
