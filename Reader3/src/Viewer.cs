@@ -95,7 +95,7 @@ namespace Reader3
 		private SoundService				soundPlayer;
 
 		//ウインドウレイアウト
-		private Rectangle[]					comandPanelLocations;
+		private Rectangle[]					commandPanelLocations;
 		private bool						cmdSaved				= false;		//メニューバーの設定を保持したか
 
 		private	bool[]						toolBarVisible;
@@ -153,8 +153,8 @@ namespace Reader3
 		private ImageButton imageButtonShopSub;
 
 		private string dealerID = "";
-		private bool reqDiaplayRotate = false;
-		private bool reqDiaplayRotateNoFrame = false;
+		private bool reqDisplayRotate = false;
+		private bool reqDisplayRotateNoFrame = false;
 
 		private R3PictureBox		ToolViewBox;
 		
@@ -167,8 +167,8 @@ namespace Reader3
 		private System.Windows.Forms.Panel				pnlCenterX;
 		private R3Panel									pnlCenter;
 		private bool									CenterPanelUse = true;
-		private int										CenterMerginBase = 4;
-		private int										CenterMergin;
+		private int										CenterMarginBase = 4;
+		private int										CenterMargin;
 
 		//矢印カーソル管理
 		private Role									roleObj;
@@ -186,7 +186,7 @@ namespace Reader3
 		private System.Windows.Forms.Timer watchTimer;
 		private System.Windows.Forms.Timer waitTimer;
 		private System.Windows.Forms.ContextMenu contextMenuBook;
-		private System.Windows.Forms.MenuItem menuItem2;
+		private System.Windows.Forms.MenuItem menuItemSeparator;
 		private System.Windows.Forms.MenuItem menuItemBookInfo;
 		private ImageButton infoButton;
 		private ImageButton pickerButton;
@@ -210,7 +210,7 @@ namespace Reader3
 		private System.Windows.Forms.ContextMenu contextMenuToolBar;
 		private System.Windows.Forms.MenuItem menuChapterGroup;
 		private System.Windows.Forms.MenuItem menuHistoryGroup;
-		private System.Windows.Forms.MenuItem menuViewGropu;
+		private System.Windows.Forms.MenuItem menuViewGroup;
 		private System.Windows.Forms.MenuItem menuMoveGroup;
 		private ImagePanel imagePanelDummy;
 		private System.Windows.Forms.MenuItem menuItemBookmark;
@@ -274,7 +274,7 @@ namespace Reader3
 		private	BaloonState				baloonDisplayMode;
 		private	bool					baloonPageChangeReq = false;
 		private int						displayIndex = 0;
-		private Rectangle				vmRect;
+		private Rectangle				hitRect;
 
 		private int						panelDelta;
 		private ArrayList				upperArea;
@@ -288,8 +288,7 @@ namespace Reader3
 		/// </summary>
 		public static Viewer CreateViewer(string jallelixFilename) {
 			if (jallelixFilename.Length != 0) {
-				Viewer viewer = ReaderApplication.Instance.CreateViewer(jallelixFilename, false);
-				return viewer;
+				return ReaderApplication.Instance.CreateViewer(jallelixFilename, false);
 			}
 			return null;
 		}
@@ -299,8 +298,7 @@ namespace Reader3
 		/// </summary>
 		public static Viewer CreateViewerForTool(string jallelixFilename, bool post) {
 			if (jallelixFilename.Length != 0) {
-				Viewer viewer = ReaderApplication.Instance.CreateViewerForTool(jallelixFilename, post);
-				return viewer;
+				return ReaderApplication.Instance.CreateViewerForTool(jallelixFilename, post);
 			}
 			return null;
 		}
@@ -416,7 +414,7 @@ namespace Reader3
 			}
 			
 			// Registration happens only after a successful load; every entry in the list has
-			// BookFileName set at line 380.
+			// BookFileName set above.
 			staticViewerList.Add(this);
 
 			SetDeskTopSize(true);
@@ -496,7 +494,7 @@ namespace Reader3
 			historyList = null;
 			bookServer = null;
 			soundPlayer = null;
-			comandPanelLocations = null;
+			commandPanelLocations = null;
 			toolBarVisible = null;
 			toolBarPanels = null;
 

@@ -24,7 +24,7 @@ namespace Reader3
             this.PageStyleButton = new ImageButton();
             this.contextMenuBook = new System.Windows.Forms.ContextMenu();
             this.menuItemBookInfo = new System.Windows.Forms.MenuItem();
-            this.menuItem2 = new System.Windows.Forms.MenuItem();
+            this.menuItemSeparator = new System.Windows.Forms.MenuItem();
             this.menuItemBookmark = new System.Windows.Forms.MenuItem();
             this.BookShelfButton = new ImageButton();
             this.PageNumCaptionBox = new ImageCaptionBox();
@@ -41,7 +41,7 @@ namespace Reader3
             this.contextMenuToolBar = new System.Windows.Forms.ContextMenu();
             this.menuChapterGroup = new System.Windows.Forms.MenuItem();
             this.menuHistoryGroup = new System.Windows.Forms.MenuItem();
-            this.menuViewGropu = new System.Windows.Forms.MenuItem();
+            this.menuViewGroup = new System.Windows.Forms.MenuItem();
             this.menuMoveGroup = new System.Windows.Forms.MenuItem();
             this.autoButton = new ImageButton();
             this.zoomUpButton = new ImageButton();
@@ -184,7 +184,7 @@ namespace Reader3
             this.CloseButton.ShowText = false;
             this.CloseButton.Size = new System.Drawing.Size(24, 24);
             this.CloseButton.Status = ImageButton.ButtonImages.Normal;
-            this.CloseButton.TabIndex = ICONOFFSET;
+            this.CloseButton.TabIndex = 14;
             this.CloseButton.TabStop = false;
             this.CloseButton.Tag = "BUTTON";
             this.CloseButton.TagText = "";
@@ -285,7 +285,7 @@ namespace Reader3
             // 
             this.contextMenuBook.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.menuItemBookInfo,
-            this.menuItem2,
+            this.menuItemSeparator,
             this.menuItemBookmark});
             // 
             // menuItemBookInfo
@@ -297,10 +297,10 @@ namespace Reader3
             this.menuItemBookInfo.Click += new System.EventHandler(this.infoButton_Click);
             this.menuItemBookInfo.MeasureItem += new System.Windows.Forms.MeasureItemEventHandler(this.menuItemBookInfo_MeasureItem);
             // 
-            // menuItem2
+            // menuItemSeparator
             // 
-            this.menuItem2.Index = 1;
-            this.menuItem2.Text = "-";
+            this.menuItemSeparator.Index = 1;
+            this.menuItemSeparator.Text = "-";
             // 
             // menuItemBookmark
             // 
@@ -468,7 +468,7 @@ namespace Reader3
             this.bookSlider.GuideStyle = Reader3.R3BookSlider.ENGuideStyle.Down;
             this.bookSlider.GuideWidth = 2;
             this.bookSlider.Location = new System.Drawing.Point(72, 0);
-            this.bookSlider.Maximun = 100;
+            this.bookSlider.Maximum = 100;
             this.bookSlider.Minimum = 0;
             this.bookSlider.Name = "bookSlider";
             this.bookSlider.ProgressImageMode = false;
@@ -596,7 +596,7 @@ namespace Reader3
             this.contextMenuToolBar.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.menuChapterGroup,
             this.menuHistoryGroup,
-            this.menuViewGropu,
+            this.menuViewGroup,
             this.menuMoveGroup});
             // 
             // menuChapterGroup
@@ -612,11 +612,11 @@ namespace Reader3
             this.menuHistoryGroup.Text = "履歴グループの表示";
             this.menuHistoryGroup.Click += new System.EventHandler(this.menuHistoryGroup_Click);
             // 
-            // menuViewGropu
+            // menuViewGroup
             // 
-            this.menuViewGropu.Index = 2;
-            this.menuViewGropu.Text = "表示グループの表示";
-            this.menuViewGropu.Click += new System.EventHandler(this.menuViewGropu_Click);
+            this.menuViewGroup.Index = 2;
+            this.menuViewGroup.Text = "表示グループの表示";
+            this.menuViewGroup.Click += new System.EventHandler(this.menuViewGroup_Click);
             // 
             // menuMoveGroup
             // 
@@ -1393,7 +1393,7 @@ namespace Reader3
             // 
             // wsBPanel
             // 
-            this.wsBPanel.Anchor = ((System.Windows.Forms.AnchorStyles)(ICONOFFSET));
+            this.wsBPanel.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
             this.wsBPanel.BackColor = System.Drawing.Color.White;
             this.wsBPanel.BackgroundOnly = true;
             this.wsBPanel.CauseExpose = false;
@@ -1469,7 +1469,7 @@ namespace Reader3
             this.pnlCenter.Name = "pnlCenter";
             this.pnlCenter.PageIndex = 0;
             this.pnlCenter.PickerMode = false;
-            this.pnlCenter.Size = new System.Drawing.Size(STAY_TIME, 32);
+            this.pnlCenter.Size = new System.Drawing.Size(200, 32);
             this.pnlCenter.TabIndex = 30;
             this.pnlCenter.ViewMode = Reader3.Viewer.BookViewStyles.Dual;
             this.pnlCenter.Visible = false;
@@ -1521,9 +1521,9 @@ namespace Reader3
             this.ToolViewBox.ReadFinishImages = "";
             this.ToolViewBox.ReadFinishNumber = 0;
             this.ToolViewBox.ReadFinishPageIndex = -1;
-            this.ToolViewBox.ReqestIndex = 0;
+            this.ToolViewBox.RequestIndex = 0;
             this.ToolViewBox.SampleMode = true;
-            this.ToolViewBox.ShowAllBlaoon = false;
+            this.ToolViewBox.ShowAllBaloon = false;
             this.ToolViewBox.Size = new System.Drawing.Size(312, 472);
             this.ToolViewBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
             this.ToolViewBox.TabIndex = 28;
@@ -1547,7 +1547,7 @@ namespace Reader3
             this.ViewBoxNext.BookServer = null;
             this.ViewBoxNext.ImageDirectDrawMode = false;
             this.ViewBoxNext.LangHitCancel = false;
-            this.ViewBoxNext.Location = new System.Drawing.Point(248, STAY_TIME);
+            this.ViewBoxNext.Location = new System.Drawing.Point(248, 200);
             this.ViewBoxNext.MainScreen = false;
             this.ViewBoxNext.MarkerColor = System.Drawing.Color.White;
             this.ViewBoxNext.MarkerHeight = 32;
@@ -1569,9 +1569,9 @@ namespace Reader3
             this.ViewBoxNext.ReadFinishImages = "";
             this.ViewBoxNext.ReadFinishNumber = 0;
             this.ViewBoxNext.ReadFinishPageIndex = -1;
-            this.ViewBoxNext.ReqestIndex = 0;
+            this.ViewBoxNext.RequestIndex = 0;
             this.ViewBoxNext.SampleMode = true;
-            this.ViewBoxNext.ShowAllBlaoon = false;
+            this.ViewBoxNext.ShowAllBaloon = false;
             this.ViewBoxNext.Size = new System.Drawing.Size(100, 96);
             this.ViewBoxNext.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
             this.ViewBoxNext.TabIndex = 27;
@@ -1602,7 +1602,7 @@ namespace Reader3
             this.ViewBox.BookServer = null;
             this.ViewBox.ImageDirectDrawMode = false;
             this.ViewBox.LangHitCancel = false;
-            this.ViewBox.Location = new System.Drawing.Point(368, STAY_TIME);
+            this.ViewBox.Location = new System.Drawing.Point(368, 200);
             this.ViewBox.MainScreen = true;
             this.ViewBox.MarkerColor = System.Drawing.Color.White;
             this.ViewBox.MarkerHeight = 32;
@@ -1624,9 +1624,9 @@ namespace Reader3
             this.ViewBox.ReadFinishImages = "";
             this.ViewBox.ReadFinishNumber = 0;
             this.ViewBox.ReadFinishPageIndex = -1;
-            this.ViewBox.ReqestIndex = 0;
+            this.ViewBox.RequestIndex = 0;
             this.ViewBox.SampleMode = true;
-            this.ViewBox.ShowAllBlaoon = false;
+            this.ViewBox.ShowAllBaloon = false;
             this.ViewBox.Size = new System.Drawing.Size(100, 96);
             this.ViewBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
             this.ViewBox.TabIndex = 26;
@@ -1758,7 +1758,7 @@ namespace Reader3
             this.pnlCenterX.Cursor = System.Windows.Forms.Cursors.Default;
             this.pnlCenterX.Location = new System.Drawing.Point(496, 24);
             this.pnlCenterX.Name = "pnlCenterX";
-            this.pnlCenterX.Size = new System.Drawing.Size(STAY_TIME, 152);
+            this.pnlCenterX.Size = new System.Drawing.Size(200, 152);
             this.pnlCenterX.TabIndex = 29;
             this.pnlCenterX.Visible = false;
             this.pnlCenterX.MouseUp += new System.Windows.Forms.MouseEventHandler(this.ViewBox_MouseUp);
@@ -1805,7 +1805,7 @@ namespace Reader3
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.ImeMode = System.Windows.Forms.ImeMode.Disable;
             this.MaximumSize = new System.Drawing.Size(0, 0);
-            this.MinimumSize = new System.Drawing.Size(480, STAY_TIME);
+            this.MinimumSize = new System.Drawing.Size(480, 200);
             this.Name = "Viewer";
             this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.Viewer_KeyDown);
             this.Resize += new System.EventHandler(this.Viewer_Resize);

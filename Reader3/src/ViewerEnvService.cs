@@ -53,7 +53,7 @@ namespace Reader3
 		{
 			envFilename = filename;
 
-			string chkioFile;
+			string infFile;
 			if ( File.Exists ( filename ) )
 			{
 				#region 通常の場合は対象のXMLファイルを読み込む
@@ -96,12 +96,12 @@ namespace Reader3
 			// jallelix を作った元の EBB スクリプトが配置している .inf から LinkBack / DealerID
 			// を取得して settings.xml を作成する
 
-			chkioFile = Path.ChangeExtension( filename, ".inf" );
+			infFile = Path.ChangeExtension( filename, ".inf" );
 			// Unlike the sync path, this writes empty tags when the .inf lacks a value, so
 			// linkback and dealerid always exist afterwards.
-			if( File.Exists( chkioFile ) )
+			if( File.Exists( infFile ) )
 			{	
-				SetLinkBackAndDealerIDFromINF( chkioFile );
+				SetLinkBackAndDealerIDFromINF( infFile );
 				if ( linkBackURL != null )
 					SetXmlText("linkback", linkBackURL );
 				else
@@ -221,7 +221,7 @@ namespace Reader3
 		/// </summary>
 		private void SetXmlText( string tag , string text )
 		{
-			XmlNode node = envRoot.SelectSingleNode( tag ) as XmlNode;
+			XmlNode node = envRoot.SelectSingleNode( tag );
 			if ( node != null )
 			{
 				node.InnerText = text;
@@ -287,7 +287,7 @@ namespace Reader3
 		{
 			XmlNode bookmarks = envRoot.SelectSingleNode( "bookmarks" ) ;
 			XmlNode bookmark = bookmarks.SelectSingleNode( "bookmark" ) ;
-			XmlNode node = bookmark.SelectSingleNode( tag ) as XmlNode;
+			XmlNode node = bookmark.SelectSingleNode( tag );
 			if ( node != null )
 			{
 				node.InnerText = text;
@@ -499,7 +499,7 @@ namespace Reader3
 			set { SetXmlText ( "adv2bookid" , value ); }
 		}
 
-		public bool LangageVisible
+		public bool LanguageVisible
 		{
 			get 
 			{
@@ -547,7 +547,7 @@ namespace Reader3
 			set { SetXmlText ( "centermargin" , value?"true":"false" ); }
 		}
 
-		public int CnterMarginValue
+		public int CenterMarginValue
 		{
 			get { return GetIntFromXml ( "centermarginvalue" , 0 ); }
 			set { SetXmlText ( "centermarginvalue", value.ToString() ); }

@@ -55,7 +55,7 @@ namespace Reader3
 
 			// The strip-paging marker is reset only after the new mode is in place, because
 			// DivideStyleChange sizes the work panel and places the marker from fViewMode.
-			ChageViewStyle(nextViewMode);
+			ChangeViewStyle(nextViewMode);
 
 			DivideStyleChange();
 
@@ -65,15 +65,15 @@ namespace Reader3
 		/// <summary>
 		/// 表示モードの切り替えのたびに呼び出され,ビューアコンポーネントの状態を切り替える
 		/// </summary>
-		/// <param name="reqest"></param>
-		private void ChageViewStyle(BookViewStyles reqest){
+		/// <param name="request"></param>
+		private void ChangeViewStyle(BookViewStyles request){
 			ResetPickMode();
 			// The page index is saved while the old mode is still Dual, because fViewMode is
 			// overwritten just below.
 			if( this.fViewMode == BookViewStyles.Dual ){
 				fCurrentIndex = ViewBox.PageIndex;
 			}
-			fViewMode = reqest;
+			fViewMode = request;
 			ViewBox.ViewMode = fViewMode;
 			this.bookmarkTag.Cursor = ViewBox.BookmarkCursor;
 
@@ -135,7 +135,7 @@ namespace Reader3
 				case BookViewStyles.Wide2:
 					CenterPanelVisibleControl(false);
 					if(imageButtonBaloonDispMode.Visible) {
-						bool isVisible = (this.baloonDisplayMode == BaloonState.HideMode)? false: true;
+						bool isVisible = this.baloonDisplayMode != BaloonState.HideMode;
 						BaloonSwitch(isVisible) ;
 					}				
 					ViewBoxNext.Visible = false;
@@ -308,29 +308,29 @@ namespace Reader3
 				this.WorkPanel.BeginUpdate();
 			}
 			if( this.bookOpenType == 0 ){
-				// CenterMergin pushes each page away from the spine, so the gap is twice its
+				// CenterMargin pushes each page away from the spine, so the gap is twice its
 				// value.
-				ViewBoxNext.SetBounds(viewBoxNextLeft - this.CenterMergin, viewBoxTop, viewBoxNextWidth, viewBoxHeight);
+				ViewBoxNext.SetBounds(viewBoxNextLeft - this.CenterMargin, viewBoxTop, viewBoxNextWidth, viewBoxHeight);
 				// When zoomed above 100%, the left page is moved 1 pixel further left; the
 				// opposite open type always adds 1 pixel instead.
 				int sub = (ViewBox.ZoomFactor > 1) ? 1 : 0;
 				if( fCurrentIndex == 0){
-					ViewBox.SetBounds(viewBoxLeft - sub - this.CenterMergin, viewBoxTop, viewBoxWidth, viewBoxHeight);
+					ViewBox.SetBounds(viewBoxLeft - sub - this.CenterMargin, viewBoxTop, viewBoxWidth, viewBoxHeight);
 				}
 				else{
-					ViewBox.SetBounds(viewBoxLeft - sub + this.CenterMergin, viewBoxTop, viewBoxWidth, viewBoxHeight);
+					ViewBox.SetBounds(viewBoxLeft - sub + this.CenterMargin, viewBoxTop, viewBoxWidth, viewBoxHeight);
 				}
 				// The page nearer the spine is brought to the front so it is the one painted over
 				// any 1-pixel overlap.
 				ViewBox.BringToFront();
 			}
 			else{
-				ViewBoxNext.SetBounds(viewBoxNextLeft + this.CenterMergin, viewBoxTop, viewBoxNextWidth, viewBoxHeight);
+				ViewBoxNext.SetBounds(viewBoxNextLeft + this.CenterMargin, viewBoxTop, viewBoxNextWidth, viewBoxHeight);
 				if( fCurrentIndex == 0){
-					ViewBox.SetBounds(viewBoxLeft + 1  + this.CenterMergin, viewBoxTop, viewBoxWidth, viewBoxHeight);
+					ViewBox.SetBounds(viewBoxLeft + 1  + this.CenterMargin, viewBoxTop, viewBoxWidth, viewBoxHeight);
 				}
 				else{
-					ViewBox.SetBounds(viewBoxLeft + 1  - this.CenterMergin, viewBoxTop, viewBoxWidth, viewBoxHeight);
+					ViewBox.SetBounds(viewBoxLeft + 1  - this.CenterMargin, viewBoxTop, viewBoxWidth, viewBoxHeight);
 				}
 				ViewBoxNext.BringToFront();
 			}
@@ -428,18 +428,18 @@ namespace Reader3
 				if(value < 0) {		//下方向
 					// The gap base is kept in the range 0 to 500 and saved to the environment
 					// settings on every change.
-					this.CenterMerginBase --;
-					if(this.CenterMerginBase < 0) {
-						CenterMerginBase = 0;
+					this.CenterMarginBase --;
+					if(this.CenterMarginBase < 0) {
+						CenterMarginBase = 0;
 					}
 				}
 				else {			//上方向
-					this.CenterMerginBase ++;
-					if(this.CenterMerginBase > 500) {
-						CenterMerginBase = 500;
+					this.CenterMarginBase ++;
+					if(this.CenterMarginBase > 500) {
+						CenterMarginBase = 500;
 					}
 				}
-				this.envServer.CnterMarginValue = this.CenterMerginBase;
+				this.envServer.CenterMarginValue = this.CenterMarginBase;
 				this.Zooming(ViewBox.ZoomFactor, true);
 				return;
 			}
@@ -523,16 +523,16 @@ namespace Reader3
 			// An unknown fit type falls through with a factor of 0.1, which is 10%.
 			double factor = 0.1f;
 			switch(type) {
-				case 0: //全体表示
+				case FIT_ALL: //全体表示
 					factor = MakeFitZoomFactor(imgSize.Width, imgSize.Height, Viewer.FitType.All);
 					break;
-				case 1: //高さ調整
+				case FIT_VERTICAL: //高さ調整
 					factor = MakeFitZoomFactor(imgSize.Width, imgSize.Height, Viewer.FitType.Height);
 					break;
-				case 2: //幅調整
+				case FIT_HORIZONTAL: //幅調整
 					factor = MakeFitZoomFactor(imgSize.Width, imgSize.Height, Viewer.FitType.Width);
 					break;
-				case 3:
+				case FIT_HORIZONTAL_HALF:
 					factor = MakeFitZoomFactor(imgSize.Width, imgSize.Height, Viewer.FitType.WidthHalf);
 					break;
 			}
@@ -548,7 +548,7 @@ namespace Reader3
 			SetPageImageSize();
 			switch(this.fViewMode) {
 				case BookViewStyles.Dual:
-					int space = this.CenterPanelUse ? this.CenterMerginBase: 0;
+					int space = this.CenterPanelUse ? this.CenterMarginBase: 0;
 					// The Dual fit width includes both pages and the spine gap. Example: 800 + 800
 					// + 20 gives 1620.
 					imgSize.Width = this.imageSize.Width + imageSizeNext.Width + space;
@@ -612,19 +612,18 @@ namespace Reader3
 		/// メニュー（全体表示等）か 数字値（%）を抽出して処理する
 		/// </summary>
 		private void zoomDrop_SelectionChanged(object sender, EventArgs e, int selIndex) {
-			int selected = selIndex;
 			// Items 0 to 3 are fit commands (all, height, width, half width). After them, an
 			// item is read as a percentage only if its text contains '%'; otherwise nothing is
 			// changed. Example: "150%" gives 1.5.
-			if(selected > 3 ) {
-				string str = this.zoomDrop.dropListBox.Items[selected].ToString();
+			if(selIndex > 3 ) {
+				string str = this.zoomDrop.dropListBox.Items[selIndex].ToString();
 				if(str.IndexOf("%", 0) != -1) {
-					double tmp = (float)Convert.ToSingle(str.Replace("%", "")) / 100f;
+					double tmp = Convert.ToSingle(str.Replace("%", "")) / 100f;
 					this.SetZoomByValue(tmp);
 				}
 			}
 			else {
-				this.OrderResizeByFitType(selected);
+				this.OrderResizeByFitType(selIndex);
 			}
 			// The post-operation step runs only once a history entry exists.
 			if(this.historyList.Count != 0) {
@@ -760,11 +759,11 @@ namespace Reader3
 					// clamped to 0–500.
 					if(e.Control && e.Shift && this.ViewBox.ViewMode == BookViewStyles.Dual) {
 						if(this.envServer.CenterMarginEnabled) {
-							this.CenterMerginBase++;
-							if(this.CenterMerginBase > 500) {
-								CenterMerginBase = 500;
+							this.CenterMarginBase++;
+							if(this.CenterMarginBase > 500) {
+								CenterMarginBase = 500;
 							}
-							this.envServer.CnterMarginValue = this.CenterMerginBase;
+							this.envServer.CenterMarginValue = this.CenterMarginBase;
 							this.Zooming(ViewBox.ZoomFactor, true);
 						}
 					}
@@ -790,11 +789,11 @@ namespace Reader3
 				case Keys.Right:
 					if(e.Control && e.Shift && this.ViewBox.ViewMode == BookViewStyles.Dual) {
 						if(this.envServer.CenterMarginEnabled) {
-							this.CenterMerginBase--;
-							if(this.CenterMerginBase < 0) {
-								CenterMerginBase = 0;
+							this.CenterMarginBase--;
+							if(this.CenterMarginBase < 0) {
+								CenterMarginBase = 0;
 							}
-							this.envServer.CnterMarginValue = this.CenterMerginBase;
+							this.envServer.CenterMarginValue = this.CenterMarginBase;
 							this.Zooming(ViewBox.ZoomFactor, true);
 						}
 					}
@@ -968,8 +967,7 @@ namespace Reader3
 								, MessageBoxIcon.Warning);
 							break;
 						}
-						ReaderApplication app = ReaderApplication.Instance;
-						app.CloseReader();
+						ReaderApplication.Instance.CloseReader();
 					}
 					break;
 

@@ -55,7 +55,7 @@ namespace Reader3
 			{
 				// A zero base gap collapses the panel to an empty rectangle instead of hiding it,
 				// so visibility is left to CenterPanelVisibleControl.
-				if (CenterMerginBase == 0)
+				if (CenterMarginBase == 0)
 				{
 					pnlCenter.SetBounds(0, 0, 0, 0);
 				}
@@ -97,12 +97,12 @@ namespace Reader3
 			if (this.CenterPanelUse)
 			{
 				// 基準の間隔を、倍率に合わせて拡大する
-				double work = Convert.ToDouble(CenterMerginBase) * zoomfactor;
-				CenterMergin = Convert.ToInt32(work)/2;
+				double work = Convert.ToDouble(CenterMarginBase) * zoomfactor;
+				CenterMargin = Convert.ToInt32(work)/2;
 			}
 			else
 			{
-				CenterMergin = 0;
+				CenterMargin = 0;
 			}
 		}
 
@@ -156,7 +156,7 @@ namespace Reader3
 			}
 			if (workBox.Height <= WorkPanel.Height)
 			{
-				work = nextBox.Left + nowX + CenterMergin;
+				work = nextBox.Left + nowX + CenterMargin;
 				if (work > 0)
 				{
 					work = 0;
@@ -168,17 +168,17 @@ namespace Reader3
 				{
 					work = border;
 				}
-				nextBox.Left = work - CenterMergin;
+				nextBox.Left = work - CenterMargin;
 				if (workBox.ZoomFactor > 1)
 				{
 					// At zoom above 1 the right page is pulled one pixel left to overlap the
 					// neighbour and hide a seam; the same -1 appears wherever workBox is placed
 					// after nextBox.
-					workBox.Left = work + nextBox.Width - 1 + CenterMergin;		// 隙間よけ
+					workBox.Left = work + nextBox.Width - 1 + CenterMargin;		// 隙間よけ
 				}
 				else
 				{
-					workBox.Left = work + nextBox.Width + CenterMergin;
+					workBox.Left = work + nextBox.Width + CenterMargin;
 				}
 				CenterPanelMove();
 				workBox.BringToFront();
@@ -199,25 +199,25 @@ namespace Reader3
 					work = border;
 				}
 
-				int work2 = workBox.Left + nowX - CenterMergin;
-				if ((work2 - workBox.Width) > 0)
+				int workLeft = workBox.Left + nowX - CenterMargin;
+				if ((workLeft - workBox.Width) > 0)
 				{
-					work2 = workBox.Width;
+					workLeft = workBox.Width;
 				}
 
 				border = WorkPanel.Width - workBox.Width;
-				if (work2 < border)
+				if (workLeft < border)
 				{
-					work2 = border;
+					workLeft = border;
 				}
-				nextBox.Location = new Point(work2 - workBox.Width - CenterMergin, work);
+				nextBox.Location = new Point(workLeft - workBox.Width - CenterMargin, work);
 				if (workBox.ZoomFactor > 1)
 				{
-					workBox.Location = new Point(work2 - 1 + CenterMergin, work);
+					workBox.Location = new Point(workLeft - 1 + CenterMargin, work);
 				}
 				else
 				{
-					workBox.Location = new Point(work2 + CenterMergin, work);
+					workBox.Location = new Point(workLeft + CenterMargin, work);
 				}
 				CenterPanelMove();
 				workBox.BringToFront();
@@ -281,7 +281,7 @@ namespace Reader3
 			}
 			if (workBox.Height <= WorkPanel.Height)
 			{
-				work = workBox.Left + nowX - CenterMergin;
+				work = workBox.Left + nowX - CenterMargin;
 				//				1-0-(-1)
 				if ((work - workBox.Width) >= 0)
 				{
@@ -293,14 +293,14 @@ namespace Reader3
 				{
 					work = border;
 				}
-				nextBox.Left = work - workBox.Width - CenterMergin;
+				nextBox.Left = work - workBox.Width - CenterMargin;
 				if (workBox.ZoomFactor > 1)
 				{
-					workBox.Left = work - workBox.Width + nextBox.Width - 1 + CenterMergin;
+					workBox.Left = work - workBox.Width + nextBox.Width - 1 + CenterMargin;
 				}
 				else
 				{
-					workBox.Left = work - workBox.Width + nextBox.Width + CenterMergin;
+					workBox.Left = work - workBox.Width + nextBox.Width + CenterMargin;
 				}
 				CenterPanelMove();
 				workBox.BringToFront();
@@ -325,7 +325,7 @@ namespace Reader3
 				workBox.Top = work;
 				nextBox.Top = work;
 
-				work = workBox.Left + nowX - CenterMergin;
+				work = workBox.Left + nowX - CenterMargin;
 				//				1-0-(-1)
 				if ((work - workBox.Width) >= 0)
 				{
@@ -337,14 +337,14 @@ namespace Reader3
 				{
 					work = border;
 				}
-				nextBox.Left = work - workBox.Width - CenterMergin;
+				nextBox.Left = work - workBox.Width - CenterMargin;
 				if (workBox.ZoomFactor > 1)
 				{
-					workBox.Left = work - workBox.Width + nextBox.Width - 1 + CenterMergin;
+					workBox.Left = work - workBox.Width + nextBox.Width - 1 + CenterMargin;
 				}
 				else
 				{
-					workBox.Left = work - workBox.Width + nextBox.Width + CenterMergin;
+					workBox.Left = work - workBox.Width + nextBox.Width + CenterMargin;
 				}
 				CenterPanelMove();
 				workBox.BringToFront();
@@ -396,7 +396,7 @@ namespace Reader3
 				if (bookOpenType == 0)
 				{
 					// 見開き移動計算
-					work = ViewBox.Left + nowX + CenterMergin;
+					work = ViewBox.Left + nowX + CenterMargin;
 					//				1-0-(-1)
 					if (work >= 0)
 					{
@@ -410,12 +410,12 @@ namespace Reader3
 						work = border;
 					}
 
-					ViewBox.Left = work - CenterMergin;
+					ViewBox.Left = work - CenterMargin;
 				}
 				else
 				{
 					// 見開き移動計算
-					work = ViewBox.Left + nowX - CenterMergin;
+					work = ViewBox.Left + nowX - CenterMargin;
 
 					//				1-0-(-1)
 					if ((work - ViewBox.Width) >= 0)
@@ -429,7 +429,7 @@ namespace Reader3
 						work = border;
 					}
 
-					ViewBox.Left = work + CenterMergin;
+					ViewBox.Left = work + CenterMargin;
 				}
 				return;
 			}
@@ -454,7 +454,7 @@ namespace Reader3
 				if (bookOpenType == 0)
 				{
 					// 見開き移動計算
-					work = ViewBox.Left + nowX + CenterMergin;
+					work = ViewBox.Left + nowX + CenterMargin;
 					//				1-0-(-1)
 					if (work >= 0)
 					{
@@ -466,11 +466,11 @@ namespace Reader3
 						work = border;
 					}
 
-					ViewBox.Left = work - CenterMergin;
+					ViewBox.Left = work - CenterMargin;
 				}
 				else
 				{
-					work = ViewBox.Left + nowX - CenterMergin;
+					work = ViewBox.Left + nowX - CenterMargin;
 					//				1-0-(-1)
 					if ((work - ViewBox.Width) >= 0)
 					{
@@ -482,7 +482,7 @@ namespace Reader3
 					{
 						work = border;
 					}
-					ViewBox.Left = work + CenterMergin;
+					ViewBox.Left = work + CenterMargin;
 				}
 			}
 		}
@@ -533,7 +533,7 @@ namespace Reader3
 				if (bookOpenType == 0)
 				{
 					// 見開き移動計算
-					work = ViewBox.Left + nowX - CenterMergin;
+					work = ViewBox.Left + nowX - CenterMargin;
 					//				1-0-(-1)
 					if ((work - ViewBox.Width / 2) > 0)
 					{
@@ -547,11 +547,11 @@ namespace Reader3
 					}
 
 					ViewBoxNext.Left = work - ViewBox.Width;
-					ViewBox.Left = ViewBoxNext.Left + ViewBoxNext.Width + CenterMergin;
+					ViewBox.Left = ViewBoxNext.Left + ViewBoxNext.Width + CenterMargin;
 				}
 				else
 				{
-					work = ViewBox.Left + nowX + CenterMergin;
+					work = ViewBox.Left + nowX + CenterMargin;
 					//				1-0-(-1)
 					if (work >= 0)
 					{
@@ -562,7 +562,7 @@ namespace Reader3
 					{
 						work = border;
 					}
-					ViewBox.Left = work - CenterMergin;
+					ViewBox.Left = work - CenterMargin;
 				}
 				return;
 			}
@@ -585,7 +585,7 @@ namespace Reader3
 
 				if (bookOpenType == 0)
 				{
-					work = ViewBox.Left + nowX - CenterMergin;
+					work = ViewBox.Left + nowX - CenterMargin;
 					//				1-0-(-1)
 					if ((work - WorkPanel.Width / 2) > 0)
 					{
@@ -599,12 +599,12 @@ namespace Reader3
 					}
 
 					// The gap is added after clamping, so the final Left can lie up to
-					// CenterMergin past the clamped range.
-					work += CenterMergin;
+					// CenterMargin past the clamped range.
+					work += CenterMargin;
 				}
 				else
 				{
-					work = ViewBox.Left + nowX + CenterMergin;
+					work = ViewBox.Left + nowX + CenterMargin;
 					//				1-0-(-1)
 					if (work >= 0)
 					{
@@ -615,7 +615,7 @@ namespace Reader3
 					{
 						work = border;
 					}
-					work -= CenterMergin;
+					work -= CenterMargin;
 				}
 				ViewBox.Left = work;
 			}
@@ -767,13 +767,13 @@ namespace Reader3
 				// nothing to show.
 				MappingPickerImage();		// モードオフの時に画像が入っておらず、ピッカー不良起こすの対策
 
-				bool ussub = false;
+				bool useSub = false;
 				bool rotate = false;
 				
 				switch (fViewMode)
 				{
 					case BookViewStyles.Dual:
-						ussub = ViewBoxNext.Visible;
+						useSub = ViewBoxNext.Visible;
 						rotate = false;
 						break;
 					case BookViewStyles.Left:
@@ -795,10 +795,10 @@ namespace Reader3
 				{
 					pickerScreen.PickUpZoomFactor = 1.5;
 				}
-				pickerScreen.UseSubScreen = ussub;
+				pickerScreen.UseSubScreen = useSub;
 				pickerScreen.Rotate = rotate;
 				pickerScreen.CenterMarginEnabled = this.envServer.CenterMarginEnabled;
-				pickerScreen.CenterMarginBase = this.envServer.CnterMarginValue;
+				pickerScreen.CenterMarginBase = this.envServer.CenterMarginValue;
 
 				pickerScreen.UpdateZoom();
 				pickerScreen.SetHandCursor(fViewMode);
@@ -926,8 +926,8 @@ namespace Reader3
 			Point workPoint;
 			CommandPanelVisible();
 
-			vmRect.X = 0;
-			vmRect.Y = 0;
+			hitRect.X = 0;
+			hitRect.Y = 0;
 
 			// ピッカーを他のViewerWindowより後ろに回して、最上位にする
 			//
@@ -940,14 +940,14 @@ namespace Reader3
 
 			// 中央パネルの表示がOnのとき、表示確認範囲を変える
 
-			vmRect.Width = pnlCenter.Width;
-			vmRect.Height = pnlCenter.Height;
+			hitRect.Width = pnlCenter.Width;
+			hitRect.Height = pnlCenter.Height;
 
 			// The centre panel covers the gap between pages, so with a non-zero gap the pointer is
 			// tested against it first, before either page.
 			if (this.envServer.CenterMarginEnabled
-				&& this.envServer.CnterMarginValue != 0
-				&& vmRect.Contains(centerPanelLocal))
+				&& this.envServer.CenterMarginValue != 0
+				&& hitRect.Contains(centerPanelLocal))
 			{
 				if (pickerScreen.IsMouseDown())		// ピッカーをクリックして領域窓を動かしている時
 				{
@@ -971,7 +971,7 @@ namespace Reader3
 						workPoint = ViewBox.ConvertPointToAbsolute(viewBoxLocal);
 						if (ViewBoxNext.Visible)
 						{
-							int adjust = this.envServer.CenterMarginEnabled ? this.CenterMerginBase : 0;
+							int adjust = this.envServer.CenterMarginEnabled ? this.CenterMarginBase : 0;
 
 							if (bookOpenType == 0)
 							{
@@ -997,10 +997,10 @@ namespace Reader3
 			}
 			else
 			{
-				vmRect.Width = ViewBox.Width;
-				vmRect.Height = ViewBox.Height;
+				hitRect.Width = ViewBox.Width;
+				hitRect.Height = ViewBox.Height;
 
-				if (vmRect.Contains(viewBoxLocal))
+				if (hitRect.Contains(viewBoxLocal))
 				{
 					if (pickerScreen.IsMouseDown())		// ピッカーをクリックして領域窓を動かしている時
 					{
@@ -1020,7 +1020,7 @@ namespace Reader3
 						{
 							// 検索
 
-							int adjust = this.envServer.CenterMarginEnabled ? this.CenterMerginBase : 0;
+							int adjust = this.envServer.CenterMarginEnabled ? this.CenterMarginBase : 0;
 							workPoint = ViewBox.ConvertPointToAbsolute(viewBoxLocal);
 							if (ViewBoxNext.Visible)
 							{
@@ -1045,10 +1045,10 @@ namespace Reader3
 				}
 				else
 				{
-					vmRect.Width = ViewBoxNext.Width;
-					vmRect.Height = ViewBoxNext.Height;
+					hitRect.Width = ViewBoxNext.Width;
+					hitRect.Height = ViewBoxNext.Height;
 
-					if (vmRect.Contains(viewBoxNextLocal))
+					if (hitRect.Contains(viewBoxNextLocal))
 					{
 						if (pickerScreen.IsMouseDown())		// ピッカーをクリックして領域窓を動かしている時
 						{
@@ -1067,7 +1067,7 @@ namespace Reader3
 						if (pickerMode && ViewBoxNext.Visible)
 						{
 							// 検索
-							int adjust = this.envServer.CenterMarginEnabled ? this.CenterMerginBase : 0;
+							int adjust = this.envServer.CenterMarginEnabled ? this.CenterMarginBase : 0;
 							workPoint = ViewBoxNext.ConvertPointToAbsolute(viewBoxNextLocal);
 							if (bookOpenType == 0)
 							{
