@@ -8,6 +8,10 @@ using System.Windows.Forms;
 
 namespace Reader3
 {
+	/// <summary>
+	/// The list's columns (their sort, widths and whether they show), rows moved by drag, the shelf
+	/// size, the chosen books opened or downloaded and the viewers they open, and the window's close.
+	/// </summary>
 	public partial class BookShelf : R3BaseForm
 	{
 		/// <summary>
@@ -88,7 +92,7 @@ namespace Reader3
 			// so a redraw is requested instead of refreshing the list view.
 			if (!this.fListMode)
 			{
-				this.reqRedawBookList = true;
+				this.reqRedrawBookList = true;
 				this.imageBookList.SetFocus();
 				return;
 			}
@@ -112,11 +116,11 @@ namespace Reader3
 		/// author (1) on SORT_WRITER, probably sort-key columns. The other columns sort on their
 		/// own index.
 		/// </summary>
-		private void SortExecute(ImageButton clickButton, string dirction)
+		private void SortExecute(ImageButton clickButton, string direction)
 		{
 			this.ResetHeaderColumn();
-			clickButton.TagText = dirction;
-			if (StringComparer.Ordinal.Compare(dirction, "d") == 0)
+			clickButton.TagText = direction;
+			if (StringComparer.Ordinal.Compare(direction, "d") == 0)
 			{
 				SkinServer.SetSkinImageButton("ColHeader", clickButton, SkinService.Arrow.Down);
 				this.listViewItemSorter.Order = SortOrder.Descending;
@@ -147,7 +151,7 @@ namespace Reader3
 			this.bookListView.ListViewItemSorter = null;
 			if (!this.fListMode)
 			{
-				this.reqRedawBookList = true;
+				this.reqRedrawBookList = true;
 				return;
 			}
 			this.bookListView.Refresh();
@@ -179,7 +183,7 @@ namespace Reader3
 		/// Sums the first four columns plus 8 pixels each. If the total exceeds the list width, the
 		/// widths are reset to their defaults.
 		/// </summary>
-		private bool IsHeaderWidthExaused()
+		private bool IsHeaderWidthExhausted()
 		{
 			int num = 0;
 			for (int i = 0; i < 4; i++)
@@ -277,7 +281,7 @@ namespace Reader3
 		/// </summary>
 		private void lvHeaderSizeChanged()
 		{
-			if (this.IsHeaderWidthExaused())
+			if (this.IsHeaderWidthExhausted())
 			{
 				this.LvHeaderReset();
 			}
@@ -815,7 +819,7 @@ namespace Reader3
 			string fileName = Path.GetFileNameWithoutExtension(bookfile);
 			// Viewers are keyed by the book file name without extension; an open book is brought
 			// to front and null is returned instead of a second viewer.
-			int num = this.FindViewerPositon(fileName);
+			int num = this.FindViewerPosition(fileName);
 			if (num == -1)
 			{
 				Viewer viewer = new Viewer(bookfile, this, false);
@@ -838,9 +842,9 @@ namespace Reader3
 			return null;
 		}
 
-		public void Dettach(string jallelixID)
+		public void Detach(string jallelixID)
 		{
-			int num = this.FindViewerPositon(jallelixID);
+			int num = this.FindViewerPosition(jallelixID);
 			if (num != -1)
 			{
 				this.attachBookList.RemoveAt(num);
@@ -848,7 +852,7 @@ namespace Reader3
 			}
 		}
 
-		private int FindViewerPositon(string jallelixID)
+		private int FindViewerPosition(string jallelixID)
 		{
 			for (int i = 0; i < this.attachBookList.Count; i++)
 			{

@@ -46,7 +46,7 @@ namespace Reader3
 		private bool isVista;
 		private bool lvKeyDown = false;
 		private bool reqExecuteViewer = false;
-		private bool reqRedawBookList = false;
+		private bool reqRedrawBookList = false;
 		private bool reqBookListViewRedraw = false;
 		private bool reqListViewCheckboxUpdate = false;
 		private Form splash;
@@ -231,7 +231,7 @@ namespace Reader3
 			WorkSpaceResizing();
 			if (!fListMode)
 			{
-				reqRedawBookList = true;
+				reqRedrawBookList = true;
 			}
 			Invalidate();
 		}
@@ -253,9 +253,9 @@ namespace Reader3
 				reqExecuteViewer = false;
 				ExecuteViewer();
 			}
-			if (reqRedawBookList)
+			if (reqRedrawBookList)
 			{
-				reqRedawBookList = false;
+				reqRedrawBookList = false;
 				if (!fListMode)
 				{
 					imageBookList.ResetTop();
@@ -272,7 +272,7 @@ namespace Reader3
 			if (reqListViewCheckboxUpdate)
 			{
 				reqListViewCheckboxUpdate = false;
-				LvChekuBoxUpate();
+				LvCheckBoxUpdate();
 			}
 		}
 		#endregion
@@ -282,7 +282,7 @@ namespace Reader3
 		/// Fills the information panel from a row (null empties it) and makes that row's book the
 		/// one the viewer opens.
 		/// </summary>
-		private void ShowBookInfomation(ListViewItem item)
+		private void ShowBookInformation(ListViewItem item)
 		{
 			int row = 0;
 			if (item == null)
@@ -294,7 +294,7 @@ namespace Reader3
 			else
 			{
 				lastBookID = item.SubItems[5].Text;
-				SetThubmBmp(item.SubItems[6].Text, lastBookID);
+				SetThumbBmp(item.SubItems[6].Text, lastBookID);
 				descCaptionBox.Text = item.SubItems[4].Text;
 				for (int i = 0; i < infoHeaders.Count; i++)
 				{
@@ -321,10 +321,10 @@ namespace Reader3
 		{
 			if (bookListView.SelectedItems.Count == 1)
 			{
-				ShowBookInfomation(bookListView.SelectedItems[0]);
+				ShowBookInformation(bookListView.SelectedItems[0]);
 				return;
 			}
-			ShowBookInfomation(GetLvTopItem());
+			ShowBookInformation(GetLvTopItem());
 		}
 		#endregion
 

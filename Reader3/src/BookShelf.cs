@@ -37,7 +37,7 @@ namespace Reader3 {
         /// Returns true both when a thumbnail is shown and when none can be made (the box is then
         /// hidden); false only when the cached bitmap fails to load.
         /// </summary>
-        private bool SetThubmBmp(string jallelixFile, string bookID) {
+        private bool SetThumbBmp(string jallelixFile, string bookID) {
             string bPath = folderServer.GetFolderPathname(folderButtonList.SelectedIndex);
             bool isV2Org = (folderServer.GetFolderID(folderButtonList.SelectedIndex) == "V2");
             InfoFolderService ps = new InfoFolderService(bPath, isV2Org);
@@ -156,7 +156,7 @@ namespace Reader3 {
 
         private void EntryInfoToListView(string booksFolder,  bool v2Org) {
             this.selectFolder = booksFolder;
-            this.ShowBookInfomation(null);
+            this.ShowBookInformation(null);
             // Header combo index 5 means custom order: load the saved custom list if one exists,
             // else all .inf files.
             bool custom = (headerComboBox.SelectedIndex == 5) ;
@@ -297,7 +297,7 @@ namespace Reader3 {
                 imageBookList.ImageUpdate();
                 SetDisplayMode(this.fListMode);
                 imageBookList.RestoreSelectedFromListView();
-                this.reqRedawBookList = true;
+                this.reqRedrawBookList = true;
             } else {
                 SetDisplayMode(this.fListMode);
                 bookListView.Invalidate();
@@ -348,7 +348,7 @@ namespace Reader3 {
             } else {
                 // Leaving the image view copies selection back into the state images before the
                 // list is shown.
-                LvChekuBoxUpate();
+                LvCheckBoxUpdate();
                 this.SetDisplayMode(this.fListMode);
             }
         }
@@ -378,7 +378,7 @@ namespace Reader3 {
             }
         }
 
-        private void SetLvColumWidth(int col, int width ) {
+        private void SetLvColumnWidth(int col, int width ) {
             this.bookListView.Columns[col].Width = width;
         }
 
@@ -395,14 +395,14 @@ namespace Reader3 {
         }
 
         //行キーボード操作でスクロールバーを上下する
-        private void LvScrollByKey(bool IsDownkey) {
+        private void LvScrollByKey(bool isDownKey) {
             ListViewItem item = this.bookListView.FocusedItem;
             if (item != null) {
                 int sIndex = this.bookListView.Items.IndexOf(item);
                 // On the first and last item the index is not moved, so that item itself is
                 // scrolled into view.
                 if (sIndex != 0 && sIndex != this.bookListView.Items.Count -1) {
-                    sIndex += IsDownkey ? 1 : -1;
+                    sIndex += isDownKey ? 1 : -1;
                 }
                 Rectangle rcItem = this.bookListView.GetItemRect(sIndex);
                 int dTop = rcItem.Top + this.bookListView.Top;
@@ -494,8 +494,8 @@ namespace Reader3 {
             if ( this.trayListView.Height > this.bookListView.Height) {
                 return;
             }
-            int lvBoottom = this.bookListView.Top + this.bookListView.Height;
-            if ( lvBoottom  < this.trayListView.Height) {
+            int lvBottom = this.bookListView.Top + this.bookListView.Height;
+            if ( lvBottom  < this.trayListView.Height) {
                 this.bookListView.Top = this.trayListView.Height - this.bookListView.Height;
             }
         }
@@ -652,20 +652,20 @@ namespace Reader3 {
                     // panel.
                     ListViewItem item = this.bookListView.Items[this.bookListView.SelectedIndices[selCnt - 1]];
                     item.Focused = true;
-                    this.ShowBookInfomation(item);
+                    this.ShowBookInformation(item);
                     item.Checked = false;
                 }
                 // Key moves change selection without a mouse up, so the state images are refreshed
                 // here.
                 if (this.lvKeyDown) {
                     this.lvKeyDown = false;
-                    this.LvChekuBoxUpate();
+                    this.LvCheckBoxUpdate();
                 }
             }
         }
 
         //ListViewのCheckBoxの更新を行う
-        private void LvChekuBoxUpate() {
+        private void LvCheckBoxUpdate() {
             for (int nCnt = 0; nCnt < this.bookListView.Items.Count; nCnt++) {
                 String isReadFinished = this.bookListView.Items[nCnt].SubItems[13].Text;
                 ListViewItem item = this.bookListView.Items[nCnt];
@@ -687,7 +687,7 @@ namespace Reader3 {
                     lvImageChecked(it, false);
                 }
             }
-            ShowBookInfomation(null);
+            ShowBookInformation(null);
         }
 
         //リストビューのイメージのみの選択アップデートを行う
@@ -777,7 +777,7 @@ namespace Reader3 {
             this.reqListViewCheckboxUpdate = true;
             int selectedItemNum = this.bookListView.SelectedIndices.Count;
             if (selectedItemNum == 0) {
-                this.ShowBookInfomation(null);
+                this.ShowBookInformation(null);
             }
         }
 
@@ -788,7 +788,7 @@ namespace Reader3 {
         private void imageBookList_SelectedIndexChanged(object sender, EventArgs e) {
             int selectedItemNum = this.bookListView.SelectedIndices.Count;
             if (selectedItemNum == 0) {
-                this.ShowBookInfomation(null);
+                this.ShowBookInformation(null);
             }
         }
 
@@ -884,7 +884,7 @@ namespace Reader3 {
             this.SetBookInfoPanelFromLvTop();
 
             if (!this.fListMode) {
-                reqRedawBookList = true;
+                reqRedrawBookList = true;
             } else {
                 bookListView.Invalidate();
             }

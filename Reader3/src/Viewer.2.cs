@@ -563,7 +563,7 @@ namespace Reader3 {
           staticViewerList.Remove(this);
         }
         if (owner != null) {
-          owner.Dettach(Path.GetFileNameWithoutExtension(fBookFileName));
+          owner.Detach(Path.GetFileNameWithoutExtension(fBookFileName));
         }
         GridClose();
         Hide();

@@ -254,11 +254,11 @@ namespace Reader3.Tests
             {
                 Get<ImagePanel>(shelf, "descPanel").Visible = true;
                 Row(shelf, "BOOKB").Selected = true;
-                Call(shelf, "ShowBookInfomation", Row(shelf, "BOOKB"));
+                Call(shelf, "ShowBookInformation", Row(shelf, "BOOKB"));
                 Assert.Equal("BOOKB", Get<string>(shelf, "lastBookID"));
                 Assert.Equal("about BOOKB", Get<ImageCaptionBox>(shelf, "descCaptionBox").Text);
                 Assert.NotNull(Get<PictureBox>(shelf, "thumbPicBox").Image);
-                Call(shelf, "ShowBookInfomation", new object[] { null });
+                Call(shelf, "ShowBookInformation", new object[] { null });
                 Assert.Equal("", Get<string>(shelf, "lastBookID"));
             }
         }
