@@ -59,9 +59,9 @@ namespace Reader3
 				{
 					listViewItem.Selected = false;
 				}
-				ListViewItem listViewItem2 = this.bookListView.Items[0];
-				listViewItem2.Focused = true;
-				listViewItem2.Selected = true;
+				ListViewItem firstItem = this.bookListView.Items[0];
+				firstItem.Focused = true;
+				firstItem.Selected = true;
 			}
 		}
 
@@ -74,10 +74,10 @@ namespace Reader3
 				this.ResetHeaderColumn();
 				string folderPathname = this.folderServer.GetFolderPathname(this.folderButtonList.SelectedIndex);
 				// Folders with ID "V2" are loaded in a different entry format.
-				bool flag = StringComparer.Ordinal.Compare(this.folderServer.GetFolderID(this.folderButtonList.SelectedIndex), "V2") == 0;
+				bool isV2Org = StringComparer.Ordinal.Compare(this.folderServer.GetFolderID(this.folderButtonList.SelectedIndex), "V2") == 0;
 				if (folderPathname != null)
 				{
-					this.EntryInfoToListView(folderPathname, flag);
+					this.EntryInfoToListView(folderPathname, isV2Org);
 					this.sortButton.Visible = false;
 				}
 			}
@@ -130,8 +130,7 @@ namespace Reader3
 				SkinServer.SetSkinImageButton("ColHeader", clickButton, SkinService.Arrow.Up);
 				this.listViewItemSorter.Order = SortOrder.Ascending;
 			}
-			int index = clickButton.Index;
-			switch (index)
+			switch (clickButton.Index)
 			{
 				case 0:
 					this.listViewItemSorter.Column = 14;
@@ -185,46 +184,46 @@ namespace Reader3
 		/// </summary>
 		private bool IsHeaderWidthExhausted()
 		{
-			int num = 0;
+			int total = 0;
 			for (int i = 0; i < 4; i++)
 			{
-				num += this.bookListView.Columns[i].Width + 8;
+				total += this.bookListView.Columns[i].Width + 8;
 			}
-			return this.bookListView.Width < num;
+			return this.bookListView.Width < total;
 		}
 
 		private void ResetHeaderWidth()
 		{
 			this.titleButton.Width = 192;
-			int num = 192;
+			int left = 192;
 			if (this.authorButton.Visible)
 			{
-				this.splitter1.Left = num;
+				this.splitter1.Left = left;
 				this.authorButton.Width = 133;
-				this.authorButton.Left = num + this.splitter1.Width;
-				num = this.authorButton.Left + 133;
+				this.authorButton.Left = left + this.splitter1.Width;
+				left = this.authorButton.Left + 133;
 			}
 			if (this.buyDateButton.Visible)
 			{
-				this.splitter2.Left = num;
+				this.splitter2.Left = left;
 				this.buyDateButton.Width = 98;
-				this.buyDateButton.Left = num + this.splitter2.Width;
-				num = this.buyDateButton.Left + 98;
+				this.buyDateButton.Left = left + this.splitter2.Width;
+				left = this.buyDateButton.Left + 98;
 			}
 			if (this.accDateButton.Visible)
 			{
-				this.splitter3.Left = num;
+				this.splitter3.Left = left;
 				this.accDateButton.Width = 98;
-				this.accDateButton.Left = num + this.splitter3.Width;
-				num = this.accDateButton.Left + 98;
+				this.accDateButton.Left = left + this.splitter3.Width;
+				left = this.accDateButton.Left + 98;
 			}
 			if (this.descButton.Visible)
 			{
-				this.splitter4.Left = num;
-				this.descButton.Left = num + this.splitter4.Width;
+				this.splitter4.Left = left;
+				this.descButton.Left = left + this.splitter4.Width;
 				// The description header takes whatever width is left in the header panel after
 				// the visible columns.
-				this.descButton.Width = this.headerPanel.Width - num - this.splitter4.Width;
+				this.descButton.Width = this.headerPanel.Width - left - this.splitter4.Width;
 			}
 		}
 
@@ -285,7 +284,7 @@ namespace Reader3
 			{
 				this.LvHeaderReset();
 			}
-			int num = 0;
+			int total = 0;
 			if (this.descButton.Visible)
 			{
 				this.SetHeaderWidth(this.titleButton, this.bookListView.Columns[0].Width);
@@ -294,19 +293,19 @@ namespace Reader3
 				this.SetHeaderWidth(this.accDateButton, this.bookListView.Columns[3].Width);
 				for (int i = 0; i < 4; i++)
 				{
-					num += this.bookListView.Columns[i].Width;
+					total += this.bookListView.Columns[i].Width;
 				}
-				this.bookListView.Columns[4].Width = this.bookListView.Width - num;
+				this.bookListView.Columns[4].Width = this.bookListView.Width - total;
 				this.descButton.Width = this.bookListView.Columns[4].Width;
 				return;
 			}
 			for (int j = 1; j < 4; j++)
 			{
-				num += this.bookListView.Columns[j].Width;
+				total += this.bookListView.Columns[j].Width;
 			}
-			this.bookListView.Columns[0].Width = this.bookListView.Width - num;
-			int num2 = (this.titleButton.Dock == DockStyle.Fill) ? 0 : this.splitter1.Width;
-			this.titleButton.Width = this.bookListView.Columns[0].Width - num2;
+			this.bookListView.Columns[0].Width = this.bookListView.Width - total;
+			int splitterWidth = (this.titleButton.Dock == DockStyle.Fill) ? 0 : this.splitter1.Width;
+			this.titleButton.Width = this.bookListView.Columns[0].Width - splitterWidth;
 		}
 
 		private void splitter1_SplitterMoved(object sender, SplitterEventArgs e)
@@ -353,21 +352,21 @@ namespace Reader3
 			this.authorButton.Width = (this.authorButton.Visible ? 133 : 0);
 			// When the author column becomes the fill header it has no splitter, so its list
 			// column gets no extra splitter width.
-			int num = this.splitter1.Width;
+			int splitterWidth = this.splitter1.Width;
 			if (!this.descButton.Visible)
 			{
 				this.ResetDock();
 				this.SetDockFillButton(this.FindNextFillHeader());
 				if (this.lastDockHeader == this.authorButton)
 				{
-					num = 0;
+					splitterWidth = 0;
 				}
 			}
 			else
 			{
 				this.ResetDock();
 			}
-			this.bookListView.Columns[1].Width = (this.authorButton.Visible ? (133 + num) : 0);
+			this.bookListView.Columns[1].Width = (this.authorButton.Visible ? (133 + splitterWidth) : 0);
 			this.lvHeaderSizeChanged();
 			this.envServer.SaveEnvXml();
 		}
@@ -423,8 +422,7 @@ namespace Reader3
 			}
 			else
 			{
-				ImageButton dockFillButton = this.FindNextFillHeader();
-				this.SetDockFillButton(dockFillButton);
+				this.SetDockFillButton(this.FindNextFillHeader());
 			}
 			this.lvHeaderSizeChanged();
 			this.envServer.SaveEnvXml();
@@ -558,9 +556,9 @@ namespace Reader3
 			}
 			else if (this.fToolMode && e.Data.GetDataPresent(DataFormats.FileDrop))
 			{
-				string[] array = (string[])e.Data.GetData(DataFormats.FileDrop, false);
+				string[] files = (string[])e.Data.GetData(DataFormats.FileDrop, false);
 				// Only the first dropped file is opened, and only in tool mode.
-				if (array.Length > 0 && !this.DropFileOpen(array[0]))
+				if (files.Length > 0 && !this.DropFileOpen(files[0]))
 				{
 					this.ShowReadKeyError();
 					return;
@@ -582,7 +580,7 @@ namespace Reader3
 			}
 			else if (this.fToolMode && e.Data.GetDataPresent(DataFormats.FileDrop))
 			{
-				e.Effect = (e.Effect = DragDropEffects.Copy);
+				e.Effect = DragDropEffects.Copy;
 			}
 		}
 
@@ -670,8 +668,8 @@ namespace Reader3
 					if (StringComparer.Ordinal.Compare(this.lastBookID, listViewItem.SubItems[5].Text) == 0)
 					{
 						string folderPathname = this.folderServer.GetFolderPathname(this.folderButtonList.SelectedIndex);
-						string text = listViewItem.SubItems[6].Text;
-						string fileName = folderPathname + "\\" + text;
+						string bookFile = listViewItem.SubItems[6].Text;
+						string fileName = folderPathname + "\\" + bookFile;
 						// The book file must exist and sub-item 15 must be empty, or the open is
 						// refused with an error box.
 						if (File.Exists(fileName) && listViewItem.SubItems[15].Text.Length == 0)
@@ -686,11 +684,11 @@ namespace Reader3
 							Viewer viewer = null;
 							if (this.fToolMode)
 							{
-								viewer = Viewer.CreateViewerForTool(folderPathname + "\\" + text, false);
+								viewer = Viewer.CreateViewerForTool(folderPathname + "\\" + bookFile, false);
 							}
 							else
 							{
-								viewer = Viewer.CreateViewer(folderPathname + "\\" + text);
+								viewer = Viewer.CreateViewer(folderPathname + "\\" + bookFile);
 							}
 							// A null viewer means the book could not be opened, so the list is
 							// reloaded to match the files on disk.
@@ -716,24 +714,23 @@ namespace Reader3
 			// back to info, putting queued downloads back on the shelf list.
 			if (DownloadForm.Instance == null)
 			{
-				UserPreference instance = UserPreference.GetInstance();
-				string text = instance.m_DownloadPath + "\\temp";
-				string text2 = instance.m_DownloadPath + "\\info";
-				DirectoryInfo directoryInfo = new DirectoryInfo(text);
+				UserPreference pref = UserPreference.GetInstance();
+				string tempFolder = pref.m_DownloadPath + "\\temp";
+				string infoFolder = pref.m_DownloadPath + "\\info";
+				DirectoryInfo directoryInfo = new DirectoryInfo(tempFolder);
 				FileInfo[] files = directoryInfo.GetFiles("*.inf");
-				FileInfo[] array = files;
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < files.Length; i++)
 				{
-					FileInfo fileInfo = array[i];
-					string text3 = text2 + "\\" + Path.GetFileName(fileInfo.FullName);
-					instance.RejectReadOnly(text3);
-					if (File.Exists(text3))
+					FileInfo fileInfo = files[i];
+					string infoInf = infoFolder + "\\" + Path.GetFileName(fileInfo.FullName);
+					pref.RejectReadOnly(infoInf);
+					if (File.Exists(infoInf))
 					{
 						// File.Move throws if the target exists, so any stale copy in info is
 						// removed first.
-						File.Delete(text3);
+						File.Delete(infoInf);
 					}
-					File.Move(fileInfo.FullName, text3);
+					File.Move(fileInfo.FullName, infoInf);
 				}
 			}
 		}
@@ -750,13 +747,13 @@ namespace Reader3
 			// Free-space check: about 30000 KB per selected book plus a fixed 100000 KB reserve.
 			// For 3 books that is 3*30000*1024 + 100000*1024 = 194,560,000 bytes. The long casts
 			// keep large selections from overflowing int arithmetic.
-			long num = (long)count * 30000L * 1024L + 1024L * 100000L;
-			if (diskFree < num)
+			long required = (long)count * 30000L * 1024L + 1024L * 100000L;
+			if (diskFree < required)
 			{
 				MessageBox.Show(this.mesServer.GetMessage("sysMes-90"), this.mesServer.GetMessage("sysMes-5"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return;
 			}
-			UserPreference instance = UserPreference.GetInstance();
+			UserPreference pref = UserPreference.GetInstance();
 			if (this.bookListView.SelectedIndices.Count != 0)
 			{
 				for (int i = 0; i < this.bookListView.SelectedIndices.Count; i++)
@@ -770,28 +767,28 @@ namespace Reader3
 					}
 					ListViewItem listViewItem = this.bookListView.Items[this.bookListView.SelectedIndices[i]];
 					this.folderServer.GetFolderPathname(this.folderButtonList.SelectedIndex);
-					string text = instance.m_KeyringPath + "\\" + listViewItem.SubItems[5].Text + ".inf";
-					if (!File.Exists(text))
+					string keyringInf = pref.m_KeyringPath + "\\" + listViewItem.SubItems[5].Text + ".inf";
+					if (!File.Exists(keyringInf))
 					{
 						MessageBox.Show(this.mesServer.GetMessage("sysMes-91"), this.mesServer.GetMessage("sysMes-5"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 					}
 					else
 					{
-						string text2 = instance.m_DownloadPath + "\\info\\" + listViewItem.SubItems[5].Text + ".inf";
-						string text3 = instance.m_DownloadPath + "\\temp\\" + listViewItem.SubItems[5].Text + ".inf";
-						instance.RejectReadOnly(text3);
-						if (File.Exists(text3))
+						string infoInf = pref.m_DownloadPath + "\\info\\" + listViewItem.SubItems[5].Text + ".inf";
+						string tempInf = pref.m_DownloadPath + "\\temp\\" + listViewItem.SubItems[5].Text + ".inf";
+						pref.RejectReadOnly(tempInf);
+						if (File.Exists(tempInf))
 						{
-							File.Delete(text3);
+							File.Delete(tempInf);
 						}
 						// The .inf moves from the info folder into temp, so the book is queued. An
 						// older temp copy is deleted first because File.Move fails when the
 						// destination already exists.
-						File.Move(text2, text3);
+						File.Move(infoInf, tempInf);
 						this.LvRemoveAt(this.bookListView.SelectedIndices[i]);
-						if (!DownloadForm.DownloadFileExists(text))
+						if (!DownloadForm.DownloadFileExists(keyringInf))
 						{
-							DownloadForm.RequestInf(text, text3);
+							DownloadForm.RequestInf(keyringInf, tempInf);
 						}
 					}
 				}
@@ -819,8 +816,8 @@ namespace Reader3
 			string fileName = Path.GetFileNameWithoutExtension(bookfile);
 			// Viewers are keyed by the book file name without extension; an open book is brought
 			// to front and null is returned instead of a second viewer.
-			int num = this.FindViewerPosition(fileName);
-			if (num == -1)
+			int position = this.FindViewerPosition(fileName);
+			if (position == -1)
 			{
 				Viewer viewer = new Viewer(bookfile, this, false);
 				viewer.SetSkinServer(base.SkinServer);
@@ -833,22 +830,22 @@ namespace Reader3
 				this.bookPtrList.Add(viewer);
 				return viewer;
 			}
-			Viewer viewer2 = (Viewer)this.bookPtrList[num];
-			viewer2.Activate();
-			if (viewer2.WindowState == FormWindowState.Minimized)
+			Viewer openViewer = (Viewer)this.bookPtrList[position];
+			openViewer.Activate();
+			if (openViewer.WindowState == FormWindowState.Minimized)
 			{
-				viewer2.WindowState = FormWindowState.Normal;
+				openViewer.WindowState = FormWindowState.Normal;
 			}
 			return null;
 		}
 
 		public void Detach(string jallelixID)
 		{
-			int num = this.FindViewerPosition(jallelixID);
-			if (num != -1)
+			int position = this.FindViewerPosition(jallelixID);
+			if (position != -1)
 			{
-				this.attachBookList.RemoveAt(num);
-				this.bookPtrList.RemoveAt(num);
+				this.attachBookList.RemoveAt(position);
+				this.bookPtrList.RemoveAt(position);
 			}
 		}
 
@@ -875,10 +872,10 @@ namespace Reader3
 			}
 			ImageButton imageButton = this.folderButtonList[this.folderButtonList.SelectedIndex];
 			string folderPathname = this.folderServer.GetFolderPathname(this.folderButtonList.SelectedIndex);
-			bool isV = StringComparer.Ordinal.Compare(this.folderServer.GetFolderID(this.folderButtonList.SelectedIndex), "V2") == 0;
+			bool isV2Org = StringComparer.Ordinal.Compare(this.folderServer.GetFolderID(this.folderButtonList.SelectedIndex), "V2") == 0;
 			if (folderPathname != null)
 			{
-				this.EntryInfoToListView(folderPathname, isV);
+				this.EntryInfoToListView(folderPathname, isV2Org);
 			}
 			else
 			{
@@ -936,12 +933,12 @@ namespace Reader3
 		/// </summary>
 		private int CheckDVDFolder()
 		{
-			string dVDPath = this.GetDVDPath();
-			int pathnameIndex = this.folderServer.GetPathnameIndex(dVDPath);
+			string dvdPath = this.GetDVDPath();
+			int pathnameIndex = this.folderServer.GetPathnameIndex(dvdPath);
 			if (pathnameIndex != -1)
 			{
-				string dVDInfoPath = this.GetDVDInfoPath();
-				if (!this.IsDVDInstalled(dVDInfoPath))
+				string dvdInfoPath = this.GetDVDInfoPath();
+				if (!this.IsDVDInstalled(dvdInfoPath))
 				{
 					this.folderServer.RemoveFolder(pathnameIndex);
 					if (pathnameIndex == this.folderButtonList.SelectedIndex)
@@ -971,10 +968,10 @@ namespace Reader3
 				{
 					// If saving fails, the application mutex is still closed so a later start is
 					// not blocked.
-					MutexService instance = MutexService.GetInstance();
-					if (instance != null)
+					MutexService mutex = MutexService.GetInstance();
+					if (mutex != null)
 					{
-						instance.Close();
+						mutex.Close();
 					}
 				}
 			}
