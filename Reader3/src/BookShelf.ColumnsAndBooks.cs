@@ -987,7 +987,6 @@ namespace Reader3
 
 		private void bookListView_MouseMove(object sender, MouseEventArgs e)
 		{
-			Form activeForm = Form.ActiveForm;
 		}
 	}
 }

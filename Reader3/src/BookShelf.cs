@@ -167,7 +167,7 @@ namespace Reader3 {
         private void EntryInfoToListViewProc(bool custom, bool v2Org) {
             UserPreference prefs = UserPreference.GetInstance();
             // Each book's rental key file is looked up as "<keyring>\<id>.ck".
-            string _Prm = prefs.m_KeyringPath + "\\";
+            string keyringPrefix = prefs.m_KeyringPath + "\\";
             this.bookListView.Visible = false;
             this.bookListView.BeginUpdate();
             this.bookListView.Items.Clear();
@@ -235,7 +235,7 @@ namespace Reader3 {
                             strTmp[17] = CheckNullToEmptyString(inf.FolderName);
                             // A key file that cannot be read gives status "0", so the row keeps
                             // the white background.
-                            string ckPath = _Prm + inf.Id + ".ck";
+                            string ckPath = keyringPrefix + inf.Id + ".ck";
                             R3Crypto fCrypto = new R3Crypto(ckPath); 
                             string rental;
                             if (fCrypto.IsCryptoReady) {
@@ -322,8 +322,7 @@ namespace Reader3 {
             } else {
                 // One extra row height is added on top of the items; e.g. 10 items at 18 pixels
                 // give 198.
-                int extHeight = Get_LV_ITEM_HEIGHT() * (bookListView.Items.Count +1) ;
-                this.bookListView.Height = extHeight  ;
+                this.bookListView.Height = Get_LV_ITEM_HEIGHT() * (bookListView.Items.Count +1) ;
             }
             // The list is scrolled by moving its Top inside the tray, so a fresh list starts at 0.
             this.bookListView.Top = 0;
@@ -564,9 +563,9 @@ namespace Reader3 {
             // Convert.ToInt32 throw.
             int index = date.IndexOf("/");
             if (index != -1) {
-                String tmp = date.Substring(0,index);
-                if (tmp.Length <4 ) {
-                    Int32 toYear = Convert.ToInt32(tmp);
+                String year = date.Substring(0,index);
+                if (year.Length <4 ) {
+                    Int32 toYear = Convert.ToInt32(year);
                     toYear = 1988 + toYear;
                     return toYear.ToString() + date.Substring(index, date.Length - index);
                 }
@@ -597,7 +596,7 @@ namespace Reader3 {
                 foreach (ListViewItem it in this.bookListView.Items) {
                     // The double-clicked item becomes the only selection, and the others lose
                     // their selected state image too.
-                    if (((object)it != (object)this.lvDblClickItem) && it.Selected) {
+                    if ((it != this.lvDblClickItem) && it.Selected) {
                         it.Selected = false;
                         this.lvImageChecked(it, false);
                     }
@@ -748,9 +747,8 @@ namespace Reader3 {
         }
 
         private void bookListView_MouseDown(object sender, MouseEventArgs e) {
-            int clicks = e.Clicks;
             // A second click only records the item under the pointer for the DoubleClick handler.
-            if (clicks == 2) {
+            if (e.Clicks == 2) {
                 int selectedItemNum = this.bookListView.SelectedIndices.Count;
                 if (selectedItemNum != 0) {
                     ListViewItem item = this.bookListView.GetItemAt(e.X, e.Y);
@@ -766,8 +764,7 @@ namespace Reader3 {
                 // A click in the leftmost 16 pixels (the state image) toggles that item's
                 // selection.
                 if (e.X < 16) {
-                    bool state = !item.Selected;
-                    item.Selected = state;
+                    item.Selected = !item.Selected;
                 }
                 this.lvDblClickItem = null;
             }

@@ -223,7 +223,7 @@ namespace Reader3.DM
 					for (int i = 0; i < max; i++) {
 						// Copy now, because GetProxyByAutoConfig starts a new proxyListScript and
 						// would drop these entries.
-						proxyList.Add((String)proxyListScript[i]);
+						proxyList.Add(proxyListScript[i]);
 					}
 				}
 			}
@@ -232,7 +232,7 @@ namespace Reader3.DM
 
 				if (max != 0) {
 					for (int i = 0; i < max; i++) {
-						proxyList.Add((String)proxyListScript[i]);
+						proxyList.Add(proxyListScript[i]);
 					}
 				}
 			}
@@ -313,8 +313,7 @@ namespace Reader3.DM
 				return 0;
 			}
 			// Passing true starts a new proxyListScript, so the count covers only this script.
-			int max = ExtractConfigScript(scriptData, true);
-			return max;
+			return ExtractConfigScript(scriptData, true);
 		}
 
 		/// <summary>
@@ -471,14 +470,14 @@ namespace Reader3.DM
 			}
 
 			//SavedLegacySettingsというレジストリの値を取り出す
-			Object temp = connections.GetValue("SavedLegacySettings");
+			Object savedLegacy = connections.GetValue("SavedLegacySettings");
 			// A missing or empty value fails here, before the flag byte is read.
-			if (temp == null) {
+			if (savedLegacy == null) {
 				return false;
 			}
 
 			//SavedLegacySettingsで取得したプロキシ情報のByte数を取得
-			savedLegacyValue = (byte[])temp;
+			savedLegacyValue = (byte[])savedLegacy;
 			int max = savedLegacyValue.Length;
 			if (max == 0) {
 				return false;

@@ -185,7 +185,7 @@ namespace Reader3.DM {
 				}
 			}
 
-			System.Text.Encoding sjisEncode = System.Text.Encoding.GetEncoding("UTF-16");
+			System.Text.Encoding infEncoding = System.Text.Encoding.GetEncoding("UTF-16");
 			string infFile = mPreference.m_InfoPath + "\\" + BookID + ".inf";
 			// BookID comes from the book file, so a path that resolves outside the info folder is
 			// rejected and nothing is written.
@@ -196,7 +196,7 @@ namespace Reader3.DM {
 			}
 			UserPreference.GetInstance().RejectReadOnly(infFile);
 			// An existing info file is overwritten, and the file is written as UTF-16.
-			System.IO.StreamWriter sw = new System.IO.StreamWriter(infFile, false, sjisEncode);
+			System.IO.StreamWriter sw = new System.IO.StreamWriter(infFile, false, infEncoding);
 			try {
 				sw.WriteLine("[Book]");
 				sw.WriteLine("BookClassID=" + mBookService.BookClassID);
