@@ -198,32 +198,32 @@ namespace Reader3
 			int left = 192;
 			if (this.authorButton.Visible)
 			{
-				this.splitter1.Left = left;
+				this.titleSplitter.Left = left;
 				this.authorButton.Width = 133;
-				this.authorButton.Left = left + this.splitter1.Width;
+				this.authorButton.Left = left + this.titleSplitter.Width;
 				left = this.authorButton.Left + 133;
 			}
 			if (this.buyDateButton.Visible)
 			{
-				this.splitter2.Left = left;
+				this.authorSplitter.Left = left;
 				this.buyDateButton.Width = 98;
-				this.buyDateButton.Left = left + this.splitter2.Width;
+				this.buyDateButton.Left = left + this.authorSplitter.Width;
 				left = this.buyDateButton.Left + 98;
 			}
 			if (this.accDateButton.Visible)
 			{
-				this.splitter3.Left = left;
+				this.buyDateSplitter.Left = left;
 				this.accDateButton.Width = 98;
-				this.accDateButton.Left = left + this.splitter3.Width;
+				this.accDateButton.Left = left + this.buyDateSplitter.Width;
 				left = this.accDateButton.Left + 98;
 			}
 			if (this.descButton.Visible)
 			{
-				this.splitter4.Left = left;
-				this.descButton.Left = left + this.splitter4.Width;
+				this.accDateSplitter.Left = left;
+				this.descButton.Left = left + this.accDateSplitter.Width;
 				// The description header takes whatever width is left in the header panel after
 				// the visible columns.
-				this.descButton.Width = this.headerPanel.Width - left - this.splitter4.Width;
+				this.descButton.Width = this.headerPanel.Width - left - this.accDateSplitter.Width;
 			}
 		}
 
@@ -234,19 +234,19 @@ namespace Reader3
 				// Default widths are 192/133/98/98. A splitter width is added unless the button
 				// fills the remaining space, which has no splitter. The title width is reset only
 				// when the description column is shown.
-				this.bookListView.Columns[0].Width = 192 + ((this.titleButton.Dock == DockStyle.Fill) ? 0 : this.splitter1.Width);
+				this.bookListView.Columns[0].Width = 192 + ((this.titleButton.Dock == DockStyle.Fill) ? 0 : this.titleSplitter.Width);
 			}
 			if (this.authorButton.Visible)
 			{
-				this.bookListView.Columns[1].Width = 133 + ((this.authorButton.Dock == DockStyle.Fill) ? 0 : this.splitter1.Width);
+				this.bookListView.Columns[1].Width = 133 + ((this.authorButton.Dock == DockStyle.Fill) ? 0 : this.titleSplitter.Width);
 			}
 			if (this.buyDateButton.Visible)
 			{
-				this.bookListView.Columns[2].Width = 98 + ((this.buyDateButton.Dock == DockStyle.Fill) ? 0 : this.splitter1.Width);
+				this.bookListView.Columns[2].Width = 98 + ((this.buyDateButton.Dock == DockStyle.Fill) ? 0 : this.titleSplitter.Width);
 			}
 			if (this.accDateButton.Visible)
 			{
-				this.bookListView.Columns[3].Width = 98 + ((this.accDateButton.Dock == DockStyle.Fill) ? 0 : this.splitter1.Width);
+				this.bookListView.Columns[3].Width = 98 + ((this.accDateButton.Dock == DockStyle.Fill) ? 0 : this.titleSplitter.Width);
 			}
 		}
 
@@ -258,14 +258,14 @@ namespace Reader3
 			}
 			// Column width = button width + its splitter, except for the Dock.Fill button, which
 			// has no visible splitter. SetHeaderWidth below is the inverse.
-			return btn.Width + ((btn.Dock == DockStyle.Fill) ? 0 : this.splitter1.Width);
+			return btn.Width + ((btn.Dock == DockStyle.Fill) ? 0 : this.titleSplitter.Width);
 		}
 
 		private void SetHeaderWidth(ImageButton btn, int width)
 		{
 			if (btn.Visible)
 			{
-				btn.Width = width - ((btn.Dock == DockStyle.Fill) ? 0 : this.splitter1.Width);
+				btn.Width = width - ((btn.Dock == DockStyle.Fill) ? 0 : this.titleSplitter.Width);
 			}
 		}
 
@@ -304,26 +304,26 @@ namespace Reader3
 				total += this.bookListView.Columns[j].Width;
 			}
 			this.bookListView.Columns[0].Width = this.bookListView.Width - total;
-			int splitterWidth = (this.titleButton.Dock == DockStyle.Fill) ? 0 : this.splitter1.Width;
+			int splitterWidth = (this.titleButton.Dock == DockStyle.Fill) ? 0 : this.titleSplitter.Width;
 			this.titleButton.Width = this.bookListView.Columns[0].Width - splitterWidth;
 		}
 
-		private void splitter1_SplitterMoved(object sender, SplitterEventArgs e)
+		private void titleSplitter_SplitterMoved(object sender, SplitterEventArgs e)
 		{
 			this.SetupHeaderWidth();
 		}
 
-		private void splitter2_SplitterMoved(object sender, SplitterEventArgs e)
+		private void authorSplitter_SplitterMoved(object sender, SplitterEventArgs e)
 		{
 			this.SetupHeaderWidth();
 		}
 
-		private void splitter3_SplitterMoved(object sender, SplitterEventArgs e)
+		private void buyDateSplitter_SplitterMoved(object sender, SplitterEventArgs e)
 		{
 			this.SetupHeaderWidth();
 		}
 
-		private void splitter4_SplitterMoved(object sender, SplitterEventArgs e)
+		private void accDateSplitter_SplitterMoved(object sender, SplitterEventArgs e)
 		{
 			this.SetupHeaderWidth();
 		}
@@ -348,11 +348,11 @@ namespace Reader3
 		{
 			this.authorButton.Visible = !this.authorButton.Visible;
 			this.envServer.HeaderWiriter = this.authorButton.Visible;
-			this.splitter2.Visible = this.authorButton.Visible;
+			this.authorSplitter.Visible = this.authorButton.Visible;
 			this.authorButton.Width = (this.authorButton.Visible ? 133 : 0);
 			// When the author column becomes the fill header it has no splitter, so its list
 			// column gets no extra splitter width.
-			int splitterWidth = this.splitter1.Width;
+			int splitterWidth = this.titleSplitter.Width;
 			if (!this.descButton.Visible)
 			{
 				this.ResetDock();
@@ -375,9 +375,9 @@ namespace Reader3
 		{
 			this.buyDateButton.Visible = !this.buyDateButton.Visible;
 			this.envServer.HeaderBuyDate = this.buyDateButton.Visible;
-			this.splitter3.Visible = this.buyDateButton.Visible;
+			this.buyDateSplitter.Visible = this.buyDateButton.Visible;
 			this.buyDateButton.Width = (this.buyDateButton.Visible ? 98 : 0);
-			this.bookListView.Columns[2].Width = (this.buyDateButton.Visible ? (98 + this.splitter1.Width) : 0);
+			this.bookListView.Columns[2].Width = (this.buyDateButton.Visible ? (98 + this.titleSplitter.Width) : 0);
 			if (!this.descButton.Visible)
 			{
 				this.ResetDock();
@@ -395,9 +395,9 @@ namespace Reader3
 		{
 			this.accDateButton.Visible = !this.accDateButton.Visible;
 			this.envServer.HeaderAccessDate = this.accDateButton.Visible;
-			this.splitter4.Visible = this.accDateButton.Visible;
+			this.accDateSplitter.Visible = this.accDateButton.Visible;
 			this.accDateButton.Width = (this.accDateButton.Visible ? 98 : 0);
-			this.bookListView.Columns[3].Width = (this.accDateButton.Visible ? (98 + this.splitter1.Width) : 0);
+			this.bookListView.Columns[3].Width = (this.accDateButton.Visible ? (98 + this.titleSplitter.Width) : 0);
 			if (!this.descButton.Visible)
 			{
 				this.ResetDock();
@@ -460,19 +460,19 @@ namespace Reader3
 		{
 			if (btn == this.accDateButton)
 			{
-				this.splitter4.Visible = false;
+				this.accDateSplitter.Visible = false;
 			}
 			if (btn == this.buyDateButton)
 			{
-				this.splitter3.Visible = false;
+				this.buyDateSplitter.Visible = false;
 			}
 			if (btn == this.authorButton)
 			{
-				this.splitter2.Visible = false;
+				this.authorSplitter.Visible = false;
 			}
 			if (btn == this.titleButton)
 			{
-				this.splitter1.Visible = false;
+				this.titleSplitter.Visible = false;
 			}
 			btn.Dock = DockStyle.Fill;
 			this.lastDockHeader = btn;
@@ -487,22 +487,22 @@ namespace Reader3
 			if (this.titleButton.Visible)
 			{
 				this.titleButton.Dock = DockStyle.Left;
-				this.splitter1.Visible = true;
+				this.titleSplitter.Visible = true;
 			}
 			if (this.authorButton.Visible)
 			{
 				this.authorButton.Dock = DockStyle.Left;
-				this.splitter2.Visible = true;
+				this.authorSplitter.Visible = true;
 			}
 			if (this.buyDateButton.Visible)
 			{
 				this.buyDateButton.Dock = DockStyle.Left;
-				this.splitter3.Visible = true;
+				this.buyDateSplitter.Visible = true;
 			}
 			if (this.accDateButton.Visible)
 			{
 				this.accDateButton.Dock = DockStyle.Left;
-				this.splitter4.Visible = true;
+				this.accDateSplitter.Visible = true;
 			}
 		}
 
@@ -511,13 +511,13 @@ namespace Reader3
 			// Layout is suspended so the dock order is applied in one pass.
 			this.headerPanel.SuspendLayout();
 			this.titleButton.Dock = DockStyle.Left;
-			this.splitter1.Dock = DockStyle.Left;
+			this.titleSplitter.Dock = DockStyle.Left;
 			this.authorButton.Dock = DockStyle.Left;
-			this.splitter2.Dock = DockStyle.Left;
+			this.authorSplitter.Dock = DockStyle.Left;
 			this.buyDateButton.Dock = DockStyle.Left;
-			this.splitter3.Dock = DockStyle.Left;
+			this.buyDateSplitter.Dock = DockStyle.Left;
 			this.accDateButton.Dock = DockStyle.Left;
-			this.splitter4.Dock = DockStyle.Left;
+			this.accDateSplitter.Dock = DockStyle.Left;
 			this.descButton.Dock = DockStyle.Fill;
 			this.headerPanel.ResumeLayout();
 			this.headerPanel.PerformLayout();

@@ -22,10 +22,10 @@ namespace Reader3
 		private ImageButton buyDateButton;
 		private ImageButton accDateButton;
 		private ImageButton descButton;
-		private Splitter splitter1;
-		private Splitter splitter2;
-		private Splitter splitter3;
-		private Splitter splitter4;
+		private Splitter titleSplitter;
+		private Splitter authorSplitter;
+		private Splitter buyDateSplitter;
+		private Splitter accDateSplitter;
 		private Panel trayListView;
 		private BookListView bookListView;
 		private ColumnHeader columnTitle;
@@ -96,10 +96,10 @@ namespace Reader3
 			this.buyDateButton = new ImageButton();
 			this.accDateButton = new ImageButton();
 			this.descButton = new ImageButton();
-			this.splitter1 = new Splitter();
-			this.splitter2 = new Splitter();
-			this.splitter3 = new Splitter();
-			this.splitter4 = new Splitter();
+			this.titleSplitter = new Splitter();
+			this.authorSplitter = new Splitter();
+			this.buyDateSplitter = new Splitter();
+			this.accDateSplitter = new Splitter();
 			this.trayListView = new Panel();
 			this.bookListView = new BookListView();
 			this.columnTitle = new ColumnHeader();
@@ -208,23 +208,23 @@ namespace Reader3
 			this.headerPanel.Location = new Point(8, 84);
 			this.headerPanel.Size = new Size(868, 24);
 			this.headerPanel.Controls.Add(this.descButton);
-			this.headerPanel.Controls.Add(this.splitter4);
+			this.headerPanel.Controls.Add(this.accDateSplitter);
 			this.headerPanel.Controls.Add(this.accDateButton);
-			this.headerPanel.Controls.Add(this.splitter3);
+			this.headerPanel.Controls.Add(this.buyDateSplitter);
 			this.headerPanel.Controls.Add(this.buyDateButton);
-			this.headerPanel.Controls.Add(this.splitter2);
+			this.headerPanel.Controls.Add(this.authorSplitter);
 			this.headerPanel.Controls.Add(this.authorButton);
-			this.headerPanel.Controls.Add(this.splitter1);
+			this.headerPanel.Controls.Add(this.titleSplitter);
 			this.headerPanel.Controls.Add(this.titleButton);
 			InitializeHeaderButton(this.titleButton, 0, "タイトル", 192);
 			InitializeHeaderButton(this.authorButton, 1, "著者", 133);
 			InitializeHeaderButton(this.buyDateButton, 2, "購入日", 98);
 			InitializeHeaderButton(this.accDateButton, 3, "最終アクセス日", 98);
 			InitializeHeaderButton(this.descButton, 4, "説明", 192);
-			this.splitter1.SplitterMoved += new SplitterEventHandler(this.splitter1_SplitterMoved);
-			this.splitter2.SplitterMoved += new SplitterEventHandler(this.splitter2_SplitterMoved);
-			this.splitter3.SplitterMoved += new SplitterEventHandler(this.splitter3_SplitterMoved);
-			this.splitter4.SplitterMoved += new SplitterEventHandler(this.splitter4_SplitterMoved);
+			this.titleSplitter.SplitterMoved += new SplitterEventHandler(this.titleSplitter_SplitterMoved);
+			this.authorSplitter.SplitterMoved += new SplitterEventHandler(this.authorSplitter_SplitterMoved);
+			this.buyDateSplitter.SplitterMoved += new SplitterEventHandler(this.buyDateSplitter_SplitterMoved);
+			this.accDateSplitter.SplitterMoved += new SplitterEventHandler(this.accDateSplitter_SplitterMoved);
 			// 
 			// trayListView: clips bookListView, which is scrolled by moving its Top
 			// 

@@ -205,9 +205,9 @@ namespace Reader3.Tests
                 Assert.Equal(0, list.Columns[1].Width);
 
                 Get<ImageButton>(shelf, "titleButton").Width = 150;
-                Call(shelf, "splitter1_SplitterMoved", shelf, new SplitterEventArgs(0, 0, 0, 0));
+                Call(shelf, "titleSplitter_SplitterMoved", shelf, new SplitterEventArgs(0, 0, 0, 0));
                 titleWidth = list.Columns[0].Width;
-                Assert.Equal(150 + Get<Splitter>(shelf, "splitter1").Width, titleWidth);
+                Assert.Equal(150 + Get<Splitter>(shelf, "titleSplitter").Width, titleWidth);
                 Get<ImagePanel>(shelf, "descPanel").Visible = false;
                 shelf.Close();
             }
