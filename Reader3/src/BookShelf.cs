@@ -196,11 +196,11 @@ namespace Reader3 {
                 if (lvInfFiles.Count != 0) {
                     this.Cursor = Cursors.WaitCursor;
                     ArrayList infObj = server.GetInfFilesStruct(this.lvInfFiles);
-                    // SubItems[0] is the item text, so strTmp[i] ends up in SubItems[i + 1]: the
+                    // SubItems[0] is the item text, so subItemTexts[i] ends up in SubItems[i + 1]: the
                     // id in SubItems[5], the read-finished flag in SubItems[13], the reading of
                     // the title in SubItems[14] and the folder name (the downloading mark) in
                     // SubItems[18].
-                    String[] strTmp = new String[19];
+                    String[] subItemTexts = new String[19];
                     foreach (BookInfoServer.InfStruct inf in infObj) {
                         // Entries with an empty id are skipped and are not shown, though they
                         // still count in lblBookCount.
@@ -209,30 +209,30 @@ namespace Reader3 {
                             lvItem.UseItemStyleForSubItems = false;
                             lvItem.SubItems.Clear();
                             lvItem.Text = CheckNullToEmptyString(inf.BookName);
-                            strTmp[0] = CheckNullToEmptyString(inf.WriterName);
+                            subItemTexts[0] = CheckNullToEmptyString(inf.WriterName);
                             string buyDate = CheckNullToEmptyString(server.GetBuyDate(inf.Id));
                             // A purchase date whose year part has fewer than 4 digits is rewritten
                             // by GetFileDate.
-                            strTmp[1] = CheckNullToEmptyString(GetFileDate(buyDate));
-                            strTmp[2] = CheckNullToEmptyString(inf.AccDate);
-                            strTmp[3] = CheckNullToEmptyString(inf.Comment);
-                            strTmp[4] = CheckNullToEmptyString(inf.Id);
-                            strTmp[5] = CheckNullToEmptyString(inf.File);
-                            strTmp[6] = CheckNullToEmptyString(inf.Page);
-                            strTmp[7] = CheckNullToEmptyString(inf.ISBN);
-                            strTmp[8] = CheckNullToEmptyString(inf.PublisherName);
-                            strTmp[9] = CheckNullToEmptyString(inf.SeriesName);
-                            strTmp[10] = CheckNullToEmptyString(inf.BookClassID);
-                            strTmp[11] = CheckNullToEmptyString(inf.BookDate);
+                            subItemTexts[1] = CheckNullToEmptyString(GetFileDate(buyDate));
+                            subItemTexts[2] = CheckNullToEmptyString(inf.AccDate);
+                            subItemTexts[3] = CheckNullToEmptyString(inf.Comment);
+                            subItemTexts[4] = CheckNullToEmptyString(inf.Id);
+                            subItemTexts[5] = CheckNullToEmptyString(inf.File);
+                            subItemTexts[6] = CheckNullToEmptyString(inf.Page);
+                            subItemTexts[7] = CheckNullToEmptyString(inf.ISBN);
+                            subItemTexts[8] = CheckNullToEmptyString(inf.PublisherName);
+                            subItemTexts[9] = CheckNullToEmptyString(inf.SeriesName);
+                            subItemTexts[10] = CheckNullToEmptyString(inf.BookClassID);
+                            subItemTexts[11] = CheckNullToEmptyString(inf.BookDate);
                             string bookFinished = CheckNullToEmptyString(inf.ReadFinish);
-                            strTmp[12] = bookFinished;
+                            subItemTexts[12] = bookFinished;
                             // State image 2 marks a finished book; 0 is unfinished and unselected.
                             lvItem.StateImageIndex = (bookFinished == "true") ? 2 : 0;
-                            strTmp[13] = CheckNullToEmptyString(inf.BookNameK);
-                            strTmp[14] = "";
-                            strTmp[15] = CheckNullToEmptyString(inf.WriterNameK);
-                            strTmp[16] = "";
-                            strTmp[17] = CheckNullToEmptyString(inf.FolderName);
+                            subItemTexts[13] = CheckNullToEmptyString(inf.BookNameK);
+                            subItemTexts[14] = "";
+                            subItemTexts[15] = CheckNullToEmptyString(inf.WriterNameK);
+                            subItemTexts[16] = "";
+                            subItemTexts[17] = CheckNullToEmptyString(inf.FolderName);
                             // A key file that cannot be read gives status "0", so the row keeps
                             // the white background.
                             string ckPath = keyringPrefix + inf.Id + ".ck";
@@ -244,7 +244,7 @@ namespace Reader3 {
                                  rental = "0";
                             }
 
-                            lvItem.SubItems.AddRange(strTmp);
+                            lvItem.SubItems.AddRange(subItemTexts);
                             // Rows whose book file is missing in the folder are drawn grey.
                             Color cFore = File.Exists(this.selectFolder + "\\" + inf.File) ? Color.Black : Color.Gray;
                             Color cBack = Color.White;
