@@ -40,10 +40,10 @@ namespace Reader3 {
         private bool SetThumbBmp(string jallelixFile, string bookID) {
             string bPath = folderServer.GetFolderPathname(folderButtonList.SelectedIndex);
             bool isV2Org = (folderServer.GetFolderID(folderButtonList.SelectedIndex) == "V2");
-            InfoFolderService ps = new InfoFolderService(bPath, isV2Org);
+            InfoFolderService infoFolder = new InfoFolderService(bPath, isV2Org);
             // Thumbnails are cached as "<bookID>.bmp" in the info folder, so the book file is only
             // opened when no cached bitmap exists yet.
-            string strThumbBmpPath = ps.GetInfoFolderPath() + "\\" + bookID + ".bmp";
+            string strThumbBmpPath = infoFolder.GetInfoFolderPath() + "\\" + bookID + ".bmp";
             if (!File.Exists(strThumbBmpPath)) {
                 String strJallelixFile = bPath + "\\" + jallelixFile;
                 if (File.Exists(strJallelixFile)) {

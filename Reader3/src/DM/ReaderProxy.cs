@@ -191,9 +191,9 @@ namespace Reader3.DM
 		}
 		private bool PingToServer(String URL)
 		{
-			float msStart;
+			float roundTrip;
 			Ping target = new Ping();
-			String result = target.PingHost(URL, out msStart);
+			String result = target.PingHost(URL, out roundTrip);
 			// Only a result text containing "Reply" counts as reachable.
 			if (result.IndexOf("Reply") == -1) {
 				return false;
