@@ -37,13 +37,13 @@ namespace Reader3 {
         /// Returns true both when a thumbnail is shown and when none can be made (the box is then
         /// hidden); false only when the cached bitmap fails to load.
         /// </summary>
-        private bool SetThubmBmp(string jallelixFile, string bookID) {
+        private bool SetThumbBmp(string jallelixFile, string bookID) {
             string bPath = folderServer.GetFolderPathname(folderButtonList.SelectedIndex);
             bool isV2Org = (folderServer.GetFolderID(folderButtonList.SelectedIndex) == "V2");
-            InfoFolderService ps = new InfoFolderService(bPath, isV2Org);
+            InfoFolderService infoFolder = new InfoFolderService(bPath, isV2Org);
             // Thumbnails are cached as "<bookID>.bmp" in the info folder, so the book file is only
             // opened when no cached bitmap exists yet.
-            string strThumbBmpPath = ps.GetInfoFolderPath() + "\\" + bookID + ".bmp";
+            string strThumbBmpPath = infoFolder.GetInfoFolderPath() + "\\" + bookID + ".bmp";
             if (!File.Exists(strThumbBmpPath)) {
                 String strJallelixFile = bPath + "\\" + jallelixFile;
                 if (File.Exists(strJallelixFile)) {
@@ -156,7 +156,7 @@ namespace Reader3 {
 
         private void EntryInfoToListView(string booksFolder,  bool v2Org) {
             this.selectFolder = booksFolder;
-            this.ShowBookInfomation(null);
+            this.ShowBookInformation(null);
             // Header combo index 5 means custom order: load the saved custom list if one exists,
             // else all .inf files.
             bool custom = (headerComboBox.SelectedIndex == 5) ;
@@ -167,7 +167,7 @@ namespace Reader3 {
         private void EntryInfoToListViewProc(bool custom, bool v2Org) {
             UserPreference prefs = UserPreference.GetInstance();
             // Each book's rental key file is looked up as "<keyring>\<id>.ck".
-            string _Prm = prefs.m_KeyringPath + "\\";
+            string keyringPrefix = prefs.m_KeyringPath + "\\";
             this.bookListView.Visible = false;
             this.bookListView.BeginUpdate();
             this.bookListView.Items.Clear();
@@ -196,11 +196,11 @@ namespace Reader3 {
                 if (lvInfFiles.Count != 0) {
                     this.Cursor = Cursors.WaitCursor;
                     ArrayList infObj = server.GetInfFilesStruct(this.lvInfFiles);
-                    // SubItems[0] is the item text, so strTmp[i] ends up in SubItems[i + 1]: the
+                    // SubItems[0] is the item text, so subItemTexts[i] ends up in SubItems[i + 1]: the
                     // id in SubItems[5], the read-finished flag in SubItems[13], the reading of
                     // the title in SubItems[14] and the folder name (the downloading mark) in
                     // SubItems[18].
-                    String[] strTmp = new String[19];
+                    String[] subItemTexts = new String[19];
                     foreach (BookInfoServer.InfStruct inf in infObj) {
                         // Entries with an empty id are skipped and are not shown, though they
                         // still count in lblBookCount.
@@ -209,33 +209,33 @@ namespace Reader3 {
                             lvItem.UseItemStyleForSubItems = false;
                             lvItem.SubItems.Clear();
                             lvItem.Text = CheckNullToEmptyString(inf.BookName);
-                            strTmp[0] = CheckNullToEmptyString(inf.WriterName);
+                            subItemTexts[0] = CheckNullToEmptyString(inf.WriterName);
                             string buyDate = CheckNullToEmptyString(server.GetBuyDate(inf.Id));
                             // A purchase date whose year part has fewer than 4 digits is rewritten
                             // by GetFileDate.
-                            strTmp[1] = CheckNullToEmptyString(GetFileDate(buyDate));
-                            strTmp[2] = CheckNullToEmptyString(inf.AccDate);
-                            strTmp[3] = CheckNullToEmptyString(inf.Comment);
-                            strTmp[4] = CheckNullToEmptyString(inf.Id);
-                            strTmp[5] = CheckNullToEmptyString(inf.File);
-                            strTmp[6] = CheckNullToEmptyString(inf.Page);
-                            strTmp[7] = CheckNullToEmptyString(inf.ISBN);
-                            strTmp[8] = CheckNullToEmptyString(inf.PublisherName);
-                            strTmp[9] = CheckNullToEmptyString(inf.SeriesName);
-                            strTmp[10] = CheckNullToEmptyString(inf.BookClassID);
-                            strTmp[11] = CheckNullToEmptyString(inf.BookDate);
+                            subItemTexts[1] = CheckNullToEmptyString(GetFileDate(buyDate));
+                            subItemTexts[2] = CheckNullToEmptyString(inf.AccDate);
+                            subItemTexts[3] = CheckNullToEmptyString(inf.Comment);
+                            subItemTexts[4] = CheckNullToEmptyString(inf.Id);
+                            subItemTexts[5] = CheckNullToEmptyString(inf.File);
+                            subItemTexts[6] = CheckNullToEmptyString(inf.Page);
+                            subItemTexts[7] = CheckNullToEmptyString(inf.ISBN);
+                            subItemTexts[8] = CheckNullToEmptyString(inf.PublisherName);
+                            subItemTexts[9] = CheckNullToEmptyString(inf.SeriesName);
+                            subItemTexts[10] = CheckNullToEmptyString(inf.BookClassID);
+                            subItemTexts[11] = CheckNullToEmptyString(inf.BookDate);
                             string bookFinished = CheckNullToEmptyString(inf.ReadFinish);
-                            strTmp[12] = bookFinished;
+                            subItemTexts[12] = bookFinished;
                             // State image 2 marks a finished book; 0 is unfinished and unselected.
                             lvItem.StateImageIndex = (bookFinished == "true") ? 2 : 0;
-                            strTmp[13] = CheckNullToEmptyString(inf.BookNameK);
-                            strTmp[14] = "";
-                            strTmp[15] = CheckNullToEmptyString(inf.WriterNameK);
-                            strTmp[16] = "";
-                            strTmp[17] = CheckNullToEmptyString(inf.FolderName);
+                            subItemTexts[13] = CheckNullToEmptyString(inf.BookNameK);
+                            subItemTexts[14] = "";
+                            subItemTexts[15] = CheckNullToEmptyString(inf.WriterNameK);
+                            subItemTexts[16] = "";
+                            subItemTexts[17] = CheckNullToEmptyString(inf.FolderName);
                             // A key file that cannot be read gives status "0", so the row keeps
                             // the white background.
-                            string ckPath = _Prm + inf.Id + ".ck";
+                            string ckPath = keyringPrefix + inf.Id + ".ck";
                             R3Crypto fCrypto = new R3Crypto(ckPath); 
                             string rental;
                             if (fCrypto.IsCryptoReady) {
@@ -244,7 +244,7 @@ namespace Reader3 {
                                  rental = "0";
                             }
 
-                            lvItem.SubItems.AddRange(strTmp);
+                            lvItem.SubItems.AddRange(subItemTexts);
                             // Rows whose book file is missing in the folder are drawn grey.
                             Color cFore = File.Exists(this.selectFolder + "\\" + inf.File) ? Color.Black : Color.Gray;
                             Color cBack = Color.White;
@@ -297,7 +297,7 @@ namespace Reader3 {
                 imageBookList.ImageUpdate();
                 SetDisplayMode(this.fListMode);
                 imageBookList.RestoreSelectedFromListView();
-                this.reqRedawBookList = true;
+                this.reqRedrawBookList = true;
             } else {
                 SetDisplayMode(this.fListMode);
                 bookListView.Invalidate();
@@ -322,8 +322,7 @@ namespace Reader3 {
             } else {
                 // One extra row height is added on top of the items; e.g. 10 items at 18 pixels
                 // give 198.
-                int extHeight = Get_LV_ITEM_HEIGHT() * (bookListView.Items.Count +1) ;
-                this.bookListView.Height = extHeight  ;
+                this.bookListView.Height = Get_LV_ITEM_HEIGHT() * (bookListView.Items.Count +1) ;
             }
             // The list is scrolled by moving its Top inside the tray, so a fresh list starts at 0.
             this.bookListView.Top = 0;
@@ -348,7 +347,7 @@ namespace Reader3 {
             } else {
                 // Leaving the image view copies selection back into the state images before the
                 // list is shown.
-                LvChekuBoxUpate();
+                LvCheckBoxUpdate();
                 this.SetDisplayMode(this.fListMode);
             }
         }
@@ -378,7 +377,7 @@ namespace Reader3 {
             }
         }
 
-        private void SetLvColumWidth(int col, int width ) {
+        private void SetLvColumnWidth(int col, int width ) {
             this.bookListView.Columns[col].Width = width;
         }
 
@@ -395,14 +394,14 @@ namespace Reader3 {
         }
 
         //行キーボード操作でスクロールバーを上下する
-        private void LvScrollByKey(bool IsDownkey) {
+        private void LvScrollByKey(bool isDownKey) {
             ListViewItem item = this.bookListView.FocusedItem;
             if (item != null) {
                 int sIndex = this.bookListView.Items.IndexOf(item);
                 // On the first and last item the index is not moved, so that item itself is
                 // scrolled into view.
                 if (sIndex != 0 && sIndex != this.bookListView.Items.Count -1) {
-                    sIndex += IsDownkey ? 1 : -1;
+                    sIndex += isDownKey ? 1 : -1;
                 }
                 Rectangle rcItem = this.bookListView.GetItemRect(sIndex);
                 int dTop = rcItem.Top + this.bookListView.Top;
@@ -494,8 +493,8 @@ namespace Reader3 {
             if ( this.trayListView.Height > this.bookListView.Height) {
                 return;
             }
-            int lvBoottom = this.bookListView.Top + this.bookListView.Height;
-            if ( lvBoottom  < this.trayListView.Height) {
+            int lvBottom = this.bookListView.Top + this.bookListView.Height;
+            if ( lvBottom  < this.trayListView.Height) {
                 this.bookListView.Top = this.trayListView.Height - this.bookListView.Height;
             }
         }
@@ -564,9 +563,9 @@ namespace Reader3 {
             // Convert.ToInt32 throw.
             int index = date.IndexOf("/");
             if (index != -1) {
-                String tmp = date.Substring(0,index);
-                if (tmp.Length <4 ) {
-                    Int32 toYear = Convert.ToInt32(tmp);
+                String year = date.Substring(0,index);
+                if (year.Length <4 ) {
+                    Int32 toYear = Convert.ToInt32(year);
                     toYear = 1988 + toYear;
                     return toYear.ToString() + date.Substring(index, date.Length - index);
                 }
@@ -597,7 +596,7 @@ namespace Reader3 {
                 foreach (ListViewItem it in this.bookListView.Items) {
                     // The double-clicked item becomes the only selection, and the others lose
                     // their selected state image too.
-                    if (((object)it != (object)this.lvDblClickItem) && it.Selected) {
+                    if ((it != this.lvDblClickItem) && it.Selected) {
                         it.Selected = false;
                         this.lvImageChecked(it, false);
                     }
@@ -652,20 +651,20 @@ namespace Reader3 {
                     // panel.
                     ListViewItem item = this.bookListView.Items[this.bookListView.SelectedIndices[selCnt - 1]];
                     item.Focused = true;
-                    this.ShowBookInfomation(item);
+                    this.ShowBookInformation(item);
                     item.Checked = false;
                 }
                 // Key moves change selection without a mouse up, so the state images are refreshed
                 // here.
                 if (this.lvKeyDown) {
                     this.lvKeyDown = false;
-                    this.LvChekuBoxUpate();
+                    this.LvCheckBoxUpdate();
                 }
             }
         }
 
         //ListViewのCheckBoxの更新を行う
-        private void LvChekuBoxUpate() {
+        private void LvCheckBoxUpdate() {
             for (int nCnt = 0; nCnt < this.bookListView.Items.Count; nCnt++) {
                 String isReadFinished = this.bookListView.Items[nCnt].SubItems[13].Text;
                 ListViewItem item = this.bookListView.Items[nCnt];
@@ -687,7 +686,7 @@ namespace Reader3 {
                     lvImageChecked(it, false);
                 }
             }
-            ShowBookInfomation(null);
+            ShowBookInformation(null);
         }
 
         //リストビューのイメージのみの選択アップデートを行う
@@ -748,9 +747,8 @@ namespace Reader3 {
         }
 
         private void bookListView_MouseDown(object sender, MouseEventArgs e) {
-            int clicks = e.Clicks;
             // A second click only records the item under the pointer for the DoubleClick handler.
-            if (clicks == 2) {
+            if (e.Clicks == 2) {
                 int selectedItemNum = this.bookListView.SelectedIndices.Count;
                 if (selectedItemNum != 0) {
                     ListViewItem item = this.bookListView.GetItemAt(e.X, e.Y);
@@ -766,8 +764,7 @@ namespace Reader3 {
                 // A click in the leftmost 16 pixels (the state image) toggles that item's
                 // selection.
                 if (e.X < 16) {
-                    bool state = !item.Selected;
-                    item.Selected = state;
+                    item.Selected = !item.Selected;
                 }
                 this.lvDblClickItem = null;
             }
@@ -777,7 +774,7 @@ namespace Reader3 {
             this.reqListViewCheckboxUpdate = true;
             int selectedItemNum = this.bookListView.SelectedIndices.Count;
             if (selectedItemNum == 0) {
-                this.ShowBookInfomation(null);
+                this.ShowBookInformation(null);
             }
         }
 
@@ -788,7 +785,7 @@ namespace Reader3 {
         private void imageBookList_SelectedIndexChanged(object sender, EventArgs e) {
             int selectedItemNum = this.bookListView.SelectedIndices.Count;
             if (selectedItemNum == 0) {
-                this.ShowBookInfomation(null);
+                this.ShowBookInformation(null);
             }
         }
 
@@ -884,7 +881,7 @@ namespace Reader3 {
             this.SetBookInfoPanelFromLvTop();
 
             if (!this.fListMode) {
-                reqRedawBookList = true;
+                reqRedrawBookList = true;
             } else {
                 bookListView.Invalidate();
             }

@@ -205,9 +205,9 @@ namespace Reader3.Tests
                 Assert.Equal(0, list.Columns[1].Width);
 
                 Get<ImageButton>(shelf, "titleButton").Width = 150;
-                Call(shelf, "splitter1_SplitterMoved", shelf, new SplitterEventArgs(0, 0, 0, 0));
+                Call(shelf, "titleSplitter_SplitterMoved", shelf, new SplitterEventArgs(0, 0, 0, 0));
                 titleWidth = list.Columns[0].Width;
-                Assert.Equal(150 + Get<Splitter>(shelf, "splitter1").Width, titleWidth);
+                Assert.Equal(150 + Get<Splitter>(shelf, "titleSplitter").Width, titleWidth);
                 Get<ImagePanel>(shelf, "descPanel").Visible = false;
                 shelf.Close();
             }
@@ -254,11 +254,11 @@ namespace Reader3.Tests
             {
                 Get<ImagePanel>(shelf, "descPanel").Visible = true;
                 Row(shelf, "BOOKB").Selected = true;
-                Call(shelf, "ShowBookInfomation", Row(shelf, "BOOKB"));
+                Call(shelf, "ShowBookInformation", Row(shelf, "BOOKB"));
                 Assert.Equal("BOOKB", Get<string>(shelf, "lastBookID"));
                 Assert.Equal("about BOOKB", Get<ImageCaptionBox>(shelf, "descCaptionBox").Text);
                 Assert.NotNull(Get<PictureBox>(shelf, "thumbPicBox").Image);
-                Call(shelf, "ShowBookInfomation", new object[] { null });
+                Call(shelf, "ShowBookInformation", new object[] { null });
                 Assert.Equal("", Get<string>(shelf, "lastBookID"));
             }
         }
