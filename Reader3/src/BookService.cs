@@ -65,7 +65,7 @@ namespace Reader3
 				pageSizes = new Size[pageEntries.Length];
 				if (book == null || book.Name != "book" || BookID.Length == 0 || pageEntries.Length == 0)
 				{
-					SeviceClose();
+					ServiceClose();
 					return;
 				}
 				if (!infoOnly)
@@ -81,7 +81,7 @@ namespace Reader3
 			}
 			catch (Exception)
 			{
-				SeviceClose();
+				ServiceClose();
 			}
 		}
 
@@ -290,13 +290,13 @@ namespace Reader3
 		/// </summary>
 		public void EndRequester()
 		{
-			SeviceClose();
+			ServiceClose();
 		}
 
 		/// <summary>
 		/// Closes the book file; the description stays readable, page images are no longer given.
 		/// </summary>
-		public void SeviceClose()
+		public void ServiceClose()
 		{
 			lock (this)
 			{

@@ -449,7 +449,7 @@ namespace Reader3
 		{
 			BookService bs = new BookService(path, true);
 			bool readable = bs.HaveFile && bs.RentalStatus != 2;
-			bs.SeviceClose();
+			bs.ServiceClose();
 			if (!readable)
 			{
 				return false;

@@ -53,7 +53,7 @@ namespace Reader3 {
                         // nothing, and the existence check below catches that.
                         bs.ExportImage(0, strThumbBmpPath);
                     }
-                    bs.SeviceClose();
+                    bs.ServiceClose();
                     bs = null;
                     if (!File.Exists(strThumbBmpPath)) {
                         this.thumbPicBox.Visible = false;

@@ -162,7 +162,7 @@ namespace Reader3.Tests
             Assert.Empty(book.GetLangMessages(0));
             Assert.False(new BookService(book.GetType().Assembly.Location, true).HaveFile);
 
-            book.SeviceClose();
+            book.ServiceClose();
             Assert.Null(book.GetPageImage(0));
         }
     }
