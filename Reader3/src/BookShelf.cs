@@ -100,11 +100,11 @@ namespace Reader3 {
             // list tray always uses 10.
             int margin = isVista ? 18 : 10;
             if ( this.descPanel.Visible) {
-                this.imageBookList.Height = rc.Height - this.imageBookList.Top + SkinServer.GetCaptionHeigt() - this.descPanel.Height - margin;
-                this.trayListView.Height = rc.Height - this.trayListView.Top + SkinServer.GetCaptionHeigt() - this.descPanel.Height - 10;
+                this.imageBookList.Height = rc.Height - this.imageBookList.Top + SkinServer.GetCaptionHeight() - this.descPanel.Height - margin;
+                this.trayListView.Height = rc.Height - this.trayListView.Top + SkinServer.GetCaptionHeight() - this.descPanel.Height - 10;
             } else {
-                this.imageBookList.Height = rc.Height - this.imageBookList.Top + SkinServer.GetCaptionHeigt() - margin;
-                this.trayListView.Height = rc.Height - this.trayListView.Top + SkinServer.GetCaptionHeigt() - 10;
+                this.imageBookList.Height = rc.Height - this.imageBookList.Top + SkinServer.GetCaptionHeight() - margin;
+                this.trayListView.Height = rc.Height - this.trayListView.Top + SkinServer.GetCaptionHeight() - 10;
             }
             // After a resize the list may sit above the tray bottom with empty space below; pull
             // it down before the scroll bar range is rebuilt.

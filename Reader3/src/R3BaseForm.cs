@@ -10,17 +10,17 @@ namespace Reader3
 	/// </summary>
 	public class R3BaseForm : Form
 	{
-		public delegate void UserMovedlEventHandler(object sender, EventArgs e);
+		public delegate void UserMovedEventHandler(object sender, EventArgs e);
 		/// <summary>
 		/// Raised when the user has dragged the window by its skin caption to another place.
 		/// </summary>
-		public event UserMovedlEventHandler UserMoved;
+		public event UserMovedEventHandler UserMoved;
 
 		protected Win32API			API = new Win32API();
 		protected SkinService		skinServer = null;
 		protected bool				fSkinUsed = false;
 		protected Rectangle			baseWorkSpace;			// 画面全体
-		protected Rectangle			baseWorkSpaseTaskBar;	// 作業領域 (RECT: Width/Height = right/bottom)
+		protected Rectangle			baseWorkSpaceTaskBar;	// 作業領域 (RECT: Width/Height = right/bottom)
 		protected bool				FormDisposing = false;
 
 		private bool				captionDrag = false;
@@ -64,9 +64,9 @@ namespace Reader3
 		protected void SetDeskTopSize(bool workArea)
 		{
 			baseWorkSpace = API.apiGetDeskTopSize(false);
-			baseWorkSpaseTaskBar = API.apiGetDeskTopSize(true);
-			Rectangle bounds = workArea ? Rectangle.FromLTRB(baseWorkSpaseTaskBar.X, baseWorkSpaseTaskBar.Y,
-				baseWorkSpaseTaskBar.Width, baseWorkSpaseTaskBar.Height) : baseWorkSpace;
+			baseWorkSpaceTaskBar = API.apiGetDeskTopSize(true);
+			Rectangle bounds = workArea ? Rectangle.FromLTRB(baseWorkSpaceTaskBar.X, baseWorkSpaceTaskBar.Y,
+				baseWorkSpaceTaskBar.Width, baseWorkSpaceTaskBar.Height) : baseWorkSpace;
 			if (MaximizedBounds != bounds)
 			{
 				MaximizedBounds = bounds;
@@ -76,7 +76,7 @@ namespace Reader3
 		/// <summary>
 		/// True when the screen size is not the one the last SetDeskTopSize read.
 		/// </summary>
-		protected bool IsDisaplayChanged
+		protected bool IsDisplayChanged
 		{
 			get
 			{
@@ -104,7 +104,7 @@ namespace Reader3
 		{
 			base.OnMouseDown(e);
 			if (fSkinUsed && e.Button == MouseButtons.Left && WindowState == FormWindowState.Normal
-				&& e.Y < skinServer.GetCaptionHeigt())
+				&& e.Y < skinServer.GetCaptionHeight())
 			{
 				captionDrag = true;
 				dragFrom = Location;

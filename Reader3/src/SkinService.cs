@@ -285,7 +285,7 @@ namespace Reader3
 				form.ClientSize.Width - skin.WorkSpaceLeft, form.ClientSize.Height - skin.CaptionHeight);
 		}
 
-		public int GetCaptionHeigt()
+		public int GetCaptionHeight()
 		{
 			return skin.CaptionHeight;
 		}

@@ -676,13 +676,13 @@ namespace Reader3 {
           Left = 0;
         }
       }
-      if (baseWorkSpaseTaskBar.Height < Height) {
+      if (baseWorkSpaceTaskBar.Height < Height) {
         Top = 0;
-        Height = baseWorkSpaseTaskBar.Height;
+        Height = baseWorkSpaceTaskBar.Height;
       }
       else {
         int bottom = Top + Height;
-        if (baseWorkSpaseTaskBar.Height < bottom) {
+        if (baseWorkSpaceTaskBar.Height < bottom) {
           Top = 0;
         }
       }
@@ -695,7 +695,7 @@ namespace Reader3 {
     /// full screen the group panels follow the size that has taken effect.
     /// </summary>
     private void Viewer_Resize(object sender, EventArgs e) {
-      if (IsDisaplayChanged) {
+      if (IsDisplayChanged) {
         reqDiaplayRotate = true;
       }
       if (!maximumStateFlag) {

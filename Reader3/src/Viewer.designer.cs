@@ -1817,7 +1817,7 @@ namespace Reader3
             this.DragOver += new System.Windows.Forms.DragEventHandler(this.Viewer_DragOver);
             this.Move += new System.EventHandler(this.Viewer_Move);
             this.Activated += new System.EventHandler(this.Viewer_Activated);
-            this.UserMoved += new R3BaseForm.UserMovedlEventHandler(this.Viewer_UserMoved);
+            this.UserMoved += new R3BaseForm.UserMovedEventHandler(this.Viewer_UserMoved);
             this.KeyUp += new System.Windows.Forms.KeyEventHandler(this.Viewer_KeyUp);
             this.Deactivate += new System.EventHandler(this.Viewer_Deactivate);
             this.moveGroupPanel.ResumeLayout(false);
