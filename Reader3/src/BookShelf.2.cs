@@ -344,7 +344,7 @@ namespace Reader3
 		private void menuShowWriter_Click(object sender, EventArgs e)
 		{
 			this.authorButton.Visible = !this.authorButton.Visible;
-			this.envServer.HeaderWiriter = this.authorButton.Visible;
+			this.envServer.HeaderWriter = this.authorButton.Visible;
 			this.splitter2.Visible = this.authorButton.Visible;
 			this.authorButton.Width = (this.authorButton.Visible ? 133 : 0);
 			// When the author column becomes the fill header it has no splitter, so its list

@@ -159,7 +159,7 @@ namespace Reader3
 			ResetHeaderWidth();
 			HeaderLeftDock();
 			// Hidden columns are hidden as the header menu hides them.
-			if (!envServer.HeaderWiriter) menuShowWriter_Click(this, EventArgs.Empty);
+			if (!envServer.HeaderWriter) menuShowWriter_Click(this, EventArgs.Empty);
 			if (!envServer.HeaderBuyDate) menuShowBuyDate_Click(this, EventArgs.Empty);
 			if (!envServer.HeaderAccessDate) menuShowAccDate_Click(this, EventArgs.Empty);
 			if (!envServer.HeaderDescription) menuShowDesc_Click(this, EventArgs.Empty);

@@ -58,7 +58,7 @@ namespace Reader3
 		XmlNode baseNode;
         private Assembly thisAssembly;
 		private string dealerFilePath = "";
-		private bool b_windowDradMode = false;
+		private bool b_windowDragMode = false;
 
 		private LinkbackAlias alias = null;
 
@@ -77,7 +77,7 @@ namespace Reader3
 			CheckInstallLang(envFilename);
 			// The drag mode is read from the system once here; later changes to the system setting
 			// are not seen by WindowDragMode.
-			b_windowDradMode = GetWindowDragMode();
+			b_windowDragMode = GetWindowDragMode();
 
 			// The old tags are removed only in memory, and the removal reaches disk at the next
 			// SaveEnvXml.
@@ -104,7 +104,7 @@ namespace Reader3
 		{
 			get
 			{
-				return b_windowDradMode;
+				return b_windowDragMode;
 			}
 		}
 
@@ -420,7 +420,7 @@ namespace Reader3
 			}
 		}
 
-		public string VersioCheckURL
+		public string VersionCheckURL
 		{
 			get
 			{
@@ -496,8 +496,7 @@ namespace Reader3
             set
             {
                 this.SelectBaseNode( @"general" );
-                int val = value;
-                this.AppendTextToXml(@"pagedividestyle", val.ToString());
+                this.AppendTextToXml(@"pagedividestyle", value.ToString());
             }
         }
 
@@ -522,7 +521,7 @@ namespace Reader3
 		/// <summary>
 		/// 警告画面表示時間
 		/// </summary>
-		public int BaloonTime
+		public int BalloonTime
 		{
 			get
 			{
@@ -549,8 +548,7 @@ namespace Reader3
 			set
 			{
 				this.SelectBaseNode(@"general");
-				bool flag = value;
-                this.AppendTextToXml(@"copyright", (flag ? "true" : "false"));
+                this.AppendTextToXml(@"copyright", (value ? "true" : "false"));
 			}
 		}
         /// <summary>
@@ -566,8 +564,7 @@ namespace Reader3
             set
             {
                 this.SelectBaseNode(@"general");
-                bool flag = value;
-                this.AppendTextToXml(@"userwarning", (flag ? "true" : "false"));
+                this.AppendTextToXml(@"userwarning", (value ? "true" : "false"));
             }
         }
 
@@ -584,8 +581,7 @@ namespace Reader3
             set
             {
                 this.SelectBaseNode(@"general");
-                bool flag = value;
-                this.AppendTextToXml(@"debugmode", (flag ? "true" : "false"));
+                this.AppendTextToXml(@"debugmode", (value ? "true" : "false"));
             }
         }
 
@@ -602,8 +598,7 @@ namespace Reader3
 			set
 			{
 				this.SelectBaseNode(@"general");
-				bool flag = value;
-                this.AppendTextToXml(@"bitmapexportmode", (flag ? "true" : "false"));
+                this.AppendTextToXml(@"bitmapexportmode", (value ? "true" : "false"));
 			}
 		}
 		
@@ -620,8 +615,7 @@ namespace Reader3
 			set
 			{
 				this.SelectBaseNode(@"general");
-				bool flag = value;
-                this.AppendTextToXml(@"usedefaultproxy", (flag ? "true" : "false"));
+                this.AppendTextToXml(@"usedefaultproxy", (value ? "true" : "false"));
 			}
 		}
 
@@ -638,8 +632,7 @@ namespace Reader3
             set
             {
                 this.SelectBaseNode(@"general");
-                bool flag = value;
-                this.AppendTextToXml(@"bookmarktransparent", (flag ? "true" : "false"));
+                this.AppendTextToXml(@"bookmarktransparent", (value ? "true" : "false"));
             }
         }
 
@@ -737,7 +730,7 @@ namespace Reader3
 		/// <summary>
 		/// 著者名表示ON/OFF
 		/// </summary>
-		public bool HeaderWiriter
+		public bool HeaderWriter
 		{
 			get
 			{
@@ -804,8 +797,7 @@ namespace Reader3
 			set
 			{
 				this.SelectBaseNode(@"library");
-				bool flag = value;
-				this.AppendTextToXml("hddesc", (flag? "true" : "false"));
+				this.AppendTextToXml("hddesc", (value? "true" : "false"));
 			}
 		}
 		#endregion
@@ -1569,8 +1561,7 @@ namespace Reader3
 			set
 			{
 				this.SelectUserBaseNode("bookshelf");
-				bool flag = value;
-                this.AppendTextToXml("isfirst", (flag ? "true" : "false"));
+                this.AppendTextToXml("isfirst", (value ? "true" : "false"));
 			}
 		}
 		
