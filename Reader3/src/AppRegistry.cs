@@ -18,11 +18,11 @@ namespace Reader3
         //====================================================================
         //パブリック関数
 
-        //@name     InitializeRegstry
+        //@name     InitializeRegistry
         //@brief	初期化処理
         //@param	None
         //@return	None
-        public static void InitializeRegstry()
+        public static void InitializeRegistry()
         {
             // SetACL runs inside this catch so that a failure to create the shared folders or to
             // start cacls never stops the reader from starting; any error here is dropped without
@@ -73,11 +73,11 @@ namespace Reader3
             }
         }
 
-        //@name     RemoveRegstry
+        //@name     RemoveRegistry
         //@brief	レジストリ削除
         //@param	None
         //@return	None
-        public static void RemoveRegstry()
+        public static void RemoveRegistry()
         {
             //削除はなし、本体アンインストールして残りはあれる形にして見た
             //上書きインストールしたら最新のreaderと新規DVDで発行された本が存在しなくなるトラブル発生したので見直し
@@ -122,8 +122,8 @@ namespace Reader3
         public static void SetMybooksPath(string mybooks)
         {
             string documentFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
-            int a = mybooks.IndexOf(documentFolderPath);
-            if (a == 0)
+            int pos = mybooks.IndexOf(documentFolderPath);
+            if (pos == 0)
                 mybooks = mybooks.Substring(documentFolderPath.Length);
 
             RegistryKey reg = Registry.CurrentUser;
@@ -533,17 +533,17 @@ namespace Reader3
             string domain;
             string user = strLogin;
             // 「ドメイン名\ユーザ名」形式の時のチェック
-            int n1 = strLogin.IndexOf('\\');
-            if (n1 == -1)
+            int pos = strLogin.IndexOf('\\');
+            if (pos == -1)
             {
                 // 「ユーザ名@ドメイン名」形式の時のチェック
-                n1 = strLogin.IndexOf('@');
+                pos = strLogin.IndexOf('@');
             }
-            if (n1 != -1)
+            if (pos != -1)
             {
                 //ドメインからの捜索
-                domain = strLogin.Substring(0, n1);
-                user = strLogin.Substring(n1 + 1);
+                domain = strLogin.Substring(0, pos);
+                user = strLogin.Substring(pos + 1);
 
             }
             else
@@ -648,7 +648,7 @@ namespace Reader3
                 MessageBox.Show(e.Message);
                 return "";
             }
-            return strSid.ToString();;
+            return strSid.ToString();
         }
 
         //指定したキーをまるごとを削除する関数

@@ -47,7 +47,7 @@ namespace Reader3
 					MessageBoxButtons.OK, MessageBoxIcon.Information);
 				return;
 			}
-			AppRegistry.InitializeRegstry();
+			AppRegistry.InitializeRegistry();
 
 			ReaderApplication app = new ReaderApplication(skin);
 			if (args.Length != 0 && File.Exists(args[0]))
