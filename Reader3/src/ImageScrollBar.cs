@@ -29,7 +29,7 @@ namespace Reader3
         private bool fHaveSkin; //是否使用者已經有設背景
         private bool fCanExpose;
         private bool fBGTransparent;
-        private Rectangle fBackgorundRect; //背景位置
+        private Rectangle fBackgroundRect; //背景位置
         private int scrollBoxY; //ScrollBox的Y
 
         private int sweepRange; //捲動的最大範圍;
@@ -207,26 +207,26 @@ namespace Reader3
         /// The add and remove accessors are synchronized, so handler changes are serialized.
         /// Raising the event reads the field with no lock.
         /// </summary>
-        private ValueChangedEventHandler be = null;
+        private ValueChangedEventHandler valueChangedHandler = null;
         public event ValueChangedEventHandler ValueChanged
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                be = (ValueChangedEventHandler)System.Delegate.Combine(be, value);
+                valueChangedHandler = (ValueChangedEventHandler)System.Delegate.Combine(valueChangedHandler, value);
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                be = (ValueChangedEventHandler)System.Delegate.Remove(be, value);
+                valueChangedHandler = (ValueChangedEventHandler)System.Delegate.Remove(valueChangedHandler, value);
             }
         }
 
         protected virtual void OnValueChanged(EventArgs e)
         {
-            if (be != null)
+            if (valueChangedHandler != null)
             {
-                be(this, e);
+                valueChangedHandler(this, e);
             }
         }
         #endregion
@@ -480,10 +480,10 @@ namespace Reader3
         /// <param name="backimageRect">背景的顯示範圍</param>
         public void SetSkinBackground(Rectangle backimageRect)
         {
-            fBackgorundRect.X = backimageRect.X;
-            fBackgorundRect.Y = backimageRect.Y;
-            fBackgorundRect.Width = backimageRect.Width;
-            fBackgorundRect.Height = backimageRect.Height;
+            fBackgroundRect.X = backimageRect.X;
+            fBackgroundRect.Y = backimageRect.Y;
+            fBackgroundRect.Width = backimageRect.Width;
+            fBackgroundRect.Height = backimageRect.Height;
         }
 
         /// <summary>
@@ -558,12 +558,12 @@ namespace Reader3
                     // Only the SetSkinBackground region of the skin is tiled. Clone throws on an
                     // empty or out-of-bounds rectangle, and the catch then drops the whole paint,
                     // including ButtonEnabler.
-                    Bitmap copytransparentImgae = (Bitmap)(fSkinImage.Clone(fBackgorundRect, System.Drawing.Imaging.PixelFormat.DontCare));
-                    brush = new TextureBrush(copytransparentImgae);
+                    Bitmap backgroundTile = fSkinImage.Clone(fBackgroundRect, System.Drawing.Imaging.PixelFormat.DontCare);
+                    brush = new TextureBrush(backgroundTile);
                     // The fill assumes both buttons share the up button height.
                     mpg.FillRectangle(brush, 0, fupButton.Height, Width, Height - fupButton.Height * 2);
                     brush.Dispose();
-                    copytransparentImgae.Dispose();
+                    backgroundTile.Dispose();
                     // The thumb is drawn into the same off-screen bitmap, and that bitmap is put
                     // on screen in one call to avoid flicker.
                     DrawScrollBox(mpg);
@@ -662,7 +662,7 @@ namespace Reader3
                 // the up button height turns a control Y into a track offset.
                 int ssbTop = pt.Y - msOffsetY;
                 int ssbY = ssbTop - this.fupButton.Height;
-                int newV = PositonToValue(ssbY);
+                int newV = PositionToValue(ssbY);
                 // The lower clamp is 0 rather than fMinimum, so dragging can reach 0 even when
                 // Minimum is larger.
                 if (newV < 0)
@@ -725,7 +725,7 @@ namespace Reader3
             fMouseDown = true;
             Point pt;
             pt = this.PointToClient(Control.MousePosition);
-            if (IsMouseOnBackgorund() == true)
+            if (IsMouseOnBackground() == true)
             {
                 if (IsMouseOnScrollBox() == false)
                 {
@@ -743,7 +743,7 @@ namespace Reader3
                     // The thumb has just moved under the pointer, so hover is worked out again
                     // from its new place.
                     sbHover = IsMouseOnScrollBox();
-                    fValue = PositonToValue(scrollBoxY);
+                    fValue = PositionToValue(scrollBoxY);
                     this.Refresh();
                     if (oldV != fValue)
                     {
@@ -778,8 +778,8 @@ namespace Reader3
         protected override void OnMouseWheel(System.Windows.Forms.MouseEventArgs e)
         {
             int oldV = fValue;
-            int heelmove = e.Delta;
-            if (heelmove < 0)
+            int wheelMove = e.Delta;
+            if (wheelMove < 0)
             {
                 // Negative Delta means wheel toward the user, which scrolls down. No fallback
                 // applies here, so a LargeChange of 0 makes the wheel do nothing.
@@ -829,7 +829,7 @@ namespace Reader3
         /// <summary>
         /// 滑鼠是否在背景區
         /// </summary>
-        private bool IsMouseOnBackgorund()
+        private bool IsMouseOnBackground()
         {
             Point pt;
             pt = this.PointToClient(Control.MousePosition);
@@ -862,14 +862,13 @@ namespace Reader3
             f = ((double)fValue / (double)fMaximum);
             sw = sweepRange * f;
             //===無條件捨去法
-            int IntVal = (int)sw;
-            return IntVal;
+            return (int)sw;
         }
 
         /// <summary>
         /// ScrollBox的Position換算Value
         /// </summary>
-        private int PositonToValue(int pos)
+        private int PositionToValue(int pos)
         {
             double f, sw;
             // Inverse of ValueToPosition, also truncated, so a round trip can land one below the
@@ -879,8 +878,7 @@ namespace Reader3
             f = ((double)pos / (double)sweepRange);
             sw = fMaximum * f;
             //===無條件捨去法
-            int IntVal = (int)sw;
-            return IntVal;
+            return (int)sw;
         }
 
         /// <summary>
