@@ -391,9 +391,7 @@ namespace Reader3
 		}
 		private void DrawDefaultControl(Graphics g, Rectangle drawRect, ButtonImages state)
 		{
-			ButtonImages btnState = state; 
-
-			switch (btnState)
+			switch (state)
 			{
 				case ButtonImages.Normal:
 					ControlPaint.DrawBorder3D(g, drawRect, Border3DStyle.Raised, Border3DSide.All);

@@ -222,8 +222,8 @@ namespace Reader3
 			if (!fBackgroundOnly)
 			{
 				//Top-Line
-				int xLoopCount = Width/fImageRects[(int)Part.Top].Width;
-				for (int i = 0 ; i < xLoopCount ; i++ )
+				int tileCount = Width/fImageRects[(int)Part.Top].Width;
+				for (int i = 0 ; i < tileCount ; i++ )
 				{
 					Point p = new Point(i*fImageRects[(int)Part.Top].Width, 0);
 					Rectangle r = new Rectangle(p, fImageRects[(int)Part.Top].Size);
@@ -231,9 +231,9 @@ namespace Reader3
 				}
 				//Bottom-Line
 
-				xLoopCount = Width / fImageRects[(int)Part.Bottom].Width;
+				tileCount = Width / fImageRects[(int)Part.Bottom].Width;
 				// Uses <= so one extra tile covers the remainder, unlike the top line.
-				for (int i = 0; i <= xLoopCount; i++)
+				for (int i = 0; i <= tileCount; i++)
 				{
 					Point p = new Point(i * fImageRects[(int)Part.Bottom].Width, 
 						Height - fImageRects[(int)Part.Bottom].Height);
@@ -241,16 +241,16 @@ namespace Reader3
 					g.DrawImage(fSkinImage, r, fImageRects[(int)Part.Bottom], GraphicsUnit.Pixel);
 				}
 				//Left-Line
-				xLoopCount = Height / fImageRects[(int)Part.Left].Height;
-				for (int i = 0; i < xLoopCount; i++)
+				tileCount = Height / fImageRects[(int)Part.Left].Height;
+				for (int i = 0; i < tileCount; i++)
 				{
 					Point p = new Point(0, i * fImageRects[(int)Part.Left].Height);
 					Rectangle r = new Rectangle(p, fImageRects[(int)Part.Left].Size);
 					g.DrawImage(fSkinImage, r, fImageRects[(int)Part.Left], GraphicsUnit.Pixel);
 				}
 				//Right-Line
-				xLoopCount = Height / fImageRects[(int)Part.Right].Height;
-				for (int i = 0; i < xLoopCount; i++)
+				tileCount = Height / fImageRects[(int)Part.Right].Height;
+				for (int i = 0; i < tileCount; i++)
 				{
 					Point p = new Point(Width - fImageRects[(int)Part.Right].Width,
                         i * fImageRects[(int)Part.Right].Height);
@@ -259,25 +259,25 @@ namespace Reader3
 				}
 
 				//left-top
-				Rectangle lefttop = new Rectangle(0, 0, fImageRects[(int)Part.LeftTop].Width,
+				Rectangle corner = new Rectangle(0, 0, fImageRects[(int)Part.LeftTop].Width,
 					fImageRects[(int)Part.LeftTop].Height);
-				g.DrawImage(fSkinImage, lefttop, fImageRects[(int)Part.LeftTop], GraphicsUnit.Pixel);
+				g.DrawImage(fSkinImage, corner, fImageRects[(int)Part.LeftTop], GraphicsUnit.Pixel);
 
 				//right-top
-				lefttop = new Rectangle(Width - fImageRects[(int)Part.RightTop].Width, 0,
+				corner = new Rectangle(Width - fImageRects[(int)Part.RightTop].Width, 0,
 					fImageRects[(int)Part.RightTop].Width, fImageRects[(int)Part.RightTop].Height);
-				g.DrawImage(fSkinImage, lefttop, fImageRects[(int)Part.RightTop], GraphicsUnit.Pixel);
+				g.DrawImage(fSkinImage, corner, fImageRects[(int)Part.RightTop], GraphicsUnit.Pixel);
 
 				//left-bottom
-				lefttop = new Rectangle(0, Height - fImageRects[(int)Part.LeftBottom].Height,
+				corner = new Rectangle(0, Height - fImageRects[(int)Part.LeftBottom].Height,
                     fImageRects[(int)Part.LeftBottom].Width, fImageRects[(int)Part.LeftBottom].Height);
-				g.DrawImage(fSkinImage, lefttop, fImageRects[(int)Part.LeftBottom], GraphicsUnit.Pixel);
+				g.DrawImage(fSkinImage, corner, fImageRects[(int)Part.LeftBottom], GraphicsUnit.Pixel);
 
 				//right-bottom
-				lefttop = new Rectangle(Width - fImageRects[(int)Part.RightBottom].Width,
+				corner = new Rectangle(Width - fImageRects[(int)Part.RightBottom].Width,
                     Height-fImageRects[(int)Part.RightBottom].Height, 
                     fImageRects[(int)Part.RightBottom].Width, fImageRects[(int)Part.RightBottom].Height);
-				g.DrawImage(fSkinImage, lefttop, fImageRects[(int)Part.RightBottom], GraphicsUnit.Pixel);
+				g.DrawImage(fSkinImage, corner, fImageRects[(int)Part.RightBottom], GraphicsUnit.Pixel);
 			}
 			// Drawn last so the arrows stay on top of the frame.
 			DrawSelectRegion(g);

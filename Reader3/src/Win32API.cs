@@ -233,8 +233,8 @@ namespace Reader3
 
 		public void apiWindowNormal ( IntPtr hWnd )
 		{
-			// 1 is SW_SHOWNORMAL, restoring from maximized or minimized.
-			ShowWindow ( hWnd , 1 );
+			// SW_SHOWNORMAL restores from maximized or minimized.
+			ShowWindow ( hWnd , SW_SHOWNORMAL );
 		}
 
 
