@@ -1847,7 +1847,7 @@ namespace Reader3
 			{
 				// Ids are added in document order, and that position is the index the other
 				// BookInfo methods use.
-				list.Add( ((XmlNode) n.Attributes[ "id" ] ).Value );
+				list.Add( n.Attributes[ "id" ].Value );
 			}
 		}
 

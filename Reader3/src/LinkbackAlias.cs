@@ -17,7 +17,7 @@ namespace Reader3
         /// Encrypted form of the alias XML, read from the system-info folder by the default
         /// constructor.
         /// </summary>
-        private const string URL_ALIAS_SCRMBLE_FILE = "extra.dat";
+        private const string URL_ALIAS_SCRAMBLE_FILE = "extra.dat";
 
         // エンコードキー
         private const string SCRAMBLE_KEY = "ALIAS_SCRAMBLE_KEY_PLACEHOLDER";
@@ -66,7 +66,7 @@ namespace Reader3
             cryptServer = new EncDec();
             UserPreference pref = UserPreference.GetInstance();
 
-            string file = pref.m_SystemInfofolder + "\\" + URL_ALIAS_SCRMBLE_FILE;
+            string file = pref.m_SystemInfofolder + "\\" + URL_ALIAS_SCRAMBLE_FILE;
 
             fHasFile = false;
             if (File.Exists(file))
@@ -269,24 +269,24 @@ namespace Reader3
             }
 
             XmlNode node = nodes[index];
-            XmlNode node1 = node.SelectSingleNode("oldurl");
-            if (node1 == null)
+            XmlNode oldNode = node.SelectSingleNode("oldurl");
+            if (oldNode == null)
             {
                 oldUrl = "";
             }
             else
             {
-                oldUrl = node1.InnerText;
+                oldUrl = oldNode.InnerText;
             }
 
-            XmlNode node2 = node.SelectSingleNode("newurl");
-            if (node2 == null)
+            XmlNode newNode = node.SelectSingleNode("newurl");
+            if (newNode == null)
             {
                 newUrl = "";
             }
             else
             {
-                newUrl = node2.InnerText;
+                newUrl = newNode.InnerText;
             }
             return true;
         }
