@@ -381,14 +381,14 @@ namespace Reader3
             try
             {
                 //デバック用にファイル書き込みしてみる。
-                string dir = Application.StartupPath + @"\system\temp\installlog.txt";
+                string path = Application.StartupPath + @"\system\temp\installlog.txt";
 
                 // File.Delete does not throw when the file is missing, so every call leaves a
                 // one-line log. A missing system\temp folder makes the StreamWriter throw, and
                 // that is swallowed.
-                File.Delete(dir);
+                File.Delete(path);
 
-                StreamWriter textout = new StreamWriter(dir);
+                StreamWriter textout = new StreamWriter(path);
 
                 // MM/dd/yyyy follows the current culture's separators, because no format provider
                 // is passed.
