@@ -5,56 +5,56 @@ namespace Obsaza.Utility
 {
     public class SimpleBase64
     {
-        public static String Encode(Byte[] weba1)
+        public static String Encode(Byte[] bytes)
         {
-            String W = null;
+            String result = null;
             try
             {
-                W = Convert.ToBase64String(weba1, 0, weba1.Length);
-                if ((!(weba1 == null)) & weba1.Length > 0)
+                result = Convert.ToBase64String(bytes, 0, bytes.Length);
+                if ((!(bytes == null)) & bytes.Length > 0)
                 {
-                    System.Array.Clear(weba1, 0, weba1.Length - 1);
+                    System.Array.Clear(bytes, 0, bytes.Length - 1);
                 }
-                weba1 = null;
+                bytes = null;
 
             }
             catch (Exception e)
             {
                 System.Console.WriteLine(e.Message);
-                weba1 = null;
-                W = "";
+                bytes = null;
+                result = "";
             }
-            return W;
+            return result;
         }
 
-        public static String Encode(String WEStr)
+        public static String Encode(String text)
         {
-            return Encode(Encoding.UTF8.GetBytes(WEStr));
+            return Encode(Encoding.UTF8.GetBytes(text));
         }
 
-        public static String Decode(String WEStr)
+        public static String Decode(String text)
         {
-            String W = null;
-            Byte[] weba1;
+            String result = null;
+            Byte[] bytes;
             try
             {
-                weba1 = Convert.FromBase64String(WEStr);
-                W = Encoding.UTF8.GetString(weba1, 0, weba1.Length);
-                if ((!(weba1 == null)) && weba1.Length > 0)
+                bytes = Convert.FromBase64String(text);
+                result = Encoding.UTF8.GetString(bytes, 0, bytes.Length);
+                if ((!(bytes == null)) && bytes.Length > 0)
                 {
-                    System.Array.Clear(weba1, 0, weba1.Length - 1);
+                    System.Array.Clear(bytes, 0, bytes.Length - 1);
                 }
-                weba1 = null;
+                bytes = null;
 
 
             }
             catch (System.Exception e)
             {
                 System.Console.WriteLine(e.Message);
-                weba1 = null;
-                W = "";
+                bytes = null;
+                result = "";
             }
-            return W;
+            return result;
         }
     }
 }
