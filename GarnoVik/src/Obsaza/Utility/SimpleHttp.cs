@@ -132,15 +132,15 @@ namespace Obsaza.Utility
             }
         }
 
-        public static STATUS SimplyDownload1(String url, String StrFileName,int totalFile,int NowSeq,bool ShowProgress)
+        public static STATUS SimplyDownload1(String url, String fileName,int totalFile,int fileIndex,bool ShowProgress)
         {
             long totalLen = 0;
-            int x = 0;
+            int waitTicks = 0;
             while (true)
             {
-                while (x > 0)
+                while (waitTicks > 0)
                 {
-                    x--;
+                    waitTicks--;
                     try
                     {
                         Application.DoEvents();
@@ -149,57 +149,57 @@ namespace Obsaza.Utility
                     catch { }
                 }
 
-                long fs = 0;
+                long downloaded = 0;
                 int n = 0;
-                FileStream fsStrem=null;
-                WebResponse p = null;
-                if (File.Exists(StrFileName))
+                FileStream fileStream=null;
+                WebResponse response = null;
+                if (File.Exists(fileName))
                 {
-                    fsStrem = File.OpenWrite(StrFileName);
-                    fs = fsStrem.Length;
-                    fsStrem.Seek(fs, SeekOrigin.Current);
+                    fileStream = File.OpenWrite(fileName);
+                    downloaded = fileStream.Length;
+                    fileStream.Seek(downloaded, SeekOrigin.Current);
                 }
                 else
                 {
                     
-                    fsStrem = new FileStream(StrFileName, FileMode.Create);
-                    fs = 0;
+                    fileStream = new FileStream(fileName, FileMode.Create);
+                    downloaded = 0;
                 }
                 try
                 {
                     HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
-                    if (fs > 0)
+                    if (downloaded > 0)
                     {
-                        req.AddRange((int)fs);
+                        req.AddRange((int)downloaded);
                     }
-                    p = req.GetResponse();
+                    response = req.GetResponse();
 
                     try
                     {
-                        if (fs == 0)
+                        if (downloaded == 0)
                         {
-                            totalLen = p.ContentLength;
+                            totalLen = response.ContentLength;
                             Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA Vibe", true).SetValue("dlTotalLen", totalLen);
                         }
                         else
                         {
-                            totalLen = Convert.ToInt64(Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA Vibe", false).GetValue("dlTotalLen", p.ContentLength));
+                            totalLen = Convert.ToInt64(Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA Vibe", false).GetValue("dlTotalLen", response.ContentLength));
                         }
                     }
                     catch 
                     {
                     }
-                    Stream stream = p.GetResponseStream();
+                    Stream stream = response.GetResponseStream();
 
-                    Byte[] b = new Byte[513];
+                    Byte[] buffer = new Byte[513];
                     n = 0;
-                    n = stream.Read(b, 0, 512);
+                    n = stream.Read(buffer, 0, 512);
                     int iFilePercent = 0;
                     while (n > 0)
                     {
-                        fsStrem.Write(b, 0, n);
-                        fs += n;
-                        n = stream.Read(b, 0, 512);
+                        fileStream.Write(buffer, 0, n);
+                        downloaded += n;
+                        n = stream.Read(buffer, 0, 512);
                         if (ShowProgress)
                         {
                             try
@@ -219,8 +219,8 @@ namespace Obsaza.Utility
                         catch { }
                         try
                         {
-                            iFilePercent = (int)((fs * 1.0 / totalLen) * 100 / totalFile);
-                            iFilePercent = iFilePercent + (100 / totalFile) * NowSeq;
+                            iFilePercent = (int)((downloaded * 1.0 / totalLen) * 100 / totalFile);
+                            iFilePercent = iFilePercent + (100 / totalFile) * fileIndex;
                         }
                         catch
                         {
@@ -240,25 +240,25 @@ namespace Obsaza.Utility
                         }
 
                     }
-                    fsStrem.Close();
+                    fileStream.Close();
                     stream.Close();
                 }
-                catch (Exception x1)
+                catch (Exception ex)
                 {
                     try
                     {
-                        fsStrem.Close();
+                        fileStream.Close();
                     }
                     catch { };
                     try
                     {
-                        p.Close();
+                        response.Close();
                     }
                     catch { };
 
                     try
                     {
-                        Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA Vibe", true).SetValue("dlmsg", "Error:" + x1.Message);
+                        Registry.CurrentUser.OpenSubKey("software\\briveria\\BRIVERIA Vibe", true).SetValue("dlmsg", "Error:" + ex.Message);
                     }
                     catch { }
 
@@ -269,24 +269,24 @@ namespace Obsaza.Utility
                     }
                     catch { }
 
-                    if (x1.Message.IndexOf("404") > 0)
+                    if (ex.Message.IndexOf("404") > 0)
                     {
                         try
                         {
 
-                            File.Delete(StrFileName);
+                            File.Delete(fileName);
                         }
                         catch { }
                         return STATUS.NG;
                     }
                     // Only a connection that fails or drops is tried again: an error status, a host
                     // that does not resolve or a fault outside the transfer would fail every time.
-                    WebException web = x1 as WebException;
-                    if (web == null ? !(x1 is IOException) : web.Status == WebExceptionStatus.ProtocolError || web.Status == WebExceptionStatus.NameResolutionFailure)
+                    WebException web = ex as WebException;
+                    if (web == null ? !(ex is IOException) : web.Status == WebExceptionStatus.ProtocolError || web.Status == WebExceptionStatus.NameResolutionFailure)
                     {
                         return STATUS.NG;
                     }
-                    x = 6 * 100;
+                    waitTicks = 6 * 100;
 
                     continue;
                 }
