@@ -29,7 +29,7 @@ class GarnoVikExample
 		ServiceGateway gateway = new ServiceGateway(sp.serviceGatewayURL, uid, pwd);
 		string token = gateway.requestToken(mi, mi.MachineID);
 		if (string.IsNullOrEmpty(token)) { Console.WriteLine("No token: " + sp.errMsg); return; }
-		gateway.getFileStatics(uid, token, sp.userLanguage);
+		gateway.getFileStatistics(uid, token, sp.userLanguage);
 		foreach (ServiceGatewayFileStatistics s in gateway.fileStatList)
 			Console.WriteLine("Folder " + s.id + " " + s.display + ": " + s.total + " bytes, " + s.percentage + "%");
 

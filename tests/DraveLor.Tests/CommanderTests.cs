@@ -211,7 +211,7 @@ namespace DraveLor.Tests
             string token = gateway.requestToken(MachineInfoHandler.getMachineInfo(), "");
             Assert.NotEqual("", token);
 
-            Assert.Null(gateway.getFileStatics("tom", token, "en_US"));
+            Assert.Null(gateway.getFileStatistics("tom", token, "en_US"));
             GarnoVik.ServiceGatewayFileStatistics stat = gateway.fileStatList.Cast<GarnoVik.ServiceGatewayFileStatistics>().Single(s => s.display == "Stats");
             Assert.Equal(12, stat.total);
 

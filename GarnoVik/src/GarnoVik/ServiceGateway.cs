@@ -33,10 +33,10 @@ namespace GarnoVik
         /// Results go into status and fileStatList. The return value is null on success and ""
         /// after any exception.
         /// </summary>
-        public string getFileStatics(string uid, string token, string language)
+        public string getFileStatistics(string uid, string token, string language)
         {
             string response;
-            string tokenString = null;
+            string result = null;
             XmlDocument xmlDoc = new XmlDocument();
             
             try
@@ -79,9 +79,9 @@ namespace GarnoVik
             catch (Exception ex)
             {
                 Console.WriteLine("requestToken error :" + ex.Message);
-                tokenString = "";
+                result = "";
             }
-            return tokenString;
+            return result;
         }
 
         private void logit(String logstr)
@@ -159,12 +159,11 @@ namespace GarnoVik
         /// <summary>
         /// Only FormatException maps to -1. Null or out-of-range input throws to the caller.
         /// </summary>
-        public long Convert2Long(string Str1)
+        public long Convert2Long(string text)
         {
             try
             {
-                long l1 = long.Parse(Str1);
-                return l1;
+                return long.Parse(text);
             }
             catch (FormatException)
             {
@@ -175,12 +174,11 @@ namespace GarnoVik
         /// <summary>
         /// Only FormatException maps to 0. Other parse exceptions reach the caller.
         /// </summary>
-        public float Convert2Float(string Str1)
+        public float Convert2Float(string text)
         {
             try
             {
-                float l1 = (float)Double.Parse(Str1);
-                return l1;
+                return (float)Double.Parse(text);
             }
             catch (FormatException)
             {
