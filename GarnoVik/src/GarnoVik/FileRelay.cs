@@ -147,7 +147,6 @@ namespace GarnoVik
 					byte[] buffer = Convert.FromBase64String(data_base64);
 					sw.Write(buffer);
 					boff = boff + blen;
-					float filePercentage=((float)boff/(float)fsize);
 				}
 			} while (boff <= fsize);
 			sw.Close();
@@ -198,7 +197,7 @@ namespace GarnoVik
 
 			// Chunk count rounded up. For example, 40000 bytes gives 40000/16384 = 2 with a
 			// remainder, so 3 chunks. The cast to int limits file size to int range.
-			tcount = (int)(file_size / (realTrunkSize * 1024));
+			tcount = file_size / (realTrunkSize * 1024);
 			if ((file_size % (realTrunkSize * 1024)) != 0) tcount ++;
 
 			uploadingFlag = true;
@@ -330,9 +329,7 @@ namespace GarnoVik
 						// Each chunk reply supplies the scrip needed for the next chunk.
 						etagString = trunk.Item(0).SelectNodes("scrip").Item(0).InnerText;
 						string fileidStr = trunk.Item(0).SelectNodes("fileid").Item(0).InnerText;
-						float filePercentage = ((float)i / (float)tcount);
-
-						uploadingPercentage = filePercentage;
+						uploadingPercentage = (float)i / tcount;
 					}
 					uploadingFlag = false;
 
