@@ -13,21 +13,21 @@ namespace VelteTro.Handler
         /// </summary>
         public static string ProcessorName()
         {
-            IntPtr hDeviceInfoSet = IntPtr.Zero;
+            IntPtr classGuid = IntPtr.Zero;
             string pszEnumerator = null;
             IntPtr pNewDevInfoSet = IntPtr.Zero;
-            string msg = null;
+            string machineName = null;
 
             int dwFlags = Win32DeviceMgmt.DIGCF_ALLCLASSES;
 
         
              pNewDevInfoSet = Win32DeviceMgmt.SetupDiGetClassDevsEx(
-                hDeviceInfoSet,
+                classGuid,
                 pszEnumerator,
                 IntPtr.Zero,
                 dwFlags,
                 IntPtr.Zero,
-                msg,
+                machineName,
                 IntPtr.Zero);
 
               if (pNewDevInfoSet == IntPtr.Zero)
@@ -36,7 +36,7 @@ namespace VelteTro.Handler
               }
 
               int success;
-              string amDeviceDescription = "";
+              string processorName = "";
 
               int devIndex = 0;
 
@@ -56,8 +56,8 @@ namespace VelteTro.Handler
 
                   if (success == 0)
                   {
-                      int iRerr = Win32DeviceMgmt.GetLastError();
-                      if (iRerr == Win32DeviceMgmt.ERROR_NO_MORE_FILES)
+                      int error = Win32DeviceMgmt.GetLastError();
+                      if (error == Win32DeviceMgmt.ERROR_NO_MORE_FILES)
                       {
                           break; // no more devices
                       }
@@ -72,7 +72,7 @@ namespace VelteTro.Handler
                       {
                           // This is overwritten on each match, so with several processor entries
                           // the last one enumerated wins.
-                          amDeviceDescription = GetDeviceName(pNewDevInfoSet, data);
+                          processorName = GetDeviceName(pNewDevInfoSet, data);
                       }
 
                       devIndex++;
@@ -84,7 +84,7 @@ namespace VelteTro.Handler
               Win32DeviceMgmt.SetupDiDestroyDeviceInfoList(pNewDevInfoSet);
           
 
-            return amDeviceDescription;
+            return processorName;
         }
 
 
@@ -94,21 +94,21 @@ namespace VelteTro.Handler
         /// </summary>
         private static void GetAllDeviceClasses()
         {
-            IntPtr hDeviceInfoSet = IntPtr.Zero;
+            IntPtr classGuid = IntPtr.Zero;
             string pszEnumerator = null;
             IntPtr pNewDevInfoSet = IntPtr.Zero;
-            string msg = null;
+            string machineName = null;
 
             int dwFlags = Win32DeviceMgmt.DIGCF_ALLCLASSES;
 
 
             pNewDevInfoSet = Win32DeviceMgmt.SetupDiGetClassDevsEx(
-               hDeviceInfoSet,
+               classGuid,
                pszEnumerator,
                IntPtr.Zero,
                dwFlags,
                IntPtr.Zero,
-               msg,
+               machineName,
                IntPtr.Zero);
 
             if (pNewDevInfoSet == IntPtr.Zero)
@@ -134,8 +134,8 @@ namespace VelteTro.Handler
 
                 if (success == 0)
                 {
-                    int iRerr = Win32DeviceMgmt.GetLastError();
-                    if (iRerr == Win32DeviceMgmt.ERROR_NO_MORE_FILES)
+                    int error = Win32DeviceMgmt.GetLastError();
+                    if (error == Win32DeviceMgmt.ERROR_NO_MORE_FILES)
                     {
                         Console.WriteLine("No more devices in list");
                         Console.WriteLine("***********************");
@@ -205,8 +205,7 @@ namespace VelteTro.Handler
             }
             // The whole 1024-byte buffer is decoded and RequiredSize is ignored; the '\0' padding
             // after the name is trimmed, so it is "" if both lookups fail.
-            string DescrValue = System.Text.Encoding.Default.GetString(DescrBuffer).TrimEnd('\0');
-            return DescrValue;
+            return System.Text.Encoding.Default.GetString(DescrBuffer).TrimEnd('\0');
 
         }
 
