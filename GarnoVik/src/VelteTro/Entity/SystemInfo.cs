@@ -260,30 +260,30 @@ namespace VelteTro.Entity
             // The declaration node is created but never appended, so toFile writes no XML
             // declaration.
             xdoc.CreateXmlDeclaration("1.0", "UTF-8", "yes");
-            XmlElement MI_LOT = xdoc.CreateElement("system");
+            XmlElement root = xdoc.CreateElement("system");
 
-            MI_LOT.AppendChild(addTagValue(xdoc, "BIOSComputerSystem_SMBIOSBIOSVersion", BIOS_SMBIOSBIOSVersion));
-            MI_LOT.AppendChild(addTagValue(xdoc, "BIOSComputerSystem_SerialNumber", BIOS_SerialNumber));
-            MI_LOT.AppendChild(addTagValue(xdoc, "ComputerSystem_Model", ComputerSystem_Model));
-            MI_LOT.AppendChild(addTagValue(xdoc, "ComputerSystem_TotalPhysicalMemory", ComputerSystem_TotalPhysicalMemory));
+            root.AppendChild(addTagValue(xdoc, "BIOSComputerSystem_SMBIOSBIOSVersion", BIOS_SMBIOSBIOSVersion));
+            root.AppendChild(addTagValue(xdoc, "BIOSComputerSystem_SerialNumber", BIOS_SerialNumber));
+            root.AppendChild(addTagValue(xdoc, "ComputerSystem_Model", ComputerSystem_Model));
+            root.AppendChild(addTagValue(xdoc, "ComputerSystem_TotalPhysicalMemory", ComputerSystem_TotalPhysicalMemory));
             // The tag name lacks the final "r". Readers of this XML depend on that exact spelling,
             // so it must not be corrected on one side only.
-            MI_LOT.AppendChild(addTagValue(xdoc, "ComputerSystemProduct_IdentifyingNumbe", ComputerSystemProduct_IdentifyingNumber));
-            MI_LOT.AppendChild(addTagValue(xdoc, "ComputerSystemProduct_Name", ComputerSystemProduct_Name));
-            MI_LOT.AppendChild(addTagValue(xdoc, "ComputerSystemProduct_UUID", ComputerSystemProduct_UUID));
-            MI_LOT.AppendChild(addTagValue(xdoc, "DiskDrive_Caption", DiskDrive_Caption));
-            MI_LOT.AppendChild(addTagValue(xdoc, "DiskDrive_Model", DiskDrive_Model));
-            MI_LOT.AppendChild(addTagValue(xdoc, "DiskDrive_Size", DiskDrive_Size));
-            MI_LOT.AppendChild(addTagValue(xdoc, "OperatingSystem_Caption", OperatingSystem_Caption));
-            MI_LOT.AppendChild(addTagValue(xdoc, "PhysicalMemory_Capacity", PhysicalMemory_Capacity));
-            MI_LOT.AppendChild(addTagValue(xdoc, "PhysicalMemory_DeviceLocator", PhysicalMemory_DeviceLocator));
-            MI_LOT.AppendChild(addTagValue(xdoc, "Processor_Name", Processor_Name));
+            root.AppendChild(addTagValue(xdoc, "ComputerSystemProduct_IdentifyingNumbe", ComputerSystemProduct_IdentifyingNumber));
+            root.AppendChild(addTagValue(xdoc, "ComputerSystemProduct_Name", ComputerSystemProduct_Name));
+            root.AppendChild(addTagValue(xdoc, "ComputerSystemProduct_UUID", ComputerSystemProduct_UUID));
+            root.AppendChild(addTagValue(xdoc, "DiskDrive_Caption", DiskDrive_Caption));
+            root.AppendChild(addTagValue(xdoc, "DiskDrive_Model", DiskDrive_Model));
+            root.AppendChild(addTagValue(xdoc, "DiskDrive_Size", DiskDrive_Size));
+            root.AppendChild(addTagValue(xdoc, "OperatingSystem_Caption", OperatingSystem_Caption));
+            root.AppendChild(addTagValue(xdoc, "PhysicalMemory_Capacity", PhysicalMemory_Capacity));
+            root.AppendChild(addTagValue(xdoc, "PhysicalMemory_DeviceLocator", PhysicalMemory_DeviceLocator));
+            root.AppendChild(addTagValue(xdoc, "Processor_Name", Processor_Name));
             // The CD-ROM tags have no underscore, unlike the others. They are the only elements
             // added last, after the processor.
-            MI_LOT.AppendChild(addTagValue(xdoc, "CDROMDriveName", CDROMDrive_Name));
-            MI_LOT.AppendChild(addTagValue(xdoc, "CDROMDriveCaption", CDROMDrive_Caption));
+            root.AppendChild(addTagValue(xdoc, "CDROMDriveName", CDROMDrive_Name));
+            root.AppendChild(addTagValue(xdoc, "CDROMDriveCaption", CDROMDrive_Caption));
 
-            xdoc.AppendChild(MI_LOT);
+            xdoc.AppendChild(root);
             return xdoc;
         }
 
@@ -293,9 +293,9 @@ namespace VelteTro.Entity
         /// </summary>
         private XmlElement addTagValue(XmlDocument xdoc, string tag, string txt)
         {
-            XmlElement Tag = xdoc.CreateElement(tag);
-            Tag.AppendChild(xdoc.CreateTextNode(txt.Trim()));
-            return Tag;
+            XmlElement node = xdoc.CreateElement(tag);
+            node.AppendChild(xdoc.CreateTextNode(txt.Trim()));
+            return node;
         }
  
         /// <summary>
@@ -328,8 +328,7 @@ namespace VelteTro.Entity
                 // The stream was rewound above. Without that, ReadToEnd would return an empty
                 // string.
                 StreamReader sReader = new StreamReader(stream);
-                string formattedXml = sReader.ReadToEnd();
-                prettyPrintedXml = formattedXml;
+                prettyPrintedXml = sReader.ReadToEnd();
             }
             catch (XmlException) //on an xml error return an empty string
             {
