@@ -50,21 +50,21 @@ namespace VelteTro.Handler
            RegistryHandler.OverrideMachineInfo(mi);
            return mi;
        }
-       private static Dictionary<string, ManagementClass> ht = new Dictionary<string, ManagementClass>();
+       private static Dictionary<string, ManagementClass> classCache = new Dictionary<string, ManagementClass>();
        static string getCpuID()
        {
            try
            {
                String strID = "";
                ManagementClass mc;
-               if (ht.ContainsKey("Win32_Processor"))
+               if (classCache.ContainsKey("Win32_Processor"))
                {
-                   mc = ht["Win32_Processor"];
+                   mc = classCache["Win32_Processor"];
                }
                else
                {
                    mc = new ManagementClass("Win32_Processor");
-                   ht.Add("Win32_Processor",mc);
+                   classCache.Add("Win32_Processor",mc);
                }
                ManagementObjectCollection moc = mc.GetInstances();
                foreach (ManagementObject mo1 in moc)
@@ -87,14 +87,14 @@ namespace VelteTro.Handler
            {
                String strID = "";
                ManagementClass mc;
-               if (ht.ContainsKey("Win32_BaseBoard"))
+               if (classCache.ContainsKey("Win32_BaseBoard"))
                {
-                   mc = ht["Win32_BaseBoard"];
+                   mc = classCache["Win32_BaseBoard"];
                }
                else
                {
                    mc = new ManagementClass("Win32_BaseBoard");
-                   ht.Add("Win32_BaseBoard", mc);
+                   classCache.Add("Win32_BaseBoard", mc);
                }
                ManagementObjectCollection moc = mc.GetInstances();
                foreach (ManagementObject mo1 in moc)
@@ -116,14 +116,14 @@ namespace VelteTro.Handler
            {
                String strID = "";
                ManagementClass mc;
-               if (ht.ContainsKey("Win32_ComputerSystem"))
+               if (classCache.ContainsKey("Win32_ComputerSystem"))
                {
-                   mc = ht["Win32_ComputerSystem"];
+                   mc = classCache["Win32_ComputerSystem"];
                }
                else
                {
                    mc = new ManagementClass("Win32_ComputerSystem");
-                   ht.Add("Win32_ComputerSystem", mc);
+                   classCache.Add("Win32_ComputerSystem", mc);
                }
                ManagementObjectCollection moc = mc.GetInstances();
                foreach (ManagementObject mo1 in moc)
@@ -146,14 +146,14 @@ namespace VelteTro.Handler
            {
                String strID = "";
                ManagementClass mc;
-               if (ht.ContainsKey("Win32_BaseBoard"))
+               if (classCache.ContainsKey("Win32_BaseBoard"))
                {
-                   mc = ht["Win32_BaseBoard"];
+                   mc = classCache["Win32_BaseBoard"];
                }
                else
                {
                    mc = new ManagementClass("Win32_BaseBoard");
-                   ht.Add("Win32_BaseBoard", mc);
+                   classCache.Add("Win32_BaseBoard", mc);
                }
                ManagementObjectCollection moc = mc.GetInstances();
                foreach (ManagementObject mo1 in moc)
@@ -175,14 +175,14 @@ namespace VelteTro.Handler
            {
                String strID = "";
                ManagementClass mc;
-               if (ht.ContainsKey("Win32_ComputerSystem"))
+               if (classCache.ContainsKey("Win32_ComputerSystem"))
                {
-                   mc = ht["Win32_ComputerSystem"];
+                   mc = classCache["Win32_ComputerSystem"];
                }
                else
                {
                    mc = new ManagementClass("Win32_ComputerSystem");
-                   ht.Add("Win32_ComputerSystem", mc);
+                   classCache.Add("Win32_ComputerSystem", mc);
                }
                ManagementObjectCollection moc = mc.GetInstances();
                foreach (ManagementObject mo1 in moc)
@@ -205,14 +205,14 @@ namespace VelteTro.Handler
            {
                String strID = "";
                ManagementClass mc;
-               if (ht.ContainsKey("Win32_NetworkAdapter"))
+               if (classCache.ContainsKey("Win32_NetworkAdapter"))
                {
-                   mc = ht["Win32_NetworkAdapter"];
+                   mc = classCache["Win32_NetworkAdapter"];
                }
                else
                {
                    mc = new ManagementClass("Win32_NetworkAdapter");
-                   ht.Add("Win32_NetworkAdapter", mc);
+                   classCache.Add("Win32_NetworkAdapter", mc);
                }
                ManagementObjectCollection moc = mc.GetInstances();
                string str = "";
@@ -242,14 +242,14 @@ namespace VelteTro.Handler
            {
                String strID = "";
                ManagementClass mc;
-               if (ht.ContainsKey("Win32_BaseBoard"))
+               if (classCache.ContainsKey("Win32_BaseBoard"))
                {
-                   mc = ht["Win32_BaseBoard"];
+                   mc = classCache["Win32_BaseBoard"];
                }
                else
                {
                    mc = new ManagementClass("Win32_BaseBoard");
-                   ht.Add("Win32_BaseBoard", mc);
+                   classCache.Add("Win32_BaseBoard", mc);
                }
                ManagementObjectCollection moc = mc.GetInstances();
                foreach (ManagementObject mo1 in moc)
@@ -272,14 +272,14 @@ namespace VelteTro.Handler
            {
                String strID = "";
                ManagementClass mc;
-               if (ht.ContainsKey("Win32_ComputerSystemProduct"))
+               if (classCache.ContainsKey("Win32_ComputerSystemProduct"))
                {
-                   mc = ht["Win32_ComputerSystemProduct"];
+                   mc = classCache["Win32_ComputerSystemProduct"];
                }
                else
                {
                    mc = new ManagementClass("Win32_ComputerSystemProduct");
-                   ht.Add("Win32_ComputerSystemProduct", mc);
+                   classCache.Add("Win32_ComputerSystemProduct", mc);
                }
                ManagementObjectCollection moc = mc.GetInstances();
                foreach (ManagementObject mo1 in moc)
@@ -302,14 +302,14 @@ namespace VelteTro.Handler
            {
                String strID = "";
                ManagementClass mc;
-               if (ht.ContainsKey("Win32_ComputerSystemProduct"))
+               if (classCache.ContainsKey("Win32_ComputerSystemProduct"))
                {
-                   mc = ht["Win32_ComputerSystemProduct"];
+                   mc = classCache["Win32_ComputerSystemProduct"];
                }
                else
                {
                    mc = new ManagementClass("Win32_ComputerSystemProduct");
-                   ht.Add("Win32_ComputerSystemProduct", mc);
+                   classCache.Add("Win32_ComputerSystemProduct", mc);
                }
                ManagementObjectCollection moc = mc.GetInstances();
                foreach (ManagementObject mo1 in moc)
