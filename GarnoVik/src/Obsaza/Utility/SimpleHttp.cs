@@ -20,7 +20,7 @@ namespace Obsaza.Utility
     {
         public enum STATUS { NG = -1, OK = 200 };
 
-        private static readonly SimpleHttp sh = new SimpleHttp();
+        private static readonly SimpleHttp instance = new SimpleHttp();
         private String lastActionCommand = "";
         private Int64 lastActionDelta;
         private Int32 lastActionLength;
@@ -39,31 +39,31 @@ namespace Obsaza.Utility
         {
         }
 
-        public static SimpleHttp getSimpleHttp(String version, String manufactory, String productname)
+        public static SimpleHttp getSimpleHttp(String version, String manufacturer, String productname)
         {
-            sh.stringManufacturer = manufactory;
-            sh.stringProductName = productname;
-            sh.versionString = version;
-            if (sh.stringManufacturer == "" || sh.stringProductName == "" || sh.versionString == "")
+            instance.stringManufacturer = manufacturer;
+            instance.stringProductName = productname;
+            instance.versionString = version;
+            if (instance.stringManufacturer == "" || instance.stringProductName == "" || instance.versionString == "")
             {
-                MachineInfo m = MachineInfoHandler.getMachineInfo();
-                sh.stringManufacturer = m.Manufacturer;
-                sh.stringProductName = m.ProductName;
-                sh.versionString = m.version;
+                MachineInfo mi = MachineInfoHandler.getMachineInfo();
+                instance.stringManufacturer = mi.Manufacturer;
+                instance.stringProductName = mi.ProductName;
+                instance.versionString = mi.version;
             }
-            return sh;
+            return instance;
         }
 
         public static SimpleHttp getSimpleHttp()
         {
-            if (sh.stringManufacturer == "" || sh.stringProductName == "" || sh.versionString == "")
+            if (instance.stringManufacturer == "" || instance.stringProductName == "" || instance.versionString == "")
             {
-                MachineInfo m = MachineInfoHandler.getMachineInfo();
-                sh.stringManufacturer = m.Manufacturer;
-                sh.stringProductName = m.ProductName;
-                sh.versionString = m.version;
+                MachineInfo mi = MachineInfoHandler.getMachineInfo();
+                instance.stringManufacturer = mi.Manufacturer;
+                instance.stringProductName = mi.ProductName;
+                instance.versionString = mi.version;
             }
-            return sh;
+            return instance;
         }
         public static string SimplyPost(String url, String data)
         {
@@ -309,13 +309,13 @@ namespace Obsaza.Utility
         public String postData(String rUrl, String dataStr, Boolean isEncrypted)
         {
             String result="";
-            DateTime st;
-            DateTime et;
+            DateTime startTime;
+            DateTime endTime;
             WebRequest req;
             String cookieString = "";
             UTF8Encoding objUtf8;
             Stream insm;
-            Byte[] postData;
+            Byte[] postBytes;
             WebResponse httpResponse;
             StreamReader rsm;
             Char[] charArr;
@@ -346,17 +346,17 @@ namespace Obsaza.Utility
                 req.Headers.Add("Cookie", cookieString);
 
                 objUtf8 = new UTF8Encoding();
-                postData = objUtf8.GetBytes(dataStr);
+                postBytes = objUtf8.GetBytes(dataStr);
                 if (dataStr.Length > 0)
                 {
-                    req.ContentLength = postData.Length;
+                    req.ContentLength = postBytes.Length;
 
                     insm = req.GetRequestStream();
-                    insm.Write(postData, 0, postData.Length);
+                    insm.Write(postBytes, 0, postBytes.Length);
                     insm.Close();
                 }
 
-                st = System.DateTime.Now;
+                startTime = System.DateTime.Now;
                 httpResponse = req.GetResponse();
                 rsm = new StreamReader(httpResponse.GetResponseStream(), objUtf8);
 
@@ -372,9 +372,9 @@ namespace Obsaza.Utility
 
                 httpResponse.Close();
 
-                et = System.DateTime.Now;
+                endTime = System.DateTime.Now;
 
-                lastActionDelta = (long)(et - st).TotalMilliseconds;
+                lastActionDelta = (long)(endTime - startTime).TotalMilliseconds;
                 lastActionCommand = rUrl;
                 lastActionLength = dataStr.Length;
 
