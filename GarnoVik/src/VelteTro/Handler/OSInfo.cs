@@ -16,7 +16,7 @@ namespace VelteTro.Handler
             OperatingSystem osInfo = System.Environment.OSVersion;
 
             string wmiDesc = WmiHandler.OperatingSystemCaption;
-            bool b64 = OsBits.is64Bit();
+            bool is64Bit = OsBits.is64Bit();
 
             if (osInfo.Version.Major == 5)
             {
@@ -96,7 +96,7 @@ namespace VelteTro.Handler
                 retCode = 999;
             }
 
-            if (b64)
+            if (is64Bit)
             {
                 // Code 0 stays 0, so a 64-bit system in that case can't be told apart by sign.
                 retCode *= -1;
