@@ -196,7 +196,7 @@ namespace GarnoVik
 			fileObj = null;
 
 			// Chunk count rounded up. For example, 40000 bytes gives 40000/16384 = 2 with a
-			// remainder, so 3 chunks. The cast to int limits file size to int range.
+			// remainder, so 3 chunks. The size was cast to int above, so a file must stay within int range.
 			tcount = file_size / (realTrunkSize * 1024);
 			if ((file_size % (realTrunkSize * 1024)) != 0) tcount ++;
 
